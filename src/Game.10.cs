@@ -631,7 +631,7 @@ public partial class Game : MonoBehaviour
 		Call.data.AddField ("SkullsEarned", SkullsEarned);
 		Call.data.AddField ("TrophiesEarned", TrophiesEarned);
 		// subtract tool power
-		Call.data.AddField ("KilowattsUsedSinceLastAdvance", ToolPowerSaved-Saver.GetFloat("Energy"));
+		Call.data.AddField ("KilowattsUsedSinceLastAdvance", (ToolPowerSaved-Saver.GetFloat("Energy")).ToString());
 
 		yield return Call.www;
 		print ("CrewAdvance(): " + Call.www.text);

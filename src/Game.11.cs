@@ -267,6 +267,29 @@ public partial class Game : MonoBehaviour
         StartCoroutine(CrewCreate());
     }
 
+    // Marks the create field the server refused: 1 the name, 3 the tag.
+    public virtual void Error(int Field)
+    {
+        if (Field == 1)
+        {
+            CreateCrewNameError.gameObject.SetActive(true);
+        }
+        else if (Field == 3)
+        {
+            CreateCrewTagError.gameObject.SetActive(true);
+        }
+    }
+
+    public virtual List<int> ParseCrewValues(string[] Values)
+    {
+        List<int> Nums = new List<int>();
+        for (int i = 0; i < Values.Length; i++)
+        {
+            Nums.Add(Values[i].ToInt());
+        }
+        return Nums;
+    }
+
     public virtual void CrewCivLinkWasPressed()
     {
         StartCoroutine(CrewCivLink());
@@ -607,7 +630,7 @@ public partial class Game : MonoBehaviour
         MyCrewMessage2.text = MyCrewMessage.text;
     }
 
-    public virtual IEnumerator CheckChat()
+    public virtual IEnumerator CheckChatAlt()
     {
         // LastCrewChatUpdate is set to 9999 both before the request and again before each
         // follow-up poll.
@@ -685,7 +708,7 @@ public partial class Game : MonoBehaviour
         }
     }
 
-    public virtual IEnumerator ChatRefresh()
+    public virtual IEnumerator ChatRefreshAlt()
     {
         yield return null;
         // The break turns this loop into a single 20-second delay followed by one CheckChat.

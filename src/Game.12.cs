@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-[System.Serializable]
+// [System.Serializable] is declared once, on Game.cs
 public partial class Game:MonoBehaviour
 {
 public virtual void CrewCheckTag(){
@@ -253,6 +253,86 @@ public virtual void AddCrewKickButtons(){
 				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember20);
 			}
 		}
+}
+
+public virtual void ExecuteKickMember(){
+		CrewKickButtonEvent(0);
+}
+
+public virtual void ExecuteKickMember2(){
+		CrewKickButtonEvent(1);
+}
+
+public virtual void ExecuteKickMember3(){
+		CrewKickButtonEvent(2);
+}
+
+public virtual void ExecuteKickMember4(){
+		CrewKickButtonEvent(3);
+}
+
+public virtual void ExecuteKickMember5(){
+		CrewKickButtonEvent(4);
+}
+
+public virtual void ExecuteKickMember6(){
+		CrewKickButtonEvent(5);
+}
+
+public virtual void ExecuteKickMember7(){
+		CrewKickButtonEvent(6);
+}
+
+public virtual void ExecuteKickMember8(){
+		CrewKickButtonEvent(7);
+}
+
+public virtual void ExecuteKickMember9(){
+		CrewKickButtonEvent(8);
+}
+
+public virtual void ExecuteKickMember10(){
+		CrewKickButtonEvent(9);
+}
+
+public virtual void ExecuteKickMember11(){
+		CrewKickButtonEvent(10);
+}
+
+public virtual void ExecuteKickMember12(){
+		CrewKickButtonEvent(11);
+}
+
+public virtual void ExecuteKickMember13(){
+		CrewKickButtonEvent(12);
+}
+
+public virtual void ExecuteKickMember14(){
+		CrewKickButton13();
+}
+
+public virtual void ExecuteKickMember15(){
+		CrewKickButton14();
+}
+
+public virtual void ExecuteKickMember16(){
+		CrewKickButton15();
+}
+
+public virtual void ExecuteKickMember17(){
+		CrewKickButton16();
+}
+
+public virtual void ExecuteKickMember18(){
+		CrewKickButton17();
+}
+
+public virtual void ExecuteKickMember19(){
+		CrewKickButton18();
+}
+
+public virtual void ExecuteKickMember20(){
+		CrewKickButton19();
 }
 
 public virtual void AddCrewMenus(){

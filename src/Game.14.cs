@@ -100,6 +100,12 @@ public partial class Game : MonoBehaviour
         JoinCrewButton(4);
     }
 
+    // Started once by InitializeBlocks (Game.3); ticks the per-second counters forever.
+    IEnumerator TickCiv()
+    {
+        return new SecondTickLoop(this).GetEnumerator();
+    }
+
     [Serializable]
     internal sealed class SecondTickLoop : GenericGenerator<WaitForSeconds>
     {
@@ -287,6 +293,12 @@ public partial class Game : MonoBehaviour
         }
     }
 
+    // Unity calls this on pause and on resume.
+    public void OnApplicationPause(bool pause)
+    {
+        StartCoroutine(new ResumeTimeCheck(pause, this).GetEnumerator());
+    }
+
     [Serializable]
     internal sealed class ResumeTimeCheck : GenericGenerator<WWW>
     {
@@ -413,6 +425,11 @@ public partial class Game : MonoBehaviour
         }
     }
 
+    IEnumerator EnteringName()
+    {
+        return new PlayerNamePreview(this).GetEnumerator();
+    }
+
     [Serializable]
     internal sealed class PlayerNamePreview : GenericGenerator<object>
     {
@@ -478,6 +495,11 @@ public partial class Game : MonoBehaviour
                 return YieldDefault(2);
             }
         }
+    }
+
+    IEnumerator EnteringCivName()
+    {
+        return new LandNamePreview(this).GetEnumerator();
     }
 
     [Serializable]
@@ -788,6 +810,12 @@ public partial class Game : MonoBehaviour
         }
     }
 
+    // Menus sends ShareCompleted (SendMessage) when a share finishes.
+    void ShareCompleted()
+    {
+        StartCoroutine(new ShareReward(this).GetEnumerator());
+    }
+
     [Serializable]
     internal sealed class ShareReward : GenericGenerator<object>
     {
@@ -865,6 +893,49 @@ public partial class Game : MonoBehaviour
             {
                 index = Index;
                 game = self_;
+            }
+
+            // The boost timer of PowerupUse: firstValue is the duration, secondValue the time run.
+            public override bool MoveNext()
+            {
+                switch (_state)
+                {
+                    case 0:
+                        firstValue = 15;
+                        Saver.Set("Boosts" + index.ToString(), Saver.GetInt("Boosts" + index.ToString()) - 1);
+                        game.PowerupsActive[index] = true;
+                        game.CheckBoosts();
+                        if (index == 3)
+                        {
+                            Saver.Set("BoostUsed" + index.ToString(), System.DateTime.Now.ToString());
+                        }
+                        else
+                        {
+                            game.BoostUsedSource.Play();
+                            Saver.Set("BoostUsed" + index.ToString(), System.DateTime.Now.AddSeconds(firstValue).ToString());
+                        }
+                        Saver.Save();
+                        if (index == 3)
+                        {
+                            firstValue = 0;
+                        }
+                        secondValue = 0;
+                        break;
+                    case 1:
+                        return false;
+                    case 2:
+                        secondValue += Time.deltaTime;
+                        break;
+                }
+                if (secondValue < firstValue)
+                {
+                    game.PowerupButtonImages[index].fillAmount = Mathf.Lerp(0, 1, secondValue / firstValue);
+                    return YieldDefault(2);
+                }
+                game.PowerupsActive[index] = false;
+                game.CheckBoosts();
+                YieldDefault(1);
+                return false;
             }
         }
     }

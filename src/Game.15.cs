@@ -6,8 +6,27 @@ using System;
 using UnityEngine.UI;
 
 public partial class Game : MonoBehaviour {
+	[System.Serializable]
 	internal sealed partial class PowerupTimerGenerator : Boo.Lang.GenericGenerator<object> {
+		internal int qm;
+		internal Game qn;
+		public PowerupTimerGenerator(int Index, Game self_) {
+			qm = Index;
+			qn = self_;
+		}
+		public override IEnumerator<object> GetEnumerator() {
+			return new Enumerator(qm, qn);
+		}
+		[System.Serializable]
 		internal sealed partial class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, IEnumerator {
+			internal float qk;
+			internal float ql;
+			internal int qm;
+			internal Game qn;
+			public Enumerator(int Index, Game self_) {
+				qm = Index;
+				qn = self_;
+			}
 			public override bool MoveNext() {
 				switch (_state) {
 				case 0:
@@ -445,6 +464,10 @@ public partial class Game : MonoBehaviour {
 			}
 		}
 	}
+	// Started by name when the population pane opens (Game.13), stopped when it closes.
+	IEnumerator RotateTools() {
+		return new SpinIconsGenerator(this).GetEnumerator();
+	}
 	[System.Serializable]
 	internal sealed class SpinIconsGenerator : Boo.Lang.GenericGenerator<object> {
 		internal Game self;
@@ -611,6 +634,21 @@ public partial class Game : MonoBehaviour {
 				this.PickupObject = PickupObject;
 				this.TypeIndex = TypeIndex;
 				self = self_;
+			}
+			public override bool MoveNext() {
+				switch (_state) {
+				case 0:
+					// The drop itself is GatherPickup's: this steps through it frame by frame.
+					sef = self.GatherPickup(OriginalPosition, PickupObject, TypeIndex);
+					break;
+				case 1:
+					return false;
+				}
+				if (sef.MoveNext()) {
+					return Yield(2, sef.Current);
+				}
+				YieldDefault(1);
+				return false;
 			}
 		}
 	}

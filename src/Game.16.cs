@@ -175,6 +175,16 @@ public partial class Game : MonoBehaviour
 		}
 	}
 
+	IEnumerator PickupCreate(Vector3 OriginalPosition, GameObject PickupObject, int TypeIndex)
+	{
+		return GatherPickup(OriginalPosition, PickupObject, TypeIndex);
+	}
+
+	IEnumerator CountPickup(GameObject Pickup)
+	{
+		return Caught(Pickup);
+	}
+
 	//Called when a pickup is caught: credits its value, then flies it to its place on the screen.
 	IEnumerator Caught(GameObject OBJ)
 	{

@@ -7,6 +7,11 @@ using UnityScript.Lang;
 
 public partial class Game : MonoBehaviour
 {
+    System.Collections.IEnumerator ResourceNameSubmitExecute(string TheText)
+    {
+        return new NameResourceRoutine(StoneNameParse(TheText), this).GetEnumerator();
+    }
+
     /// <summary>
     /// Coroutine that submits the player's name for the stone at ResourceBeingNamed and records the
     /// outcome locally, whichever player the server credits.
@@ -109,6 +114,11 @@ public partial class Game : MonoBehaviour
                 }
             }
         }
+    }
+
+    System.Collections.IEnumerator ResourceGet(int StartingPoint, int EndingPoint)
+    {
+        return new GetResourcesRoutine(StartingPoint, EndingPoint, this).GetEnumerator();
     }
 
     /// <summary>
@@ -585,10 +595,30 @@ public partial class Game : MonoBehaviour
             internal Vector3 vector10;
             internal float floatValue11;
             internal Vector3 vector11;
+            internal System.Collections.IEnumerator sequence;
             internal Game self;
             public Enumerator(Game self_)
             {
                 self = self_;
+            }
+
+            // The fields above are those of BossSequence (Game.18); this steps through it.
+            public override bool MoveNext()
+            {
+                switch (_state)
+                {
+                    case 0:
+                        sequence = self.BossSequence();
+                        break;
+                    case 1:
+                        return false;
+                }
+                if (sequence.MoveNext())
+                {
+                    return Yield(2, sequence.Current as WaitForSeconds);
+                }
+                YieldDefault(1);
+                return false;
             }
         }
     }

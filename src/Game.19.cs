@@ -63,7 +63,7 @@ public partial class Game : MonoBehaviour
 			CrewAdvanceFailed(i, i2);
 		}
 	}
-	IEnumerator CrewUnfilled()
+	IEnumerator CrewUnfilledAlt()
 	{
 		var www = new WWW("http://crewserver.example/System/CivMiner/CrewUnfilled.php");
 		yield return www;
@@ -323,7 +323,7 @@ public partial class Game : MonoBehaviour
 			CrewConnectionError();
 		}
 	}
-	IEnumerator CrewLeave()
+	IEnumerator CrewLeaveAlt()
 	{
 		print ("CrewLeave()");
 		CrewLoadingWheel.SetActive(true);

@@ -534,7 +534,7 @@ public partial class Game : MonoBehaviour
     {
         // The achievement is sent before the count is raised and saved; the view refresh comes
         // last so it reads the new count.
-        this.Menu.Achievement("awardStatue", 100);
+        Menu.Achievement("awardStatue", 100);
         Saver.Set("StatueProgress", 0);
         Saver.Set("CompletedStatues", Saver.GetInt("CompletedStatues") + 1);
         this.ShowedStatueNotification = false;
@@ -606,7 +606,7 @@ public partial class Game : MonoBehaviour
             // The flag is saved before the popup opens, so a restart resumes the naming step.
             Saver.Set("LaunchNamePopup", true);
             Saver.Save();
-            this.Menu.Popup(Loc.L("Tut1"), "Sure!", "No", this.NamePopup, 1f);
+            Menu.Popup(Loc.L("Tut1"), "Sure!", "No", this.NamePopup, 1f);
         }
     }
     
@@ -618,7 +618,7 @@ public partial class Game : MonoBehaviour
         }
         else
         {
-            this.Menu.Popup("", this.ConfirmName);
+            Menu.Popup("", this.ConfirmName);
             this.PopupNameEntryPlaceholder.text = "...";
             this.PopupNameEntry.text = "";
             this.PopupNameEntry.gameObject.SetActive(true);
@@ -638,7 +638,7 @@ public partial class Game : MonoBehaviour
         }
         else
         {
-            this.Menu.Popup("", this.ConfirmCivName);
+            Menu.Popup("", this.ConfirmCivName);
             this.PopupNameEntryPlaceholder.text = "...";
             this.PopupNameEntry.text = "";
             this.PopupNameEntry.gameObject.SetActive(true);
@@ -665,7 +665,7 @@ public partial class Game : MonoBehaviour
     
     public virtual void NamingComplete()
     {
-        this.Menu.Popup(Loc.L("Tut2", CivName), this.CivNamePopup, 1.5f);
+        Menu.Popup(Loc.L("Tut2", CivName), this.CivNamePopup, 1.5f);
     }
     
     public virtual void ConfirmCivName(bool Which)
@@ -688,7 +688,7 @@ public partial class Game : MonoBehaviour
     
     public virtual void CivNamingAlmostComplete()
     {
-        this.Menu.Popup(this.CivLinkCompleteText(), this.CivNamingComplete, 1.5f);
+        Menu.Popup(this.CivLinkCompleteText(), this.CivNamingComplete, 1.5f);
     }
     
     public virtual void CivNamingComplete()
@@ -697,13 +697,13 @@ public partial class Game : MonoBehaviour
         Saver.Set("LaunchStartMining", true);
         Saver.Save();
         // English shows a fixed string; other languages use the localized Tut4.
-        if (this.Settings.Language == "English")
+        if (Settings.Language == "English")
         {
-            this.Menu.Popup("Time to begin your journey. Tap the ground to start mining!", this.Flasha, 1.5f);
+            Menu.Popup("Time to begin your journey. Tap the ground to start mining!", this.Flasha, 1.5f);
         }
         else
         {
-            this.Menu.Popup(Loc.L("Tut4"), this.Flasha, 1.5f);
+            Menu.Popup(Loc.L("Tut4"), this.Flasha, 1.5f);
         }
     }
     
@@ -715,7 +715,7 @@ public partial class Game : MonoBehaviour
     
     public virtual void Rename()
     {
-        this.Menu.Popup("", this.ConfirmRename);
+        Menu.Popup("", this.ConfirmRename);
         this.PopupNameEntryPlaceholder.text = "...";
         this.PopupNameEntry.text = "";
         this.PopupNameEntry.gameObject.SetActive(true);
@@ -741,7 +741,7 @@ public partial class Game : MonoBehaviour
     
     public virtual void RenameCiv()
     {
-        this.Menu.Popup("", this.ConfirmCivRename);
+        Menu.Popup("", this.ConfirmCivRename);
         this.PopupNameEntryPlaceholder.text = "...";
         this.PopupNameEntry.text = "";
         this.PopupNameEntry.gameObject.SetActive(true);

@@ -219,13 +219,14 @@ public partial class Game : UnityEngine.MonoBehaviour
         }
     }
 
-    public virtual void FlashToolButton(UnityEngine.UI.Button Butt)
+    public virtual System.Collections.IEnumerator FlashToolButton(UnityEngine.UI.Button Butt)
     {
         // The notification is reparented to the button and set to a zero anchored position, so it
         // sits at the button's anchor point.
         ToolUpgradeOreNotification.transform.parent = Butt.transform;
         ((UnityEngine.RectTransform)ToolUpgradeOreNotification.GetComponent(typeof(UnityEngine.RectTransform))).anchoredPosition = UnityEngine.Vector2.zero;
         ToolUpgradeOreNotification.SetActive(true);
+        yield break;
     }
 
     /// <summary>

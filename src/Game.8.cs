@@ -659,6 +659,24 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		}
 	}
 
+	public virtual System.Collections.IEnumerator EnteringResourceName() //Previews the stone's name while it is typed.
+	{
+		while (true)
+		{
+			if (PopupNameEntry.text != string.Empty)
+			{
+				PopupText.text = StoneNameParse(PopupNameEntryText.text);
+				((UnityEngine.UI.Selectable) PopupButton1).interactable = PopupNameEntryText.text.Length >= 3;
+			}
+			else
+			{
+				PopupText.text = "...?";
+				((UnityEngine.UI.Selectable) PopupButton1).interactable = false;
+			}
+			yield return null;
+		}
+	}
+
 	public virtual System.String StoneNameParse(string TheText) //Leave 'STONE' out of it.
 	{
 		// Every "stone" is stripped and then a single "stone" is appended, so "redstone" and "red"

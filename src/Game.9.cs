@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 
 public partial class Game : MonoBehaviour
 {
-	public override IEnumerator HandleChild (Transform Child, Vector3 Norm)
+	public IEnumerator HandleChild (Transform Child, Vector3 Norm)
 	{ 
 		float Size = UnityEngine.Random.Range (0.05f, 0.15f);
 		Vector3 Rot = new Vector3 (UnityEngine.Random.Range (-20, 20), UnityEngine.Random.Range (-20, 20), UnityEngine.Random.Range (8, 14));
@@ -41,25 +41,25 @@ public partial class Game : MonoBehaviour
 		Child.parent.gameObject.SetActive (false);
 	}
 	
-	public override void CameraLookAngle (Vector3 Rot)
+	public void CameraLookAngle (Vector3 Rot)
 	{
 		CameraLookState = 1;
 		CameraTargetRotation = Rot;
 	}
 	
-	public override void CameraLookAt (Vector3 PointInSpace)
+	public void CameraLookAt (Vector3 PointInSpace)
 	{
 		CameraLookState = 0;
 		CameraTargetLook = PointInSpace;
 	}
 	
-	public override void CameraLookAt (Transform Target)
+	public void CameraLookAt (Transform Target)
 	{
 		CameraLookState = 2;
 		CameraTarget = Target;
 	}
 	
-	public override void CameraLookAt (Transform Target, Transform Target2, float Ratio) 
+	public void CameraLookAt (Transform Target, Transform Target2, float Ratio) 
 	{
 		CameraLookState = 3;
 		CameraTarget = Target;
@@ -67,7 +67,7 @@ public partial class Game : MonoBehaviour
 		CameraTargetRatio = Ratio;
 	}
 
-	public override IEnumerator DropIn ()
+	public IEnumerator DropIn ()
 	{
 		// Resetting LastLevel makes PlaysOfLevel reread the stored count for the new level.
 		LastLevel = -1;
@@ -86,7 +86,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override IEnumerator FadeBossStuff ()
+	public IEnumerator FadeBossStuff ()
 	{
 		yield return new WaitForSeconds (2);
 		
@@ -106,7 +106,7 @@ public partial class Game : MonoBehaviour
 		Group.alpha = 1;
 	}
 	
-	public override IEnumerator Spinna ()
+	public IEnumerator Spinna ()
 	{
 		while (true) {
 			transform.Rotate (Vector3.forward * Time.deltaTime * 150);
@@ -114,7 +114,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override IEnumerator Died ()
+	public IEnumerator Died ()
 	{
 		YouDied = true;
 		
@@ -176,7 +176,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 
-	public override bool CanAffordNextUpgrade ()
+	public bool CanAffordNextUpgrade ()
 	{ 
 		int CurrentHighestTool = ToolHighest ();
 		int CurrentHighestUpgrade = ToolHighestUpgrade (CurrentHighestTool);
@@ -213,7 +213,7 @@ public partial class Game : MonoBehaviour
 		return Saver.GetInt ("Currency") >= CalculateToolUpgradeCost (NextTool, NextUpgrade, NextCondition);
 	}
 	
-	public override IEnumerator BossNameSequence ()
+	public IEnumerator BossNameSequence ()
 	{
 		BossTitlePanel.localScale = Vector3.one;
 		BossNameRect.localScale = Vector3.one;
@@ -225,7 +225,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override IEnumerator BossNameSequenceGrow ()
+	public IEnumerator BossNameSequenceGrow ()
 	{
 		BossTitlePanel.localScale = Vector3.one;
 		BossNameRect.localScale = Vector3.one;
@@ -237,7 +237,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override IEnumerator BossSequence ()
+	public IEnumerator BossSequencePlacement ()
 	{
 		// Places the player 0.1 below the bottom of the current level, where the boss is.
 		transform.position = transform.position.WithY (-DepthForCompletingLevel (DepthLevel ()) - 0.1f);
@@ -252,7 +252,7 @@ public partial class Game : MonoBehaviour
 		yield break;
 	}
 
-	public override void BossSkip ()
+	public void BossSkip ()
 	{ 
 		float BossDepth = -DepthForCompletingLevel (DepthLevel ()) - 0.1f;
 		transform.position = transform.position.WithY (BossDepth);
@@ -261,7 +261,7 @@ public partial class Game : MonoBehaviour
 		EndSpot = transform.position.y;
 	}
 
-	public override void BossQuit ()
+	public void BossQuit ()
 	{ 
 		if (Settings.Language == "English") {
 			Menu.Popup ("Are you sure you want to give up on this boss?", BossQuitConfirm, 1);
@@ -270,14 +270,14 @@ public partial class Game : MonoBehaviour
 		}
 	}
 
-	public override void BossQuitConfirm (bool Which)
+	public void BossQuitConfirm (bool Which)
 	{ 
 		if (Which) {
 			BossCount = 0;
 		}
 	}
 
-	public override IEnumerator ShakeCam ()
+	public IEnumerator ShakeCam ()
 	{ 
 		float PS = CameraSwaySpeed;
 		float PF = CameraSwayFactor;
@@ -294,7 +294,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 
-	public override IEnumerator DropBlock (Transform Obj)
+	public IEnumerator DropBlock (Transform Obj)
 	{ 
 		float Counter = 0;
 		float Accel = UnityEngine.Random.Range (0.3f, 0.7f);
@@ -321,7 +321,7 @@ public partial class Game : MonoBehaviour
 	/// Depth of the bottom of a level, as a positive distance, cached per level in an array of 999
 	/// entries; levels of 999 or more would index out of range.
 	/// </summary>
-	public override int DepthForCompletingLevel (int Level)
+	public int DepthForCompletingLevel (int Level)
 	{ 
 		// Level 0 and below share the base value -6, so the first level starts just above the
 		// surface.
@@ -354,7 +354,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override float DepthProgress ()
+	public float DepthProgress ()
 	{ 
 		// Progress is 0 at the top of the current level and 1 at its bottom, with UsableDepth
 		// negative going down.
@@ -377,7 +377,7 @@ public partial class Game : MonoBehaviour
 	/// Returns the first level whose bottom lies below the current usable depth; 0 only if none of
 	/// 9998 levels does.
 	/// </summary>
-	public override int DepthLevel ()
+	public int DepthLevel ()
 	{ 
 		float Dist = 0;
 		for (int i = 1; i < 9999; i++) {
@@ -388,7 +388,7 @@ public partial class Game : MonoBehaviour
 		return 0;
 	}
 	
-	public override int DepthLevel (float Dept)
+	public int DepthLevel (float Dept)
 	{ 
 		float Dist = 0;
 		for (int i = 1; i < 9999; i++) {
@@ -592,7 +592,7 @@ public partial class Game : MonoBehaviour
 	/// <summary>
 	/// Adds one layer below once the player gets within fog distance plus 2 of the deepest layer.
 	/// </summary>
-	public override void BuildLayer ()
+	public void BuildLayer ()
 	{ 
 		if (transform.position.y - RenderSettings.fogEndDistance - 2 < Deepest) {
 			Deepest--;
@@ -638,7 +638,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 
-	public override void InitializeBlock (GameObject Obj)
+	public void InitializeBlock (GameObject Obj)
 	{ 
 		Voxel VoxD = new Voxel (Obj);
 		// Positions in DestroyedBlockList stay mined out when blocks are rebuilt or recycled.
@@ -669,7 +669,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 
-	public override void ResourceSetup (int TypeIndex)
+	public void ResourceSetup (int TypeIndex)
 	{ 
 		if (!TypeDictionary.ContainsKey(TypeIndex)) {
 			TypeDictionary[TypeIndex] = new Type(TypeIndex);
@@ -677,7 +677,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override void ResourceApplyName (int TypeIndex)
+	public void ResourceApplyName (int TypeIndex)
 	{ 
 		ResourceSetup (TypeIndex);
 		// Saved names are split on ";" into name, resource and date; any other field count is
@@ -692,11 +692,17 @@ public partial class Game : MonoBehaviour
 		}
 	}
 
+	// A random share (0-1) for the coloring of one block.
+	public float Ti ()
+	{
+		return UnityEngine.Random.value;
+	}
+
 	/// <summary>
 	/// Colours a block from its type and noise; types with a positive TailLength keep this
 	/// coroutine looping forever to pulse their colour.
 	/// </summary>
-	public override IEnumerator SetColors (GameObject Block)
+	public IEnumerator SetColors (GameObject Block)
 	{ 
 		Voxel Vox = Blocks.GetVoxelAt (Block.transform.position);
 		float MaterialIndex;
@@ -719,6 +725,8 @@ public partial class Game : MonoBehaviour
 			MaterialIndex += Specks;
 		}
 		
+		float MinDepth = DepthForCompletingLevel (DepthLevel (Vox.Y) - 1);
+		float MaxDepth = DepthForCompletingLevel (DepthLevel (Vox.Y));
 		//0-1, where 1 is almost at the very bottom of the level, gives lighter colors near the bottom
 		float LowLevelness = (Mathf.Abs (Vox.Y) - MinDepth) / (MaxDepth - MinDepth);
 		
@@ -940,7 +948,7 @@ public partial class Game : MonoBehaviour
 		return (int)(n <= 0 ? Mathf.Round (n) - 1 : Mathf.Round (n));
 	}
 
-	public override IEnumerator FlashNotifications ()
+	public IEnumerator FlashNotifications ()
 	{ 
 		while (true) {
 			yield return new WaitForSeconds (0.5f);
@@ -1022,7 +1030,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override void PopupSpeechBubblePressed ()
+	public void PopupSpeechBubblePressed ()
 	{ 
 		if (EnteringPopupName) {
 			PopupNameEntry.Select();
@@ -1034,7 +1042,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override void PopupGetMoreGold (bool Which)
+	public void PopupGetMoreGold (bool Which)
 	{ 
 		UICamera.enabled = true;
 		ToolUpgradeButtonMenu.SetActive(true);
@@ -1043,7 +1051,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 
-	public override void ShowTrade ()
+	public void ShowTrade ()
 	{ 
 		// The trade row is shown only while trade is still locked, as the way to unlock it.
 		if (!Saver.GetBoolean ("UnlockedTrade"))
@@ -1052,7 +1060,7 @@ public partial class Game : MonoBehaviour
 			TradeRow.SetActive (false);
 	}
 	
-	public override void GainedTradeUpgrade ()
+	public void GainedTradeUpgrade ()
 	{ 
 		Saver.Set ("UnlockedTrade", true);
 		// The cost is read back from the row's displayed text, so that text must be a plain
@@ -1062,7 +1070,7 @@ public partial class Game : MonoBehaviour
 		ShowTrade ();
 	}
 
-	public override IEnumerator CheckAsyncRaid (bool OpeningCheck)
+	public IEnumerator CheckAsyncRaid (bool OpeningCheck)
 	{ 
 		// Raids need a login streak of at least 2, and stored raid data fields are separated by
 		// backticks, with field 5 as the schedule time.
@@ -1153,7 +1161,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public override void ResetAsyncRaid ()
+	public void ResetAsyncRaid ()
 	{ 
 		ScheduleAsyncSessionRaid ();
 		ClearRaidNotification ();
@@ -1162,7 +1170,7 @@ public partial class Game : MonoBehaviour
 		Saver.Save ();
 	}
 	
-	public override void ScheduleAsyncSessionRaid ()
+	public void ScheduleAsyncSessionRaid ()
 	{ 
 		// Next session raid triggers 60 to 1200 units scaled by the tuned factor.
 		AsyncSessionRaidTrigger = (int)(UnityEngine.Random.Range (60, 1200) * Menus.Tune ("TuneAsyncRaidSession"));
@@ -1171,7 +1179,7 @@ public partial class Game : MonoBehaviour
 		print ("esssiontriggertimer: " + AsyncSessionRaidTrigger);
 	}
 
-	public override void GatherAsyncRaidData ()
+	public void GatherAsyncRaidData ()
 	{ 
 		// Fields 1 to 4 are player name, civ name, tag and icon; fewer fields throws.
 		string[] Data = Regex.Split (Saver.Get ("NextRaidData"), "`");
@@ -1183,7 +1191,7 @@ public partial class Game : MonoBehaviour
 		AsyncRaidIcon = int.Parse(Data[4]);
 	}
 	
-	public override void ExecuteAsyncRaid (int TimePassed)
+	public void ExecuteAsyncRaid (int TimePassed)
 	{ 
 		GatherAsyncRaidData();
 		

@@ -12,12 +12,20 @@ public partial class Game : MonoBehaviour
     /// </summary>
     public static Game TheGame;
     /// <summary>
+    /// The build's version, as sent with the civ summary request; CrewCreate sends the same.
+    /// </summary>
+    public string BundleVersion = "111.1";
+    /// <summary>
     /// Static, so the contents outlive any one Game component and every instance shares the same
     /// map from grid position to block.
     /// </summary>
     public static Dictionary<VoxPos, Voxel> TargetDictionary;
     public static Dictionary<int, Type> TypeDictionary;
     public static Dictionary<int, Material> PickupStoneDictionary;
+    /// <summary>
+    /// Type index of burning blocks (Mats[13]); -99: no type burns.
+    /// </summary>
+    int fire = -99;
     public Transform TargetSet;
     public GameObject Block;
     float BlockSize = 1f;
@@ -124,6 +132,8 @@ public partial class Game : MonoBehaviour
     string[] ToolNames = { "Handheld", "Dragline", "Truck" };
     string[] ToolTypes = { "Stick", "Shovel", "Pickaxe", "Drill" };
     string[] ToolConditions = { "Wooden", "Iron", "Steel", "Diamond" };
+    int CurrentTool = 0;
+    int TargetTool = 0;
     public static Menus Menu = Menus.Profile;
     bool BingThisFrame;
 
@@ -566,6 +576,8 @@ public partial class Game : MonoBehaviour
     public Text CreateCrewIconTitle;
     public Text CrewCreateIconTag;
     public Image CreateCrewIconImage;
+    public GameObject CrewCreateError;
+    public GameObject CrewError;
 
     public GameObject CrewChooseIconMenu;
     public GameObject CrewCreateMenu;
@@ -829,6 +841,24 @@ public partial class Game : MonoBehaviour
     bool CrewNameApproved = false;
     bool CrewTagApproved = false;
     int CreateCrewIconIndex = 0;
+    // What CrewCreate sends: the chosen icon, the fossils and stone held, and the stone it costs.
+    int IconIndex
+    {
+        get { return CreateCrewIconIndex; }
+    }
+    int Trophies
+    {
+        get { return Saver.GetInt("Trophies"); }
+    }
+    int Stone
+    {
+        get { return Saver.GetInt("Stone"); }
+    }
+    string CrewCreateCost
+    {
+        get { return CrewPietyRequirement.ToString(); }
+    }
+    public int CivMinerWorldModuleID = 1;
 
     Button[] CrewKickButtons;
     Text[] CrewKickButtonTexts;
@@ -850,6 +880,9 @@ public partial class Game : MonoBehaviour
     Text[] JoinCrewTrophies;
     Text[] JoinCrewSkulls;
     Text[] JoinCrewTags;
+    public RectTransform JoinCrewRect;
+    public RectTransform JoinCrewRect2;
+    public RectTransform JoinCrewParent;
 
     Image[] MyCrewMemberRows;
     Text[] MyCrewMembersNames;

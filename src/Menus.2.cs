@@ -266,11 +266,11 @@ public partial class Menus : MonoBehaviour
 
 
 
-    public static void AddButtonListener(Button Butt, Action Func, int i)
+    public static void AddButtonListener(Button Butt, Action<int> Func, int i)
     {
         Butt.onClick.AddListener(() =>
         {
-            Func();
+            Func(i);
         });
     }
 

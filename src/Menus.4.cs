@@ -735,4 +735,9 @@ public partial class Menus : MonoBehaviour
     {
         Popup(string.Empty, TheText, Button0, Button1, Callback, Delay);
     }
+
+    public virtual void Popup(string TheHead, string TheText, string Button0, string Button1, DoublePopupCallback Callback, float Delay)
+    {
+        Popup(TheHead, TheText, Button0, Button1, null, Callback == null ? null : new Action<bool>(Callback), Delay);
+    }
 }

@@ -9,6 +9,21 @@ public partial class Menus : MonoBehaviour
 
 internal sealed partial class hl : Boo.Lang.GenericGenerator<object>
 {
+    internal GameObject button;
+
+    internal Menus menus;
+
+    public hl(GameObject TheButt, Menus self_)
+    {
+        button = TheButt;
+        menus = self_;
+    }
+
+    public override IEnumerator<object> GetEnumerator()
+    {
+        return new Menus.hl.hm(button, menus);
+    }
+
     [System.Serializable]
     internal sealed class hm : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
     {
@@ -408,6 +423,12 @@ internal sealed partial class hr : Boo.Lang.GenericGenerator<object>
         public hs(Menus self_)
         {
             arv = self_;
+        }
+
+        public override bool MoveNext()
+        {
+            // Only the legacy VR rig reaches this routine; it has no steps here.
+            return false;
         }
     }
 

@@ -9,6 +9,287 @@ using UnityScript.Lang;
 
 public partial class Menus : MonoBehaviour
 {
+	// Scene references (assigned in the scene)
+	public GameObject MainCanvas;
+	public GameObject GUI;
+	private AudioSource EffectsSource;
+	public AudioClip TapSound;
+	public AudioClip BackSound;
+	private GameObject CustomKeyboard;
+	private GameObject PublishingPurchaseReceiver;
+	private Transform OVRCameraController;
+	public MenuColor[] Colors = new MenuColor[0];
+
+	// Settings (set in the scene's inspector)
+	public float TapVolume = 1f;
+	public float BackVolume = 1f;
+	public float FadeDepth = 10f;
+	public int PopupBreakLength = 30;
+	public int PlayNameMaxLength = 12;
+	public float VideoAdCacheDelay = 5f;
+	public bool HasRewardedVideos = true;
+	public bool UseEvbebexLeaderboards;
+	public bool PayOutAchievementValue = true;
+	public bool AdsEnabledFree = true;
+	public bool AdsEnabledPro;
+	public bool PlatformUsesOwnNotifications;
+	public float TimeBetweenPrizes = 86400f;
+	public string kExperienceKey = "Experience";
+	public int ExperienceFunction;
+	public int kFactor = 1;
+	public int kMaxLevel = 99;
+	public int MinActionForReporting = 10;
+	public int MinimumModeForMultiplayerSync;
+	public float MinimumTimeBeforeUpdateInSeconds = 60f;
+	public float VRMenuDistance = 1f;
+
+	// Shared state
+	public static Menus Menu;
+	public static Menus Profile;
+	public static GameObject NewUI;
+	public static string PlayerName = string.Empty;
+	public static CustomTouch[] Touches = new CustomTouch[0];
+	public static Dictionary<string, float> Tunes;
+	public static Dictionary<string, string> TunesStrings;
+	public static List<string> TunesList;
+	public static List<bool> TuningVariableIsString;
+	public static bool ReceivedTuneVariable;
+	public static bool RefreshedTunes;
+	public static string SelectedButton = string.Empty;
+	public static List<GameObject> RootParents;
+	public static GameObject LoadingMenu;
+	public static GUIText LoadingMatchText;
+	public static SinglePopupCallback PopupSingleCallback;
+	public static TouchScreenKeyboard Keyboard;
+	public static bool IsVR;
+	public static bool IsController;
+	public static bool VRGamepadAiming;
+	public static string VRTextureShaderString = string.Empty;
+	public static string VRTextShaderString = string.Empty;
+	public static bool IsTutorial;
+	public static string TutorialAllow = string.Empty;
+	public static int TutorialState;
+	public static int CurrentBoard;
+	public static bool FirstPrize;
+	public static float TimeUntilNextPrize;
+	public static bool ServerTimeSynced;
+	public static bool SyncServerTime = true;
+	public static System.DateTime DefaultDate;
+	public static bool RetrievedAndroidStorefrontThisSession;
+	public static AndroidStorefronts RetainedAndroidStorefront;
+	public static string AndroidStorefrontPath = "AndroidStorefront";
+	public static string VendettaTag = string.Empty;
+	public static string MatchAction = string.Empty;
+	public static string MatchPrefix = string.Empty;
+	public static int RandomSeed;
+	public static int NextMode;
+	public static int GameMode;
+	public static bool IsFriendMatch;
+	public static bool IsSim;
+	public static UnityScript.Lang.Array RematchData = new UnityScript.Lang.Array();
+	public static int RematchResponse;
+	public static bool WaitingForRematch;
+	public static int OpponentDatabaseID;
+	public static string Advantage = "0";
+	public static bool GameCenterFoundMatchRecently;
+	public static bool GameServicesActiveRoom;
+	public static bool TheFound;
+
+	// Menu hierarchy
+	private UnityScript.Lang.Array MenusArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array ChildrenArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array ParentsArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array ButtonsArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array ButtonsTouchZonesArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array ScrollsArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array ScrollsDirectionArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array ScrollsLimitArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array OriginalTexturePositions = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array OriginalTextPositions = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array OriginalTextSizes = new UnityScript.Lang.Array();
+	private GameObject[] ne = new GameObject[0];
+	private string[] OriginalMenuNames = new string[0];
+	private bool[] OriginalState = new bool[0];
+	private GameObject[] Parents = new GameObject[0];
+	private GameObject[] Children = new GameObject[0];
+	internal GameObject[] Buttons = new GameObject[0];
+	private Vector2[] ButtonsTouchZones = new Vector2[0];
+	private GameObject[] Scrolls = new GameObject[0];
+	private bool[] ScrollsDirection = new bool[0];
+	private bool FirstMenuInitialization;
+	private int OriginalTextureIndex;
+	private int OriginalTextIndex;
+	private int LastScreenWidth;
+	private int LastScreenHeight;
+	private GameObject GUICamera;
+
+	// Touches and buttons
+	private bool MouseTouched;
+	private int TouchCountLastFrame;
+	private Vector2 MousePositionLastFrame;
+	private TouchObject[] ActiveButtonsLastFrame;
+	private int TouchOnMenuButton = -1;
+	internal bool ReleasedTheButton;
+	internal GameObject ChosenButton;
+	internal List<GameObject> RecentlyHighlighted = new List<GameObject>();
+	private GameObject HighlightedButton;
+	private Color HighlightedButtonOriginalColor;
+	private bool HighlightedButtonOriginalEnabled;
+	private GameObject HighlightedText;
+	private Color HighlightedTextOriginalColor;
+	private GameObject ControllerHighlightedButton;
+	private Color ControllerHighlightedButtonOriginalColor;
+	private GameObject ActiveScroll;
+	private float ActiveScrollLimit;
+	private bool CurrentScrollHorizontal;
+	private float Inertia;
+	private float SliderChangedValue;
+	internal bool ShiftedX;
+	internal bool ShiftedY;
+	internal float CurrentX;
+	internal float CurrentY;
+	internal bool TriggerLeftReleased;
+	internal bool TriggerRightReleased;
+	internal bool KeyboardRestrictTouch;
+	internal GUIText TargetText;
+	internal CompilerGenerated.gy CheckFunction;
+	internal int MaxLength;
+
+	// Legacy GUI and VR
+	private GUITexture[] GUITextures;
+	private GameObject[] GUITextures3D;
+	private GameObject[] GUITextureParents;
+	private GUIText[] GUITexts;
+	private GameObject[] GUITexts3D;
+	private GameObject[] GUITextParents;
+	private TextMesh[] GUITextsMeshes3D;
+	private UnityScript.Lang.Array GUITexturesArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array GUITextsArray = new UnityScript.Lang.Array();
+	private UnityScript.Lang.Array GUITexturesArray3D;
+	private UnityScript.Lang.Array GUITextsArray3D;
+	private GameObject GUI3D;
+	private GameObject VRCrosshairParent;
+	private GameObject VRDot;
+	private GameObject VRFade;
+	private bool UseVRDot;
+	private GameObject LitButton;
+	private Shader VRTextureShader;
+	private Shader VRTextShader;
+	private Texture2D VRCrosshairH;
+	private Texture2D VRCrosshairV;
+	private Transform VRCrosshairH1;
+	private Transform VRCrosshairH2;
+	private Transform VRCrosshairV1;
+	private Transform VRCrosshairV2;
+	private Transform VRGunsReloadShoot;
+	private Transform VRGunsReloadLookDown;
+	private Transform VRPointFont1;
+	private Transform VRPointFont2;
+	private Transform VRPointFontShadow1;
+	private Transform VRPointFontShadow2;
+	private Vector3 VRPointFontPosition1;
+	private Vector3 VRPointFontPosition2;
+	private GUITexture GunsCrosshairH1;
+	private bool GunsModulePresent;
+	private Transform OVRCameraLeft;
+	private Transform OVRCameraRight;
+	private Quaternion CrosshairRotationLastFrame;
+
+	// Loading, popup and fade
+	private Animation LoadingAnimation;
+	private Text LoadingTextUI;
+	private Text LoadingMatchTextUI;
+	private Button LoadingButton;
+	private Image LoadingImage;
+	private GUITexture LoadingWheel;
+	private GUIText LoadingText;
+	private GameObject LoadingExitButton;
+	private GameObject LoadingDarkButton;
+	private GameObject PopupMenu;
+	private Animation PopupAnimation;
+	private Button PopupButton1;
+	private Button PopupButton2;
+	private Text PopupButton1Text;
+	private Text PopupButton2Text;
+	private Button PopupExitButton;
+	private Image PopupButtonIcon;
+	private Text PopupUIText;
+	private Text PopupUIHeadText;
+	private GUITexture PopupImage;
+	private GUIText PopupHeadText;
+	private GUIText PopupText;
+	private GUIText Popup1Text;
+	private GUIText PopupTwo1Text;
+	private GUIText PopupTwo2Text;
+	private GameObject PopupShareHolder;
+	private int PopupType;
+	private string PopupInstance = string.Empty;
+	private Image FadeImage;
+	private GUITexture FadeTexture;
+	private CanvasGroup FadeCanvasGroup;
+	private float FadeSpeed = 0.4f;
+	private bool FirstFade = true;
+	private bool IsFadingOut;
+	private Texture2D DarkTexture;
+	private Texture2D LightTexture;
+
+	// Audio, ads and purchases
+	private bool Mute;
+	private bool CurrentlyUnmuting;
+	private float TargetVolume;
+	private bool HoldAds;
+	private bool MadePurchase;
+	private bool IsARestore;
+	private bool UnibillIsReady;
+
+	// More apps, login, boards and user
+	private List<Button> MoreButtons;
+	private GameObject[] MoreCheckmarks;
+	private GameObject LoginMenu;
+	private InputField LoginInput;
+	private Text LoginHead;
+	private Text LoginText;
+	private Text LoginError;
+	private Button LoginSubmit;
+	private TokeniserCallback LoginCheck;
+	internal GUIText BoardsLeftNum;
+	internal GUIText BoardsLeftName;
+	internal GUIText BoardsLeftScore;
+	internal GUIText BoardsRightNum;
+	internal GUIText BoardsRightName;
+	internal GUIText BoardsRightScore;
+	internal GUIText BoardsTitle;
+	internal GUIText BoardsError;
+	private string GameName = string.Empty;
+
+	// Prizes and server time
+	private GUIText StorePrizeText;
+	private float TimeSinceLastPrize;
+	private System.DateTime LastServerTime;
+	private int ServerTimeReverifySubtraction;
+	internal int SupplementalServerSeconds;
+	internal System.DateTime LastPauseTime;
+	private float LastPinged;
+
+	// Matches
+	private string MatchActionOpp = string.Empty;
+	private string OpponentName = string.Empty;
+	public static bool RetainingRandomSeed;
+	private bool FoundOpponent;
+	private bool GameEnded;
+	private GameObject GameOverMenu;
+	internal Text GameOverSpeech;
+	internal Button GameOverRematch;
+	private Button GameOverQuit;
+	internal GooglePlayGames.BasicApi.Multiplayer.RealTimeMultiplayerListener GameServicesMultiplayerListener;
+
+	[System.Serializable]
+	public class MenuColor
+	{
+		public string Name;
+		public Color Col;
+	}
+
 	public virtual void CheckButtons()
 	{
 		Transform text = null;
@@ -723,5 +1004,344 @@ public partial class Menus : MonoBehaviour
 			return Input.GetAxis("5th Axis");
 		}
 		return 0f;
+	}
+
+	// Start: Unity runs every Awake before any Start, so the menus, popups and tunes are ready
+	// when Game.Start uses them.
+	public virtual void Awake()
+	{
+		Menu = this;
+		Profile = this;
+		NewUI = MainCanvas;
+		if (NewUI != null)
+		{
+			TraverseMenuHierarchy(NewUI.transform);
+		}
+		else
+		{
+			FirstMenuInitialization = true;
+			TraverseMenuHierarchy(GUI.transform);
+			FirstMenuInitialization = false;
+			ne = new GameObject[MenusArray.length];
+			OriginalMenuNames = new string[MenusArray.length];
+			OriginalState = new bool[MenusArray.length];
+			for (int i = 0; i < ne.Length; i++)
+			{
+				ne[i] = (GameObject)MenusArray[i];
+				OriginalMenuNames[i] = ne[i].name;
+				OriginalState[i] = ne[i].activeSelf;
+				ne[i].name = ne[i].name.Split(' ')[0];
+			}
+			Parents = new GameObject[ParentsArray.length];
+			for (int i = 0; i < Parents.Length; i++)
+			{
+				Parents[i] = (GameObject)ParentsArray[i];
+			}
+			Children = new GameObject[ChildrenArray.length];
+			for (int i = 0; i < Children.Length; i++)
+			{
+				Children[i] = (GameObject)ChildrenArray[i];
+			}
+			Buttons = new GameObject[ButtonsArray.length];
+			ButtonsTouchZones = new Vector2[ButtonsArray.length];
+			for (int i = 0; i < Buttons.Length; i++)
+			{
+				Buttons[i] = (GameObject)ButtonsArray[i];
+				ButtonsTouchZones[i] = (Vector2)ButtonsTouchZonesArray[i];
+			}
+			Scrolls = new GameObject[ScrollsArray.length];
+			ScrollsDirection = new bool[ScrollsArray.length];
+			for (int i = 0; i < Scrolls.Length; i++)
+			{
+				Scrolls[i] = (GameObject)ScrollsArray[i];
+				ScrollsDirection[i] = (bool)ScrollsDirectionArray[i];
+			}
+		}
+		StartCoroutine(DetectResolutionChanges());
+		InitializeLoading();
+		InitializePopup();
+		InitializeFade();
+		InitializeAudio();
+		InitializeIAP();
+		StartCoroutine(InitializeAds());
+		StartCoroutine(InitializeVideoAds());
+		InitializeLeaderboards();
+		InitializeAchievements();
+		InitializeUser();
+		InitializePrizes();
+	}
+
+	public virtual void AddResetCall()
+	{
+		// A uGUI click sets SelectedButton for the listeners of this frame only.
+		StopCoroutine("ResetSelectedButton");
+		StartCoroutine("ResetSelectedButton");
+	}
+
+	public virtual IEnumerator ResetSelectedButton()
+	{
+		yield return null;
+		SelectedButton = string.Empty;
+	}
+
+	public virtual void RemoveTouch(CustomTouch Touch)
+	{
+		List<CustomTouch> Kept = new List<CustomTouch>();
+		for (int i = 0; i < Touches.Length; i++)
+		{
+			if (Touches[i].fingerId != Touch.fingerId)
+			{
+				Kept.Add(Touches[i]);
+			}
+		}
+		Touches = Kept.ToArray();
+	}
+
+	public virtual bool Began(CustomTouch Touch)
+	{
+		return Touch.phase == TouchPhase.Began;
+	}
+
+	public virtual bool Moved(CustomTouch Touch)
+	{
+		return Touch.phase == TouchPhase.Moved;
+	}
+
+	public virtual bool Stationary(CustomTouch Touch)
+	{
+		return Touch.phase == TouchPhase.Stationary;
+	}
+
+	// Server calls
+	public virtual IEnumerator CallScript(string Script, System.Action<string[]> ReturnFunction)
+	{
+		return CallScript(Script, ReturnFunction, null);
+	}
+
+	public virtual IEnumerator CallScript(string Script, System.Action<string[]> ReturnFunction, System.Action FailFunction)
+	{
+		return new ko(Script, ReturnFunction == null ? null : new CompilerGenerated.jl(ReturnFunction), FailFunction == null ? null : new CompilerGenerated.ao(FailFunction)).GetEnumerator();
+	}
+
+	public static string Hash(string Text)
+	{
+		byte[] Digest = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Text));
+		return System.Convert.ToHexString(Digest).ToLowerInvariant();
+	}
+
+	public static string NEscapeURL(string Text)
+	{
+		return System.Uri.EscapeDataString(Text ?? string.Empty);
+	}
+
+	public static string NUnEscapeURL(string Text)
+	{
+		return System.Uri.UnescapeDataString((Text ?? string.Empty).Replace("+", " "));
+	}
+
+	public static string Clean(string Text)
+	{
+		return Text.Replace("\uFEFF", string.Empty).Replace("\r", string.Empty).Replace("\n", string.Empty).Trim();
+	}
+
+	public static void Flurry(string Event)
+	{
+		Debug.Log("Analytics: " + Event);
+	}
+
+	// Text entry
+	public virtual void KeyboardEntry(GUIText TheTargetText, int TheMaxLength, TokeniserCallback TheCheckFunction)
+	{
+		StartCoroutine(new kq(TheTargetText, TheMaxLength, new CompilerGenerated.gy(TheCheckFunction), null, this).GetEnumerator());
+	}
+
+	public virtual string KeyboardName(string Text)
+	{
+		return System.Text.RegularExpressions.Regex.Replace(Text, "[^A-Za-z0-9 _\\-]", string.Empty);
+	}
+
+	public virtual string KeyboardNameNoSpaces(string Text)
+	{
+		return System.Text.RegularExpressions.Regex.Replace(Text, "[^A-Za-z0-9_\\-]", string.Empty);
+	}
+
+	public virtual string KeyboardLetNum(string Text)
+	{
+		return System.Text.RegularExpressions.Regex.Replace(Text, "[^A-Za-z0-9]", string.Empty);
+	}
+
+	public virtual string KeyboardLetNumSpace(string Text)
+	{
+		return System.Text.RegularExpressions.Regex.Replace(Text, "[^A-Za-z0-9 ]", string.Empty);
+	}
+
+	public virtual void KeyboardWasPressed(string Name)
+	{
+		if (TargetText == null)
+		{
+			return;
+		}
+		string Key = Name.Substring("Keyboard".Length);
+		string Text = TargetText.text;
+		if (Key == "Delete" || Key == "Back")
+		{
+			if (Text.Length > 0)
+			{
+				Text = Text.Substring(0, Text.Length - 1);
+			}
+		}
+		else if (Key == "Done" || Key == "Enter")
+		{
+			CustomKeyboard.SetActive(false);
+		}
+		else
+		{
+			Text += Key == "Space" ? " " : Key;
+		}
+		if (CheckFunction != null)
+		{
+			Text = CheckFunction(Text);
+		}
+		if (MaxLength > 0 && Text.Length > MaxLength)
+		{
+			Text = Text.Substring(0, MaxLength);
+		}
+		TargetText.text = Text;
+	}
+
+	// Numbers
+	public virtual string NumberCutter(string Number)
+	{
+		double Value;
+		if (!double.TryParse(Number, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Value))
+		{
+			return Number;
+		}
+		// Shortened with K, M, B or T, as "1.5K"; languages other than English write a decimal comma.
+		string Suffix = string.Empty;
+		string[] Suffixes = { "K", "M", "B", "T" };
+		for (int i = 0; i < Suffixes.Length && System.Math.Abs(Value) >= 1000; i++)
+		{
+			Value /= 1000;
+			Suffix = Suffixes[i];
+		}
+		string Text = Value.ToString(Suffix == string.Empty ? "0.##" : "0.#", System.Globalization.CultureInfo.InvariantCulture) + Suffix;
+		if (Settings.Language != "English")
+		{
+			Text = Text.Replace(".", ",");
+		}
+		return Text;
+	}
+
+	public virtual int GetMinerStone()
+	{
+		return Saver.GetInt("Stone");
+	}
+
+	public virtual IEnumerator FadeAlpha(int Frames, float TargetAlpha)
+	{
+		float StartAlpha = FadeImage.color.a;
+		for (int i = 1; i <= Frames; i++)
+		{
+			Color ImageColor = FadeImage.color;
+			ImageColor.a = Mathf.Lerp(StartAlpha, TargetAlpha, (float)i / Frames);
+			FadeImage.color = ImageColor;
+			yield return null;
+		}
+	}
+
+	// Ads
+	public static void HedIcentivizedDisplayDelegate(string State, string Tag)
+	{
+		if (State == "show")
+		{
+			Menu.StartCoroutine(Menu.MuteAudioForAd());
+		}
+		else if (State == "incentivized_result_complete")
+		{
+			Menu.SendMessage("CompletedRewardedVideo", 1, SendMessageOptions.DontRequireReceiver);
+		}
+		else if (State == "hide" || State == "failed")
+		{
+			Menu.StartCoroutine(Menu.UnMuteAudioForAd());
+		}
+	}
+
+	public static void HedInterstitialDisplayDelegate(string State, string Tag)
+	{
+		if (State == "show")
+		{
+			Menu.StartCoroutine(Menu.MuteAudioForAd());
+		}
+		else if (State == "hide" || State == "failed")
+		{
+			Menu.StartCoroutine(Menu.UnMuteAudioForAd());
+		}
+	}
+
+	public static void TorrotorSDKSavePic(string PicPath)
+	{
+		Debug.Log("Saving picture: " + PicPath);
+	}
+
+	// Matches (Game Center and real-time multiplayer are not part of this build)
+	public virtual void RematchWasPressed(string Name)
+	{
+		if (Name == "GameOverRematch")
+		{
+			WaitingForRematch = true;
+			StartCoroutine(new kc(this).GetEnumerator());
+		}
+		else if (Name == "GameOverQuit")
+		{
+			StartCoroutine(LoadGame(0));
+		}
+	}
+
+	public virtual IEnumerator RematchRequestedByOpponent(string Message)
+	{
+		return new ka(Message, this).GetEnumerator();
+	}
+
+	public virtual void RematchStart(string Message)
+	{
+		StartMatch(Message);
+	}
+
+	public virtual IEnumerator GoogleGameServicesWasPressed(string Name)
+	{
+		return new km(Name, this).GetEnumerator();
+	}
+
+	public virtual IEnumerator LoadGame(int Level)
+	{
+		yield return null;
+		UnityEngine.SceneManagement.SceneManager.LoadScene(Level);
+	}
+
+	public static void GenerateRandom()
+	{
+		if (!RetainingRandomSeed)
+		{
+			RandomSeed = UnityEngine.Random.Range(1, 1000000);
+		}
+	}
+
+	public static bool GameCenterAuthenticated()
+	{
+		return false;
+	}
+
+	public static void GameCenterSend(string ObjectName, string Method, string Data, bool Reliable)
+	{
+	}
+
+	public virtual string GameCenterGenerateSyncData()
+	{
+		return NextMode + ",0," + WWW.EscapeURL(PlayerName) + "," + RandomSeed + ",,,,";
+	}
+
+	public virtual void GameCenterYouDisconnected()
+	{
 	}
 }

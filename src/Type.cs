@@ -13,6 +13,19 @@ public class Type {
 
 	public System.DateTime DiscoveryDate;
 
+	// How Game.SetColors colours blocks of this type: 0 from Hue, Sat and Val; 1, 2 and 3 from
+	// SubColors, with Variety as the spread.
+	public int ColoringType;
+	public float Hue;
+	public float Sat;
+	public float Val;
+	public float Variety;
+	public Color[] SubColors;
+	// Types with a TailLength above 0 pulse: brighten, fade over TailLength seconds, then wait
+	// TailCooldown seconds.
+	public float TailLength;
+	public float TailCooldown;
+
 	public Type(int I) {
 
 		PlayerName = string.Empty;

@@ -1,0 +1,122 @@
+// Stand-in for the Unibill in-app purchase library (namespace Unibill + global Unibiller), headless: no store is
+// reachable, so every purchase fails unpaid; only a test may let the next one succeed (Unibiller.NextPurchaseSucceeds).
+using System;
+using System.Collections.Generic;
+using Unibill;
+
+public enum PurchaseType { Consumable, NonConsumable, Subscription }
+
+public enum UnibillState { SUCCESS, SUCCESS_WITH_ERRORS, CRITICAL_ERROR }
+
+public class ProductDefinition
+{
+    public string PlatformSpecificId { get; private set; }
+    public PurchaseType Type { get; private set; }
+
+    public ProductDefinition(string id, PurchaseType type)
+    {
+        PlatformSpecificId = id;
+        Type = type;
+    }
+}
+
+public class PurchasableItem
+{
+    public string Id { get; private set; }
+    public PurchaseType PurchaseType { get; private set; }
+    // Filled in by the store's product list; with no store there is no price to show.
+    public string localizedPriceString { get; internal set; }
+
+    internal PurchasableItem(string id, PurchaseType type)
+    {
+        Id = id;
+        PurchaseType = type;
+        localizedPriceString = string.Empty;
+    }
+}
+
+public static class Unibiller
+{
+    public static event Action<UnibillState> onBillerReady;
+    public static event Action<PurchasableItem> onPurchaseComplete;
+    public static event Action<PurchaseFailedEvent> onPurchaseFailed;
+    public static event Action<bool> onTransactionsRestored;
+
+    // Test hook: the next purchase is paid and completes. Only a test sets it; it resets after one purchase.
+    public static bool NextPurchaseSucceeds = false;
+
+    private static readonly Dictionary<string, PurchasableItem> items = new Dictionary<string, PurchasableItem>();
+    private static readonly List<PurchasableItem> owned = new List<PurchasableItem>();
+    private static bool ready;
+
+    public static void Initialise(List<ProductDefinition> products)
+    {
+        foreach (ProductDefinition p in products)
+        {
+            items[p.PlatformSpecificId] = new PurchasableItem(p.PlatformSpecificId, p.Type);
+        }
+        ready = true;
+        if (onBillerReady != null) onBillerReady(UnibillState.SUCCESS);
+    }
+
+    public static PurchasableItem GetPurchasableItemById(string id)
+    {
+        PurchasableItem item;
+        return id != null && items.TryGetValue(id, out item) ? item : null;
+    }
+
+    public static void initiatePurchase(string purchasableId, string developerPayload)
+    {
+        PurchasableItem item = GetPurchasableItemById(purchasableId);
+        if (!ready || item == null)
+        {
+            Fail(item, ready ? PurchaseFailureReason.ITEM_UNAVAILABLE : PurchaseFailureReason.BILLER_NOT_READY, purchasableId);
+            return;
+        }
+        if (!NextPurchaseSucceeds)
+        {
+            Fail(item, PurchaseFailureReason.PAYMENT_DECLINED, "No payment was made");
+            return;
+        }
+        NextPurchaseSucceeds = false;
+        if (item.PurchaseType != PurchaseType.Consumable && !owned.Contains(item)) owned.Add(item);
+        if (onPurchaseComplete != null) onPurchaseComplete(item);
+    }
+
+    // Reports again each non-consumable bought in this run, then whether restoring worked.
+    public static void restoreTransactions()
+    {
+        if (ready)
+        {
+            foreach (PurchasableItem item in owned.ToArray())
+            {
+                if (onPurchaseComplete != null) onPurchaseComplete(item);
+            }
+        }
+        if (onTransactionsRestored != null) onTransactionsRestored(ready);
+    }
+
+    private static void Fail(PurchasableItem item, PurchaseFailureReason reason, string message)
+    {
+        if (onPurchaseFailed != null) onPurchaseFailed(new PurchaseFailedEvent(item, reason, message));
+    }
+}
+
+namespace Unibill
+{
+    public enum PurchaseFailureReason { ITEM_UNAVAILABLE, BILLER_NOT_READY, PAYMENT_DECLINED, USER_CANCELLED, UNKNOWN }
+
+    public class PurchaseFailedEvent
+    {
+        public PurchasableItem PurchasedItem { get; private set; }
+        public PurchaseFailureReason Reason { get; private set; }
+        public string Message { get; private set; }
+
+        public PurchaseFailedEvent(PurchasableItem item, PurchaseFailureReason reason, string message)
+        {
+            PurchasedItem = item;
+            Reason = reason;
+            Message = message;
+        }
+    }
+}
