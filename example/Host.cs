@@ -20,8 +20,42 @@ public static class Host
         Main.AddComponent<AudioListener>();
         Game game = Main.AddComponent<Game>();
         Main.AddComponent<Menus>();
+        SizeArrays(game);
         Engine.AddToScene(Main);
+        Prefabs(game);
         return Main;
+    }
+
+    // The scene's array lengths (the inspector's values): tools, conditions, upgrades, boosts, tabs, art and sounds.
+    static void SizeArrays(Game game)
+    {
+        game.Tools = new GameObject[4]; game.ToolButtons = new Button[4]; game.ToolTexts = new Text[4];
+        game.ToolConditionButtons = new Button[3]; game.ToolConditionTexts = new Text[3];
+        game.ToolUpgradeButtons = new Button[6]; game.ToolUpgradeTexts = new Text[6]; game.ToolUpgradeTools = new Sprite[6];
+        game.ToolTextures = new Texture2D[6]; game.ToolStrengthTextures = new Texture2D[3];
+        game.PowerupButtons = new Button[5]; game.PowerupButtonImages = new Image[5]; game.PowerupButtonBases = new Image[5];
+        game.PowerupButtonTimers = new Text[5]; game.BoostPrefabs = new GameObject[5];
+        game.ToolCategoryTabs = new Button[2]; game.StoneCategoryTabs = new Button[2]; game.ArtifactCategoryTabs = new Button[2];
+        game.CrewOutCategoryTabs = new Button[3]; game.CrewInCategoryTabs = new Button[3];
+        game.StoneStatueSprites = new Sprite[5]; game.CrewIcons = new Sprite[8]; game.TradeIAPImages = new Sprite[4];
+        game.TradeTraderImages = new Sprite[4]; game.ConquestRaidImages = new Sprite[2];
+        game.BossTextures = new Texture2D[3]; game.BossSongs = new AudioClip[2]; game.BossClips = new AudioClip[2];
+        game.BossHitClips = new AudioClip[2]; game.PickupClips = new AudioClip[2]; game.Songs = new AudioClip[2];
+        game.CreateSources = new AudioSource[3]; game.CreateClips = new AudioClip[2]; game.BuildingClips = new AudioClip[2];
+        game.TrumpetClips = new AudioClip[2]; game.TrumpetSources = new AudioSource[2];
+    }
+
+    // The prefabs' layers and colliders: 29 blocks, 28 pickups, 26 the video chest, 30 the boss; the scene's fog end.
+    static void Prefabs(Game game)
+    {
+        RenderSettings.fogEndDistance = 16;
+        game.Block.layer = 29; game.Block.AddComponent<BoxCollider>();
+        foreach (GameObject pickup in new[] { game.GoldPickup, game.RubyPickup, game.StonePickup, game.FossilPickup, game.OilPickup })
+        {
+            pickup.layer = 28; pickup.AddComponent<BoxCollider>();
+        }
+        game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>();
+        game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>

@@ -113,7 +113,7 @@ public partial class Game : MonoBehaviour {
 		CameraLookFactor = 1;
 		CameraSwayFactor = 1.5f;
 		yield return new WaitForSeconds (2f);
-		StartCoroutine (BossNameSequence ());
+		StartCoroutine (new BossIntroRoutine (this).GetEnumerator ());
 		yield return new WaitForSeconds (1.5f);
 
 		Vector3 TargetOffset = Vector3.zero;

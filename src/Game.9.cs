@@ -603,7 +603,7 @@ public partial class Game : MonoBehaviour
 			// new objects; their old dictionary entry is removed first.
 			foreach (Transform Child in TargetSet) {
 				if (Child.position.y == Highest) {
-					if (Child.position.WithY (Child.position.y - (BlockSize / 2)).y <= transform.position.y) {
+					if (Child.position.WithY (Child.position.y - (BlockSize / 2)).y >= transform.position.y) {
 						Repositioned = true;
 						TargetDictionary.Remove (new VoxPos (Child.position));
 						Child.position = Child.position.WithY (Deepest);

@@ -99,7 +99,7 @@ public partial class Game : MonoBehaviour
     /// <summary>
     /// Static, so one value is shared by every Game instance and by any class that reads it.
     /// </summary>
-    public static int ReqXStart = 20;
+    public static int ReqXStart = -1;
     public GameObject Drill;
     public GameObject DrillObj;
 

@@ -40,8 +40,6 @@ public static class Settings
     /// </summary>
     public static bool IsPro = false;
 
-    static string TheDeviceID;
-
     /// <summary>
     /// Identifies this player to the servers. Made once and kept in PlayerPrefs, so it stays the
     /// same across starts.
@@ -50,15 +48,12 @@ public static class Settings
     {
         get
         {
-            if (string.IsNullOrEmpty(TheDeviceID))
+            string TheDeviceID = PlayerPrefs.GetString("DeviceID");
+            if (TheDeviceID == "")
             {
-                TheDeviceID = PlayerPrefs.GetString("DeviceID");
-                if (TheDeviceID == "")
-                {
-                    TheDeviceID = Guid.NewGuid().ToString("N");
-                    PlayerPrefs.SetString("DeviceID", TheDeviceID);
-                    PlayerPrefs.Save();
-                }
+                TheDeviceID = Guid.NewGuid().ToString("N");
+                PlayerPrefs.SetString("DeviceID", TheDeviceID);
+                PlayerPrefs.Save();
             }
             return TheDeviceID;
         }

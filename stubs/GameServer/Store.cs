@@ -10,7 +10,7 @@ namespace GameServer
     public sealed class Store
     {
         /// <summary>Joins the messages of a reply read through Menus.CallScript (checkUnlocks, servertime, claiming, friends, Boards).</summary>
-        public const string CallScriptSeparator = "|";
+        public const string CallScriptSeparator = ":";
         public const int ClanLimit = 20;
         public const int RaidCooldownSeconds = 60;
 

@@ -155,8 +155,10 @@ namespace UnityEngine
             string file = FileFor(path);
             if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
                 o = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
-            else if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(TextAsset))
-                o = null;   // no such data file (or nothing of any type at that path)
+            else if (systemTypeInstance == typeof(TextAsset))
+                o = null;   // no such data file
+            else if (systemTypeInstance == typeof(Object))
+                o = new Texture2D(0, 0) { name = Path.GetFileName(path) };   // untyped loads are the art's images: a blank one
             else
             {
                 o = Engine.BlankObject(systemTypeInstance, Path.GetFileName(path));

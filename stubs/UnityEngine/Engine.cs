@@ -610,9 +610,9 @@ namespace UnityEngine
 
         internal static Transform BlankChild(Transform parent, string name)
         {
-            GameObject g = new GameObject(name) { blank = true, layer = parent.gameObject.layer };
+            GameObject g = new GameObject(name) { blank = true, layer = parent == null ? 0 : parent.gameObject.layer };
             if (parent is RectTransform) AddComponent(g, typeof(RectTransform));
-            g.transform.SetParent(parent, false);
+            if (parent != null) g.transform.SetParent(parent, false);
             return g.transform;
         }
     }

@@ -95,7 +95,17 @@ namespace UnityEngine
         }
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
-        public Transform parent { get => parentT; set => SetParent(value, true); }
+        // A blank placeholder stands in a hierarchy the scene would hold: asked for its parent, it gets a blank one.
+        public Transform parent
+        {
+            get
+            {
+                if (parentT == null && gameObject.blank && !gameObject.deferAwake) Engine.BlankChild(null, name + "Parent").gameObject.transform.AddBlankChild(this);
+                return parentT;
+            }
+            set => SetParent(value, true);
+        }
+        void AddBlankChild(Transform child) => child.SetParent(this, false);
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -118,7 +128,11 @@ namespace UnityEngine
         }
         public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
+        public Transform GetChild(int index)
+        {
+            while (gameObject.blank && children.Count <= index) Engine.BlankChild(this, name + "Child" + children.Count);
+            return children[index];
+        }
         public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {

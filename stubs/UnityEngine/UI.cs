@@ -59,7 +59,7 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public Graphic targetGraphic { get { return m_TargetGraphic ?? GetComponent(typeof(Graphic)) as Graphic; } set { m_TargetGraphic = value; } }
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+        public Image image { get { return targetGraphic as Image ?? GetComponent(typeof(Image)) as Image; } set { targetGraphic = value; } }
 
         public virtual void Select()
         {
