@@ -56,6 +56,11 @@ public static class Host
         }
         game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>();
         game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
+        // The popup is one in the scene: Game's popup button and text are the Menus popup's (MainCanvas/Popup); the name entry shows in its label.
+        Transform popup = Main.GetComponent<Menus>().MainCanvas.transform.Find("Popup");
+        game.PopupButton1 = popup.Find("PopupButtons/PopupTwo1").GetComponent<Button>();
+        game.PopupText = popup.Find("PopupImage/PopupText").GetComponent<Text>();
+        game.PopupNameEntry.textComponent = game.PopupNameEntryText;
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>
@@ -69,7 +74,8 @@ public static class Host
             case "tap": Engine.Tap(float.Parse(words[1]), float.Parse(words[2])); Engine.RunFrames(2); break;
             case "click":
                 Button button = Active<Button>().FirstOrDefault(b => b.name == words[1]);
-                if (button == null) output.WriteLine("no button " + words[1]); else { button.onClick.Invoke(); Engine.RunFrame(); }
+                if (button == null) output.WriteLine("no button " + words[1]);
+                else if (!button.interactable) output.WriteLine("button " + words[1] + " is not interactable"); else { button.onClick.Invoke(); Engine.RunFrame(); }
                 break;
             case "send": Send(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); Engine.RunFrame(); break;
             case "type":

@@ -603,7 +603,7 @@ public partial class Game : MonoBehaviour
         }
         else
         {
-            // The flag is saved before the popup opens, so a restart resumes the naming step.
+            // The flag is saved before the popup opens but nothing reads it: Start reads LaunchStartMining, so a restart before that is set shows the start-mining step.
             Saver.Set("LaunchNamePopup", true);
             Saver.Save();
             Menu.Popup(Loc.L("Tut1"), "Sure!", "No", this.NamePopup, 1f);
@@ -675,6 +675,7 @@ public partial class Game : MonoBehaviour
         if (Which)
         {
             Saver.Set("CivName", this.PopupNameEntryText.text);
+            this.CivName = this.PopupNameEntryText.text;
             Saver.Save();
         }
         this.CivNamingComplete();

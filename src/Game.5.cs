@@ -12,6 +12,7 @@ public partial class Game : MonoBehaviour
         if (Which){
             Saver.Set("CivName", PopupNameEntryText.text);
             CivName = PopupNameEntryText.text;
+            Saver.Save();
         }
         UpdateProfileCivMenus();
         PopupButton1.interactable = true;
