@@ -23,6 +23,7 @@ public static class Host
         SizeArrays(game);
         Engine.AddToScene(Main);
         Prefabs(game);
+        Listeners(game);
         return Main;
     }
 
@@ -58,6 +59,16 @@ public static class Host
         game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
     }
 
+    // The scene's persistent listeners and inspector values of the profile pane: the link code field and its submit, the
+    // delivery button; scores post to the game's own boards.
+    static void Listeners(Game game)
+    {
+        game.CivLinkInput.onValueChanged.AddListener(_ => game.CivLinkCheck());
+        game.CivLinkButton.onClick.AddListener(game.CivLinkSubmit);
+        game.ProfileCivDeliverButton.onClick.AddListener(game.ProfileCivDeliver);
+        Main.GetComponent<Menus>().UseEvbebexLeaderboards = true;
+    }
+
     /// <summary>Runs one typed command; returns false on "quit".</summary>
     public static bool Command(string line, TextWriter output)
     {
@@ -69,7 +80,8 @@ public static class Host
             case "tap": Engine.Tap(float.Parse(words[1]), float.Parse(words[2])); Engine.RunFrames(2); break;
             case "click":
                 Button button = Active<Button>().FirstOrDefault(b => b.name == words[1]);
-                if (button == null) output.WriteLine("no button " + words[1]); else { button.onClick.Invoke(); Engine.RunFrame(); }
+                if (button == null) output.WriteLine("no button " + words[1]);
+                else if (!button.interactable) output.WriteLine("button " + words[1] + " is not interactable"); else { button.onClick.Invoke(); Engine.RunFrame(); }
                 break;
             case "send": Send(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); Engine.RunFrame(); break;
             case "type":

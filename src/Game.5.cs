@@ -33,6 +33,7 @@ public partial class Game : MonoBehaviour
         // The flag is flipped before being read back, so this branch sees the new value. Only
         // muting stops the music; unmuting leaves it to other code to restart.
         Saver.Set("MuteIt",!Saver.GetBoolean("MuteIt"));
+        Menu.MuteAudio(Saver.GetBoolean("MuteIt"));
         if (Saver.GetBoolean("MuteIt")){
             MenuMusic.Stop();
             BossMusic.Stop();
@@ -152,8 +153,8 @@ public partial class Game : MonoBehaviour
                 Menu.Popup(Loc.L("DeliveryReq"));
             }
         }else{
-            // Sends the whole current stone and gold amounts. This method does not deduct them
-            // locally.
+            // Sends the whole current stone and gold amounts. AddStuff deducts them once the
+            // delivery is taken.
             StartCoroutine(AddStuff(Saver.GetInt("Stone"),Saver.GetInt("GoldStored")));
         }
     }
@@ -199,11 +200,14 @@ public partial class Game : MonoBehaviour
             PageReq = new WWW(Secrets.URL+"endpoint.php",Form);
             yield return PageReq;
             if ((string.IsNullOrEmpty(PageReq.error))){
-                Menus.Clean(PageReq.text);
+                NameCheck = Menus.Clean(PageReq.text);
+                Saver.Set("Stone",Saver.GetInt("Stone")-StoneAmount);
+                Saver.Set("GoldStored",Saver.GetInt("GoldStored")-GoldAmount);
+                Saver.Save();
                 if (Settings.Language=="English"){
-                    Menu.Popup("Your delivery was added to " + PageReq.text);
+                    Menu.Popup("Your delivery was added to " + NameCheck);
                 }else{
-                    Menu.Popup(Loc.L("AddedDelivery")+" "+PageReq.text);
+                    Menu.Popup(Loc.L("AddedDelivery")+" "+NameCheck);
                 }
             }else{
                 if (Settings.Language=="English"){

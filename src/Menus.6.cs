@@ -283,7 +283,7 @@ public partial class Menus : MonoBehaviour{
 		StartCoroutine("LeaderboardsCall");
 	}
 	public virtual  IEnumerator LeaderboardsCall (){
-		yield return StartCoroutine(Menu.CallScript("Boards.php?game=" + App.SystemName + "&uID=" + Settings.DeviceID + "&cat=" + App.Leaderboards[CurrentBoard].ID, LeaderboardsGotScores, LeaderboardsScoresFailed));
+		yield return StartCoroutine(Menu.CallScript("Boards.php?game=" + App.SystemName + "&uID=" + Settings.DeviceID + "&cat=" + (CurrentBoard + 1), LeaderboardsGotScores, LeaderboardsScoresFailed));
 	}
 	public virtual  void LeaderboardsGotScores (string[] Message ){
 		Hid("Loading");

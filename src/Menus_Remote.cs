@@ -67,7 +67,7 @@ public partial class Menus : MonoBehaviour {
 		LoginMenu.SetActive(false);
 		
 		// Submit
-		SubmitFunction(LoginText.text);
+		SubmitFunction(LoginInput.text);
 	}
 	
 	public static void SetPlayerName (string Name) {

@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ProfileTests
+{
+    static string Type(InputField field, string text) { field.text = text; Engine.RunFrame(); return field.text; }
+
+    static bool Click(Button button)
+    {
+        if (!button.interactable) return false;
+        button.onClick.Invoke();
+        Engine.RunFrame();
+        return true;
+    }
+
+    [Fact]
+    public void ATypedLinkCodeLinksTheCivAndShowsItsNameAShortOrUnknownCodeDoesNot()
+    {
+        using var run = new Run();
+        string code = Run.Server.State.AddCiv(null, "Zanthia", "Queen Ix");
+        Game g = run.Start();
+        g.paneSelect("profile");
+        g.ShowCivLink();
+
+        Type(g.CivLinkInput, code.Substring(0, 5).ToLower());
+        Assert.False(Click(g.CivLinkButton));
+
+        Type(g.CivLinkInput, "QQQQQ9");
+        Assert.True(Click(g.CivLinkButton));
+        Assert.True(Run.Until(() => Run.Screen().Contains("Please check the code and try again.")));
+        Assert.Equal("", Saver.Get("CivID"));
+
+        Assert.Equal(code, Type(g.CivLinkInput, code.ToLower()));
+        Assert.True(Click(g.CivLinkButton));
+        Assert.True(Run.Until(() => Saver.Get("CivID") != ""));
+        Assert.Equal("Zanthia", Saver.Get("CivName"));
+        Assert.False(g.CivLinkMenu.activeSelf);
+        Assert.True(g.ProfileCivDeliverMenu.activeSelf);
+        Assert.Contains("Zanthia", g.TapBannerTitle.text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ADeliverySendsTheStoneAndGoldAndZeroesThemTooLittleIsRefused()
+    {
+        using var run = new Run();
+        string code = Run.Server.State.AddCiv(null, "Brasslane", "Duke Oro");
+        Game g = run.Start();
+        Saver.Set("CivID", Run.Server.State.Answer("linkcode.php", new Dictionary<string, string> { ["code"] = code }).Split(',')[1]);
+        Saver.Set("Stone", 49);
+        g.paneSelect("profile");
+        Assert.True(Click(g.ProfileCivDeliverButton));
+        Assert.Contains("You must have at least 1 gold or 50 stone", Run.Screen());
+
+        Saver.Set("Stone", 120);
+        Saver.Set("GoldStored", 3);
+        Assert.True(Click(g.ProfileCivDeliverButton));
+        Assert.True(Run.Until(() => Saver.Get("CivSummary") != ""));
+        Assert.Equal("Brasslane: 120 stone, 3 gold, 1 deliveries", Saver.Get("CivSummary"));
+        Assert.Contains("Your delivery was added to Brasslane", Run.Screen());
+        Assert.Equal(0, Saver.GetInt("Stone"));
+        Assert.Equal(0, Saver.GetInt("GoldStored"));
+        Assert.Equal("0", g.ProfileCivDeliverStone.text);
+        Assert.False(g.ProfileCivDeliverButton.interactable);
+    }
+
+    [Fact]
+    public void PostedScoresComeBackOnTheBoardOfTheirCategoryWithYourRowMarked()
+    {
+        using var run = new Run();
+        for (int i = 0; i < 7; i++)
+        {
+            Run.Server.State.Answer("Soards.php", new Dictionary<string, string>
+            { ["uID"] = "rival" + i, ["tag"] = "Rival" + i, ["game"] = App.SystemName, ["cat"] = "2", ["score"] = (100 + i).ToString() });
+        }
+        run.Start();
+        Menus.HighScore("boardDepth", 42);
+        Menus.HighScore("boardDepth", 7);
+        Assert.Equal(42, Saver.GetInt("boardDepth"));
+
+        // The board is the legacy GUI's (this scene's uGUI shows a sign-in popup instead): its texts, as InitializeLeaderboards
+        // takes them from that scene, and the loading menu it hides.
+        Menus.NewUI.transform.Find("Loading");
+        var texts = new Dictionary<string, GUIText>();
+        foreach (string name in new[] { "LeftNum", "LeftName", "LeftScore", "RightNum", "RightName", "RightScore", "Title", "Error" })
+        {
+            texts[name] = new GameObject("Leaderboards" + name).AddComponent<GUIText>();
+            typeof(Menus).GetField("Boards" + name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Menus.Menu, texts[name]);
+        }
+        Menus.CurrentBoard = 1;
+        Assert.True(Run.Until(() => Run.Server.State.Answer("Boards.php", new Dictionary<string, string> { ["game"] = App.SystemName, ["cat"] = "2" }).Contains("-42")));
+        Menus.Menu.LeaderboardsSetup();
+        Assert.True(Run.Until(() => texts["RightName"].text != ""));
+        Assert.StartsWith("Rival6\nRival5", texts["LeftName"].text);
+        Assert.Contains("<b><color=#47e7ff>" + Menus.PlayerName + "</color></b>", texts["RightName"].text);
+        Assert.Contains("<b><color=#47e7ff>8.</color></b>", texts["RightNum"].text);
+        Assert.False(texts["Error"].gameObject.activeSelf);
+        Menus.CurrentBoard = 0;
+    }
+
+    [Fact]
+    public void AnAchievementSavesItsProgressAndPaysOnceEvenAfterARestart()
+    {
+        using var run = new Run();
+        run.Start();
+        int before = Saver.GetInt("Currency");
+        Menus.Menu.Achievement("awardLink", 40);
+        Assert.Equal(40f, Saver.GetFloat("awardLink"));
+        Assert.Equal(before, Saver.GetInt("Currency"));
+        Menus.Menu.Achievement("awardLink", 100);
+        Menus.Menu.Achievement("awardLink", 100);
+        Assert.Equal(before + 50, Saver.GetInt("Currency"));
+
+        run.Start();
+        Menus.Menu.Achievement("awardLink", 100);
+        Assert.Equal(before + 50, Saver.GetInt("Currency"));
+    }
+
+    [Fact]
+    public void TuneValuesFromTheServerReplaceTheDefaults()
+    {
+        using var run = new Run();
+        Assert.Equal("1", Run.Server.State.Answer("SetTune.php", new Dictionary<string, string> { ["name"] = "TuneCritChance", ["value"] = "0.3" }));
+        try
+        {
+            run.Start(frames: 1);
+            Assert.True(Run.Until(() => Menus.Tune("TuneCritChance") == 0.3f));
+            Assert.Equal(0.3f, Saver.GetFloat("TuneCritChance"));
+            Assert.Equal(6, Saver.Get("code").Length);
+        }
+        finally
+        {
+            Run.Server.State.Answer("SetTune.php", new Dictionary<string, string> { ["name"] = "TuneCritChance", ["value"] = "0.01" });
+        }
+    }
+
+    [Fact]
+    public void SoundOffSurvivesARestartAndSoundOnComesBack()
+    {
+        using var run = new Run();
+        Game g = run.Start();
+        Host.Main.SendMessage("ToggleSound");
+        Assert.Equal(0f, AudioListener.volume);
+
+        g = run.Start();
+        Assert.Equal(0f, AudioListener.volume);
+        Assert.False(g.MenuMusic.isPlaying);
+        Host.Main.SendMessage("ToggleSound");
+        Assert.Equal(1f, AudioListener.volume);
+    }
+
+    [Fact]
+    public void OnResumeTheServerTimeIsTakenAndAFailedCheckSwitchesToOffline()
+    {
+        using var run = new Run();
+        run.Start();
+        Engine.FrameTime = 3f;
+        Engine.RunFrames(25);
+        Engine.FrameTime = 1f / 30f;
+        Menus.ServerTimeSynced = false;
+        Engine.ApplicationPause(false);
+        Assert.True(Run.Until(() => Menus.ServerTimeSynced));
+        Assert.InRange((Menus.Menu.ServerTime() - System.DateTime.UtcNow).TotalSeconds, -5, 5);
+
+        Splash.Verified = true;
+        try
+        {
+            Engine.GameServer = "http://127.0.0.1:1";
+            Engine.ApplicationPause(false);
+            Assert.True(Run.Until(() => Splash.PlayOffline));
+            Assert.Contains("switched to offline mode", Run.Screen());
+        }
+        finally
+        {
+            Splash.Verified = false;
+            Splash.PlayOffline = false;
+        }
+    }
+}
