@@ -23,6 +23,7 @@ public static class Host
         SizeArrays(game);
         Engine.AddToScene(Main);
         Prefabs(game);
+        Listeners(game);
         return Main;
     }
 
@@ -61,6 +62,16 @@ public static class Host
         game.PopupButton1 = popup.Find("PopupButtons/PopupTwo1").GetComponent<Button>();
         game.PopupText = popup.Find("PopupImage/PopupText").GetComponent<Text>();
         game.PopupNameEntry.textComponent = game.PopupNameEntryText;
+    }
+
+    // The scene's persistent listeners and inspector values of the profile pane: the link code field and its submit, the
+    // delivery button; scores post to the game's own boards.
+    static void Listeners(Game game)
+    {
+        game.CivLinkInput.onValueChanged.AddListener(_ => game.CivLinkCheck());
+        game.CivLinkButton.onClick.AddListener(game.CivLinkSubmit);
+        game.ProfileCivDeliverButton.onClick.AddListener(game.ProfileCivDeliver);
+        Main.GetComponent<Menus>().UseEvbebexLeaderboards = true;
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>
