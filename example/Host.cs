@@ -23,6 +23,7 @@ public static class Host
         SizeArrays(game);
         Engine.AddToScene(Main);
         Prefabs(game);
+        Artifacts(game);
         return Main;
     }
 
@@ -56,6 +57,11 @@ public static class Host
         }
         game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>();
         game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
+        // The popup is one in the scene: Game's popup button and text are the Menus popup's (MainCanvas/Popup); the name entry shows in its label.
+        Transform popup = Main.GetComponent<Menus>().MainCanvas.transform.Find("Popup");
+        game.PopupButton1 = popup.Find("PopupButtons/PopupTwo1").GetComponent<Button>();
+        game.PopupText = popup.Find("PopupImage/PopupText").GetComponent<Text>();
+        game.PopupNameEntry.textComponent = game.PopupNameEntryText;
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>
@@ -69,7 +75,8 @@ public static class Host
             case "tap": Engine.Tap(float.Parse(words[1]), float.Parse(words[2])); Engine.RunFrames(2); break;
             case "click":
                 Button button = Active<Button>().FirstOrDefault(b => b.name == words[1]);
-                if (button == null) output.WriteLine("no button " + words[1]); else { button.onClick.Invoke(); Engine.RunFrame(); }
+                if (button == null) output.WriteLine("no button " + words[1]);
+                else if (!button.interactable) output.WriteLine("button " + words[1] + " is not interactable"); else { button.onClick.Invoke(); Engine.RunFrame(); }
                 break;
             case "send": Send(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); Engine.RunFrame(); break;
             case "type":
@@ -98,4 +105,24 @@ public static class Host
 
     static T[] Active<T>() where T : Component =>
         Engine.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).ToArray();
+
+    // The scene's artifacts, Artifact0 and on (Game.Start collects them): each holds its model on layer 28, named after
+    // the artifact, with the mesh under it; the gallery's panel template holds the star image; the stone list's template
+    // holds the stone's icon, name and description; the excavate button's listener.
+    static void Artifacts(Game game)
+    {
+        string[] names = { "Urn", "Mask", "Idol", "Coin", "Horn", "Bowl" };
+        for (int i = 0; i < names.Length; i++)
+        {
+            GameObject model = new GameObject(names[i]) { layer = 28 };
+            model.AddComponent<BoxCollider>();
+            model.transform.SetParent(new GameObject("Artifact" + i).transform);
+            new GameObject("Mesh").AddComponent<MeshRenderer>().transform.SetParent(model.transform);
+        }
+        new GameObject("Star").AddComponent<Image>().transform.SetParent(game.Artifact3DPanel.transform);
+        new GameObject("StoneIcon").AddComponent<MeshRenderer>().transform.SetParent(game.StoneButtonPanel.transform);
+        new GameObject("StoneName").AddComponent<Text>().transform.SetParent(game.StoneButtonPanel.transform);
+        new GameObject("StoneDescription").AddComponent<Text>().transform.SetParent(game.StoneButtonPanel.transform);
+        game.ArtifactExcavateButton.onClick.AddListener(game.ArtifactExcavate);
+    }
 }

@@ -32,6 +32,7 @@ namespace GameServer
         public sealed class Match { public int Id; public string Device, System, Mode, Name, Seed, Prefix, Action; }
 
         private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
+        public IEnumerable<Player> Players => players.Values;
         private readonly List<Clan> clans = new List<Clan>();
         private readonly Dictionary<int, StoneName> stones = new Dictionary<int, StoneName>();
         private readonly List<Civ> civs = new List<Civ>();

@@ -115,7 +115,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) Message(mb, message, arg, arg != null);
         }
 
-        /// <summary>Empties the scene and all engine state (time, input, screen, coroutines, cached PlayerPrefs and Resources).</summary>
+        /// <summary>Empties the scene and all engine state (time, input, screen, coroutines, cached PlayerPrefs and Resources); the host's GameServer stays.</summary>
         public static void Reset()
         {
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.comps) c.destroyed = true; }
@@ -123,7 +123,6 @@ namespace UnityEngine
             QuitRequested = false;
             Time.Reset(); Input.Reset(); Screen.Reset(); PlayerPrefs.Reload(); Resources.Reset(); Debug.ResetCount();
             Application.openedURLs.Clear(); TouchScreenKeyboard.Close();
-            GameServer = Environment.GetEnvironmentVariable("GAME_SERVER");
         }
 
         // ---------- registry ----------

@@ -124,6 +124,8 @@ namespace UnityEngine.UI
 
         private string m_Text = "";
         public int characterLimit { get; set; }
+        // The Text that shows the field's value (the scene's child label); it follows every change.
+        public Text textComponent { get; set; }
         public bool isFocused { get; private set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         // The older name of the same event (Unity 5.0-5.2).
@@ -138,6 +140,7 @@ namespace UnityEngine.UI
                 if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
                 if (m_Text == v) return;
                 m_Text = v;
+                if (textComponent != null) textComponent.text = v;
                 onValueChanged.Invoke(v);
             }
         }
