@@ -23,7 +23,7 @@ public static class Host
         SizeArrays(game);
         Engine.AddToScene(Main);
         Prefabs(game);
-        Artifacts(game);
+        Galleries(game);
         return Main;
     }
 
@@ -109,7 +109,7 @@ public static class Host
     // The scene's artifacts, Artifact0 and on (Game.Start collects them): each holds its model on layer 28, named after
     // the artifact, with the mesh under it; the gallery's panel template holds the star image; the stone list's template
     // holds the stone's icon, name and description; the excavate button's listener.
-    static void Artifacts(Game game)
+    static void Galleries(Game game)
     {
         string[] names = { "Urn", "Mask", "Idol", "Coin", "Horn", "Bowl" };
         for (int i = 0; i < names.Length; i++)

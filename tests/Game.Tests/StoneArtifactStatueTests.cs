@@ -16,6 +16,7 @@ public class StoneArtifactStatueTests
     // fetch the world's names.
     static void Deep(Run run, string player, int stone = 12)
     {
+        Random.InitState(stone);
         Game g = run.Start(player);
         Menus.SetPlayerName(player == "one" ? "Ada" : "Bo");
         Saver.Set("CameraHeight", -g.DepthForCompletingLevel(stone) - 4f);
