@@ -24,6 +24,7 @@ public static class Host
         Engine.AddToScene(Main);
         Prefabs(game);
         Listeners(game);
+        Galleries(game);
         return Main;
     }
 
@@ -115,4 +116,24 @@ public static class Host
 
     static T[] Active<T>() where T : Component =>
         Engine.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).ToArray();
+
+    // The scene's artifacts, Artifact0 and on (Game.Start collects them): each holds its model on layer 28, named after
+    // the artifact, with the mesh under it; the gallery's panel template holds the star image; the stone list's template
+    // holds the stone's icon, name and description; the excavate button's listener.
+    static void Galleries(Game game)
+    {
+        string[] names = { "Urn", "Mask", "Idol", "Coin", "Horn", "Bowl" };
+        for (int i = 0; i < names.Length; i++)
+        {
+            GameObject model = new GameObject(names[i]) { layer = 28 };
+            model.AddComponent<BoxCollider>();
+            model.transform.SetParent(new GameObject("Artifact" + i).transform);
+            new GameObject("Mesh").AddComponent<MeshRenderer>().transform.SetParent(model.transform);
+        }
+        new GameObject("Star").AddComponent<Image>().transform.SetParent(game.Artifact3DPanel.transform);
+        new GameObject("StoneIcon").AddComponent<MeshRenderer>().transform.SetParent(game.StoneButtonPanel.transform);
+        new GameObject("StoneName").AddComponent<Text>().transform.SetParent(game.StoneButtonPanel.transform);
+        new GameObject("StoneDescription").AddComponent<Text>().transform.SetParent(game.StoneButtonPanel.transform);
+        game.ArtifactExcavateButton.onClick.AddListener(game.ArtifactExcavate);
+    }
 }
