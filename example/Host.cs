@@ -19,7 +19,10 @@ public static class Host
         Main.AddComponent<Camera>();
         Main.AddComponent<AudioListener>();
         Game game = Main.AddComponent<Game>();
-        Main.AddComponent<Menus>();
+        Menus menus = Main.AddComponent<Menus>();
+        // The canvas holds the loading screen, which InitializeLoading looks for by name (MenuParentExists) before using it.
+        menus.MainCanvas = (GameObject)Engine.BlankObject(typeof(GameObject), "MainCanvas");
+        menus.MainCanvas.transform.Find("Loading");
         SizeArrays(game);
         Engine.AddToScene(Main);
         Prefabs(game);
@@ -56,6 +59,8 @@ public static class Host
         }
         game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>();
         game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
+        // The oil row's title names its other need (UpdatePurchaseRow turns it red while the player is in no clan).
+        game.OilRow.transform.Find("PurchaseCenter/PurchaseCenterTop").GetComponent<Text>().text = "CLAN REQUIRED";
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>

@@ -287,7 +287,7 @@ public partial class Game : MonoBehaviour
                     game.UpdatePurchaseRow(game.Rows[rowKey]);
                     UnityRuntimeServices.Update(rowKeys, rowKey);
                 }
-                game.StartCoroutine_Auto(game.CheckAsyncRaid(false));
+                game.StartCoroutine_Auto(game.CheckAsyncRaid());
                 return Yield(2, new WaitForSeconds(1f));
             }
         }

@@ -47,16 +47,8 @@ public partial class Game : MonoBehaviour
 	}
 	public virtual IEnumerator StartRaid()
 	{
-		while (AsyncRaid == false)
-		{
-			yield return null;
-		}
-		
-		RaidDuration = AsyncRaidTimePassed;
-		
-		Saver.SetInt("RaidRemaining", RaidDuration);
-		
-		invade(Saver.GetInt("OilOpponentCivSizeIndex"), Saver.Get("OilOpponentRulerName"), Saver.Get("OilOpponentCivName"), Saver.Get("OilOpponentTag"), Saver.GetInt("OilOpponentCrewIcon"));
+		// Matchmaking asks Raid.php for an opponent and invades on a good reply.
+		return new MatchmakeRaidGenerator(this).GetEnumerator();
 	}
 	public virtual void invade(int CivSizeIndex, string OpponentRulerName, string OpponentCivName, string OpponentTag, int OpponentCrewIcon)
 	{

@@ -229,11 +229,13 @@ namespace GameServer
                 case "Raid.php":
                 {
                     if (p == null) return "0";
-                    if ((DateTime.UtcNow - p.LastRaid).TotalSeconds < RaidCooldownSeconds) return "x";
+                    // With CrewID it is the idle fetch of who will raid you (Game.18), not a raid of yours: no cooldown.
+                    bool own = Get(f, "CrewID") == null;
+                    if (own && (DateTime.UtcNow - p.LastRaid).TotalSeconds < RaidCooldownSeconds) return "x";
                     var pool = players.Values.Where(o => o != p && o.Name != "" && (o.Clan == null || o.Clan != p.Clan)).ToList();
                     if (pool.Count == 0) return "0";
                     Player o2 = pool[rng.Next(pool.Count)];
-                    p.LastRaid = DateTime.UtcNow;
+                    if (own) p.LastRaid = DateTime.UtcNow;
                     return string.Join("`", o2.Num, Raw(o2.Name), Raw(o2.CivName), Raw(o2.Clan?.Tag ?? ""), o2.Clan?.Icon ?? 0);
                 }
 
