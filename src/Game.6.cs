@@ -36,8 +36,8 @@ public partial class Game : MonoBehaviour
 			OilGainedValue.text = OilGained.ToString();
 		}
 		
-		// Both operands are integers, so the division truncates before ToString("F2"): any record
-		// short of all wins shows 0.00. Clamping the total to at least 1 keeps a player with no
+		// Clamp with Mathf.Infinity is the float overload, so the ratio divides in floats (one win
+		// and one loss show 0.50). Clamping the total to at least 1 keeps a player with no
 		// raids from dividing by zero.
 		OilWinRatio.text = (Saver.GetInt("OilWins") / Mathf.Clamp(Saver.GetInt("OilLosses") + Saver.GetInt("OilWins"), 1, Mathf.Infinity)).ToString("F2");
 	}
