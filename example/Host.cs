@@ -19,7 +19,10 @@ public static class Host
         Main.AddComponent<Camera>();
         Main.AddComponent<AudioListener>();
         Game game = Main.AddComponent<Game>();
-        Main.AddComponent<Menus>();
+        Menus menus = Main.AddComponent<Menus>();
+        // The canvas holds the loading screen, which InitializeLoading looks for by name (MenuParentExists) before using it.
+        menus.MainCanvas = (GameObject)Engine.BlankObject(typeof(GameObject), "MainCanvas");
+        menus.MainCanvas.transform.Find("Loading");
         SizeArrays(game);
         Engine.AddToScene(Main);
         Prefabs(game);
@@ -63,6 +66,8 @@ public static class Host
         game.PopupButton1 = popup.Find("PopupButtons/PopupTwo1").GetComponent<Button>();
         game.PopupText = popup.Find("PopupImage/PopupText").GetComponent<Text>();
         game.PopupNameEntry.textComponent = game.PopupNameEntryText;
+        // The oil row's title names its other need (UpdatePurchaseRow turns it red while the player is in no clan).
+        game.OilRow.transform.Find("PurchaseCenter/PurchaseCenterTop").GetComponent<Text>().text = "CLAN REQUIRED";
     }
 
     // The scene's persistent listeners and inspector values of the profile pane: the link code field and its submit, the
