@@ -19,7 +19,10 @@ public static class Host
         Main.AddComponent<Camera>();
         Main.AddComponent<AudioListener>();
         Game game = Main.AddComponent<Game>();
-        Main.AddComponent<Menus>();
+        Menus menus = Main.AddComponent<Menus>();
+        // The canvas holds the loading screen, which InitializeLoading looks for by name (MenuParentExists) before using it.
+        menus.MainCanvas = (GameObject)Engine.BlankObject(typeof(GameObject), "MainCanvas");
+        menus.MainCanvas.transform.Find("Loading");
         SizeArrays(game);
         Engine.AddToScene(Main);
         Prefabs(game);
@@ -54,7 +57,13 @@ public static class Host
         {
             pickup.layer = 28; pickup.AddComponent<BoxCollider>();
         }
-        game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>();
+        // The film reel is a pickup (its model on layer 28, as GatherPickup and a tap look for); the video chest (26) waits hidden
+        // in front of the camera until a watched video brings it out.
+        Transform reel = game.VideoPickup.transform.Find("Model"); reel.gameObject.layer = 28; reel.gameObject.AddComponent<BoxCollider>();
+        game.VideoChest.SetParent(Main.transform); game.VideoChest.localPosition = new Vector3(0, 0, 2);
+        game.VideoChest.gameObject.layer = 26; game.VideoChest.gameObject.AddComponent<BoxCollider>(); game.VideoChest.gameObject.SetActive(false);
+        // The trade unlock row's cost label (GainedTradeUpgrade reads the cost from it).
+        game.TradeRow.transform.Find("PurchaseCenter/Requirements/Amount0").GetComponent<Text>().text = "100";
         game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
     }
 

@@ -96,11 +96,13 @@ public partial class Game : MonoBehaviour
 
 		if(delayMult == 0) {
 			Saver.Set("delayMult", UnityEngine.Random.Range(120, 1000) * Menus.Tune("TuneTraderAppearance"));
+			delayMult = Saver.GetInt("delayMult");
 		}
 		
 		Saver.Set("TradeCounter", TradeCounter);
 
-		if(TradeCounter > delayMult) {
+		if(TradeCounter > delayMult || ForceTraderAppearance != null) {
+			ForceTraderAppearance = null;
 			TradeCounter = 0;
 			Saver.Set("delayMult", UnityEngine.Random.Range(120, 1000) * Menus.Tune("TuneTraderAppearance"));
 
@@ -154,7 +156,7 @@ public partial class Game : MonoBehaviour
 
 	public virtual void CompletedRewardedVideo(int Amount)
 	{
-		StartCoroutine(RotateVideoChest());
+		StartCoroutine(new ShakeChestGenerator(this).GetEnumerator());
 	}
 
 	public virtual void AddCurrency(int Amount)

@@ -1,8 +1,11 @@
 // Stand-in for the Unibill in-app purchase library (namespace Unibill + global Unibiller), headless: no store is
 // reachable, so every purchase fails unpaid; only a test may let the next one succeed (Unibiller.NextPurchaseSucceeds).
+// As the store does, a purchase's answer comes on a later frame, not inside initiatePurchase.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Unibill;
+using UnityEngine;
 
 public enum PurchaseType { Consumable, NonConsumable, Subscription }
 
@@ -56,7 +59,7 @@ public static class Unibiller
             items[p.PlatformSpecificId] = new PurchasableItem(p.PlatformSpecificId, p.Type);
         }
         ready = true;
-        if (onBillerReady != null) onBillerReady(UnibillState.SUCCESS);
+        Report(onBillerReady, UnibillState.SUCCESS);
     }
 
     public static PurchasableItem GetPurchasableItemById(string id)
@@ -80,7 +83,7 @@ public static class Unibiller
         }
         NextPurchaseSucceeds = false;
         if (item.PurchaseType != PurchaseType.Consumable && !owned.Contains(item)) owned.Add(item);
-        if (onPurchaseComplete != null) onPurchaseComplete(item);
+        Later(() => Report(onPurchaseComplete, item));
     }
 
     // Reports again each non-consumable bought in this run, then whether restoring worked.
@@ -90,15 +93,42 @@ public static class Unibiller
         {
             foreach (PurchasableItem item in owned.ToArray())
             {
-                if (onPurchaseComplete != null) onPurchaseComplete(item);
+                Report(onPurchaseComplete, item);
             }
         }
-        if (onTransactionsRestored != null) onTransactionsRestored(ready);
+        Report(onTransactionsRestored, ready);
     }
 
     private static void Fail(PurchasableItem item, PurchaseFailureReason reason, string message)
     {
-        if (onPurchaseFailed != null) onPurchaseFailed(new PurchaseFailedEvent(item, reason, message));
+        PurchaseFailedEvent failed = new PurchaseFailedEvent(item, reason, message);
+        Later(() => Report(onPurchaseFailed, failed));
+    }
+
+    // The store's answer arrives on the next frame, through a hidden object of the stand-in (as the library keeps its own).
+    private sealed class StoreAnswers : MonoBehaviour { }
+    private static StoreAnswers answers;
+
+    private static void Later(Action answer)
+    {
+        if (answers == null) answers = new GameObject("Unibiller").AddComponent<StoreAnswers>();
+        answers.StartCoroutine(NextFrame(answer));
+    }
+
+    private static IEnumerator NextFrame(Action answer)
+    {
+        yield return null;
+        answer();
+    }
+
+    // Listeners of a scene the host has since reset (destroyed behaviours) hear nothing.
+    private static void Report<T>(Action<T> listeners, T value)
+    {
+        if (listeners == null) return;
+        foreach (Action<T> listener in listeners.GetInvocationList())
+        {
+            if (!(listener.Target is UnityEngine.Object owner) || owner) listener(value);
+        }
     }
 }
 
