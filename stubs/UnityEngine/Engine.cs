@@ -118,6 +118,7 @@ namespace UnityEngine
         /// <summary>Empties the scene and all engine state (time, input, screen, coroutines, cached PlayerPrefs and Resources).</summary>
         public static void Reset()
         {
+            AudioListener.volume = 1f;
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.comps) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
             QuitRequested = false;

@@ -58,11 +58,15 @@ public class TradeTests
     }
 
     [Fact]
-    public void OffFlavourHidesTheTradePanel()
+    public void UnlockingTradeCostsItsStoneAndTheOffFlavourStillHidesThePanel()
     {
         using var run = new Run();
         Game g = run.Start();
-        Saver.Set("UnlockedTrade", true);
+        Saver.Set("Stone", 150);
+        Host.Command("send GainedTradeUpgrade", System.IO.TextWriter.Null);
+        Assert.Equal(50, Saver.GetInt("Stone"));
+        Assert.True(Saver.GetBoolean("UnlockedTrade"));
+        Assert.False(g.TradeRow.activeSelf);
         Engine.RunFrames(40);
         Assert.False(g.TradePanel.gameObject.activeSelf);
     }
