@@ -593,7 +593,7 @@ public partial class Game : MonoBehaviour
 	{
 		Saver.Set("UnlockedCrew", true);
 		AddStone(-CrewReq);
-		StartCoroutine(CheckCrew());
+		StartCoroutine(CrewCheck());
 	}
 
 	public virtual System.Collections.IEnumerator CheckCrew()

@@ -365,9 +365,9 @@ public partial class Game : MonoBehaviour
             // Setting the timer to 60 lets the clan button be used again straight away after
             // leaving.
             TimeSinceLastCrewButton = 60;
-            // Saving happens before CheckCrew, so the check reads a CrewID of 0.
+            // Saving happens before CrewCheck, so the check reads a CrewID of 0.
             Saver.Save();
-            StartCoroutine(CheckCrew());
+            StartCoroutine(CrewCheck());
         }
         else
         {
@@ -453,9 +453,8 @@ public partial class Game : MonoBehaviour
         StartCoroutine("ScrollMessage");
         if (NeedToSubtractCost)
         {
-            // NeedToSubtractCost is never cleared here, so every later InCrew call subtracts the
-            // requirement again unless the flag is reset somewhere else.
             AddStone(-CrewPietyRequirement);
+            NeedToSubtractCost = false;
         }
         if (YourCrew.IsAdmin)
         {
@@ -811,6 +810,7 @@ public partial class Game : MonoBehaviour
 
     public virtual IEnumerator CrewBoards(int List)
     {
+        BoardToShow = List;
         WWWForm Form = new WWWForm();
         Form.AddField("DeviceID", Settings.DeviceID);
         Form.AddField("WhichList", List.ToString());

@@ -391,8 +391,7 @@ public virtual void AddCrewMenus(){
 			JoinCrewTrophies[i]=(Loc.Find("PurchaseCenter/Stats/TrophiesBox/Trophies").GetComponent("Text") as Text);
 			JoinCrewSkulls[i]=(Loc.Find("PurchaseCenter/Stats/SkullsBox/Skulls").GetComponent("Text") as Text);
 			JoinCrewTags[i]=(Loc.Find("PurchaseCenter/PurchaseCenterImage/CrewTag").GetComponent("Text") as Text);
-			// Rows 4 to 7 all pass index 4, so only the first five rows map to distinct
-			// JoinCrewButton indices.
+			// Rows 4 to 7 pass their own index, copied so each delegate keeps its row.
 			if(i==0){
 				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(0);});
 			}else if(i==1){
@@ -402,7 +401,8 @@ public virtual void AddCrewMenus(){
 			}else if(i==3){
 				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(3);});
 			}else{
-				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(4);});
+				var Row=i;
+				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(Row);});
 			}
 			Loc.transform.localScale=Vector3.one;
 			var Dead2=0;

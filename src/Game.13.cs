@@ -348,7 +348,7 @@ public void paneSelect(string name){
 		}
 	}else if(name == "crew"){
 		
-		StartCoroutine(CheckCrew());
+		StartCoroutine(CrewCheck());
 		
 	}else if(name == "profile"){
 		ProfileNotification.SetActive(false);

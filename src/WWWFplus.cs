@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A server call made in two steps: fields are added to data first, and the request is sent
-/// (a POST of data) when www is first read.
+/// (a POST of data) when www is first read. The device ID goes with every call, as it names the player.
 /// </summary>
 public class WWWFplus
 {
@@ -14,6 +14,7 @@ public class WWWFplus
     {
         url = TheUrl;
         data = new WWWForm();
+        data.AddField("DeviceID", Settings.DeviceID);
     }
 
     public WWW www

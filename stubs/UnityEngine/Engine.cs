@@ -123,7 +123,6 @@ namespace UnityEngine
             QuitRequested = false;
             Time.Reset(); Input.Reset(); Screen.Reset(); PlayerPrefs.Reload(); Resources.Reset(); Debug.ResetCount();
             Application.openedURLs.Clear(); TouchScreenKeyboard.Close();
-            GameServer = Environment.GetEnvironmentVariable("GAME_SERVER");
         }
 
         // ---------- registry ----------
