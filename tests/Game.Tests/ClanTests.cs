@@ -72,8 +72,13 @@ public class ClanTests
         Assert.True(Run.Until(() => Saver.GetInt("CrewID") != 0));
         Assert.Contains("MyCrewName: Quarry Kin", Run.Screen());
         Assert.Equal(700, Saver.GetInt("Stone"));
+        Do("frames 1800", "send paneSelect crew");
+        Assert.True(Run.Until(() => g.CrewInMenu.activeSelf));
+        Assert.Equal(700, Saver.GetInt("Stone"));
         string code = Saver.Get("CrewInviteCode");
         Assert.Equal("5", Ask("CrewSearch.php", "InviteCode", code).Split(';')[3]);
+        Do("send CrewInvite Text");
+        Assert.Contains("invite code " + code, Application.openedURLs.Last());
 
         g = Player(run, "Bo");
         Find(g, code);
@@ -106,7 +111,6 @@ public class ClanTests
         GameObject kick = Engine.Objects.First(o => o.activeInHierarchy && o.name.StartsWith("KickButton") && o.transform.GetChild(0).GetComponent<Text>().text == "Bo");
         Do("click " + kick.name);
         Assert.True(Run.Until(() => g.MyCrewMembersValue.text == "1/20"));
-        Assert.Equal(700, Saver.GetInt("Stone"));
 
         g = Player(run, "Bo");
         Assert.True(g.CrewOutMenu.activeSelf);
