@@ -72,6 +72,9 @@ public static class Host
         game.PopupButton1 = popup.Find("PopupButtons/PopupTwo1").GetComponent<Button>();
         game.PopupText = popup.Find("PopupImage/PopupText").GetComponent<Text>();
         game.PopupNameEntry.textComponent = game.PopupNameEntryText;
+        // Its buttons and its face close it (their persistent listener), before the code's own callback runs.
+        foreach (Button close in new[] { game.PopupButton1, popup.Find("PopupButtons/PopupTwo2").GetComponent<Button>(), popup.GetComponent<Button>() })
+            close.onClick.AddPersistentListener(() => popup.gameObject.SetActive(false));
         // The oil row's title names its other need (UpdatePurchaseRow turns it red while the player is in no clan).
         game.OilRow.transform.Find("PurchaseCenter/PurchaseCenterTop").GetComponent<Text>().text = "CLAN REQUIRED";
     }

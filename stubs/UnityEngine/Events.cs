@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Events (Unity engine), headless: UnityEvent and UnityAction (runtime listeners).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -12,19 +13,21 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        public int GetPersistentEventCount() => 0;
         public abstract void RemoveAllListeners();
     }
 
     // Listeners run in the order added; Invoke walks a copy so a listener may add or remove others.
+    // Persistent listeners (what the scene's inspector sets; the host adds them) run first and stay through RemoveAllListeners.
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
+        [NonSerialized] readonly List<UnityAction> persistent = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
+        public void AddPersistentListener(UnityAction call) => persistent.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
+        public void Invoke() { foreach (UnityAction c in persistent.Concat(calls).ToArray()) c(); }
     }
 
     [Serializable]
