@@ -49,13 +49,29 @@ public static class Host
     static void Prefabs(Game game)
     {
         RenderSettings.fogEndDistance = 16;
-        game.Block.layer = 29; game.Block.AddComponent<BoxCollider>();
-        foreach (GameObject pickup in new[] { game.GoldPickup, game.RubyPickup, game.StonePickup, game.FossilPickup, game.OilPickup })
+        Main.transform.position = new Vector3(0, 4, 0);   // the camera starts above ground, over the first row
+        game.Block.layer = 29; game.Block.AddComponent<BoxCollider>(); game.Block.GetComponent<MeshFilter>().sharedMesh = Cube();
+        Engine.Prefab(game.Block);
+        // A pickup's model is its child on layer 28 (GatherPickup looks for it), with a collider and mesh.
+        for (int i = 0; i < game.BoostPrefabs.Length; i++) game.BoostPrefabs[i].name = i.ToString();   // a boost pickup's name is its kind
+        foreach (GameObject pickup in new[] { game.GoldPickup, game.RubyPickup, game.StonePickup, game.FossilPickup, game.OilPickup }.Concat(game.BoostPrefabs))
         {
-            pickup.layer = 28; pickup.AddComponent<BoxCollider>();
+            Transform model = pickup.transform.Find("Model");
+            model.gameObject.layer = 28; model.gameObject.AddComponent<BoxCollider>();
+            model.GetComponent<MeshFilter>().sharedMesh = Cube();
+            Engine.Prefab(pickup);
         }
-        game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>();
-        game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
+        game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>(); Engine.Prefab(game.VideoPickup);
+        for (int i = 0; i < 10; i++) game.PlusesMenu.transform.Find("Plus" + i);   // the floating "+N" labels under PlusesMenu
+        game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>(); game.Boss.SetActive(false);   // hidden until a fight
+    }
+
+    // The cube mesh of the block prefab: Unity's primitive cube, 24 vertices in its order (4, 5, 8 and 9 are the top face).
+    static Mesh Cube()
+    {
+        float[] v = { 1, -1, 1, -1, -1, 1, 1, 1, 1, -1, 1, 1, 1, 1, -1, -1, 1, -1, 1, -1, -1, -1, -1, -1, 1, 1, 1, -1, 1, 1, 1, 1, -1, -1, 1, -1,
+            1, -1, -1, 1, -1, 1, -1, -1, 1, -1, -1, -1, -1, -1, 1, -1, 1, 1, -1, 1, -1, -1, -1, -1, 1, -1, -1, 1, 1, -1, 1, 1, 1, 1, -1, 1 };
+        return new Mesh { vertices = Enumerable.Range(0, 24).Select(i => new Vector3(v[3 * i], v[3 * i + 1], v[3 * i + 2]) * 0.5f).ToArray() };
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>

@@ -602,7 +602,6 @@ public void PlusThing(float AmountAdded, bool ShowCombo){
 		Position.y = Input.mousePosition.y;
 	}
 	PlusThing(AmountAdded,false,Position,ShowCombo);
-	PlusesIndex++;	
 }
 
 public void PlusThing(float AmountAdded, bool IsUpgrade, Vector2 Location, bool ShowCombo){

@@ -655,12 +655,12 @@ public partial class Game : MonoBehaviour
         if (DrillTarget){
             DrillObj.transform.position = Vector3.Lerp(DrillObj.transform.position, DrillTarget.transform.position + new Vector3(0,BlockSize/2+0.01f,0), Time.deltaTime * 10);
         }else{
-            // With no drill target the drill drifts to the side it is already on. The offset adds
-            // transform.position.x again on top of the camera position.
+            // With no drill target the drill drifts to the side it is already on, one unit beside
+            // the camera.
             if (DrillObj.transform.position.x<transform.position.x){
-                DrillObj.transform.position = Vector3.Lerp(DrillObj.transform.position, transform.position + new Vector3(transform.position.x-1,0,0), Time.deltaTime * 10);
+                DrillObj.transform.position = Vector3.Lerp(DrillObj.transform.position, transform.position + new Vector3(-1,0,0), Time.deltaTime * 10);
             }else{
-                DrillObj.transform.position = Vector3.Lerp(DrillObj.transform.position, transform.position + new Vector3(transform.position.x+1,0,0), Time.deltaTime * 10);
+                DrillObj.transform.position = Vector3.Lerp(DrillObj.transform.position, transform.position + new Vector3(1,0,0), Time.deltaTime * 10);
             }
         }
     }
@@ -698,12 +698,11 @@ public partial class Game : MonoBehaviour
     }
 
     /// <summary>
-    /// CheckBoosts runs before the increment, so the buttons show the old count until the next
-    /// refresh.
+    /// CheckBoosts runs after the increment, so the buttons show the new count at once.
     /// </summary>
     public virtual void AddBoosts(int Kind){
-        CheckBoosts();
         Saver.Set("Boosts"+Kind.ToString(),Saver.GetInt("Boosts"+Kind.ToString())+1);
+        CheckBoosts();
     }
 
     public virtual void CheckBoosts(){

@@ -470,6 +470,10 @@ public partial class Game : MonoBehaviour
 			
 			ToolToolsMenu.SetActive(true);
 		}
+		else
+		{
+			ToolBoostsMenu.SetActive(true);
+		}
 	}
 	public virtual IEnumerator BoostResetButtonCheck()
 	{
@@ -548,8 +552,7 @@ public partial class Game : MonoBehaviour
 	}
 	public virtual void ToolHardenPressed()
 	{
-		// This shows the next condition after the saved one for the active tool, but the tool
-		// index comes from ToolVisible.
-		ShowTool(ToolVisible, Saver.GetInt("ActiveToolUpgrade" + Saver.GetInt("ActiveTool").ToString()), Saver.GetInt("ActiveToolCondition" + Saver.GetInt("ActiveTool").ToString() + Saver.GetInt("ActiveToolUpgrade" + Saver.GetInt("ActiveTool").ToString())) + 1);
+		// This shows the next condition after the saved one for the tool shown (ToolVisible).
+		ShowTool(ToolVisible, Saver.GetInt("ActiveToolUpgrade" + ToolVisible.ToString()), Saver.GetInt("ActiveToolCondition" + ToolVisible.ToString() + Saver.GetInt("ActiveToolUpgrade" + ToolVisible.ToString())) + 1);
 	}
 }

@@ -461,9 +461,9 @@ public partial class Game : MonoBehaviour
 
 		if (WithinRequiredArea(Obj.transform.position)) {
 			if (Obj.transform.position.y != TheGame.OriginalDeepest) {
-				// Inside the required area, blocks too far below the player relative to the
-				// barrier are left empty.
-				if (PosY < Mathf.Floor (TheGame.transform.position.y) - MinimumDistanceFromBarrier) {
+				// Inside the required area, blocks closer below the player than the barrier's
+				// minimum distance are left empty.
+				if (PosY > Mathf.Floor (TheGame.transform.position.y) - MinimumDistanceFromBarrier) {
 					return -1;
 				}
 				

@@ -33,7 +33,12 @@ public class Type {
 
 		Index = I;
 		float adjustedUV = 1.0F / 3.0F;
-		Mats = new Material[9];
+		// 0-8 by damage; above them the special looks SetColors picks (11 crystal, 13 fire, 22-26 artifact, boost, oil).
+		Mats = new Material[27];
+		for (int i = 9; i < Mats.Length; i++) {
+			Mats[i] = new Material(Game.TheGame.BlockShader);
+			Mats[i].SetTextureOffset("_BlendTex",new Vector2(0,adjustedUV*2));
+		}
 		Mats[8] = new Material(Game.TheGame.BlockShader);
 		Mats[8].SetTextureOffset("_BlendTex",new Vector2(0,adjustedUV*2));
 		Mats[7] = new Material(Game.TheGame.BlockShader);

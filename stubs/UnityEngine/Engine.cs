@@ -65,6 +65,17 @@ namespace UnityEngine
                     foreach (MonoBehaviour mb in t.gameObject.comps.OfType<MonoBehaviour>().ToList()) if (!mb.awoken) Awaken(mb);
         }
 
+        /// <summary>A prefab the scene refers to (an asset, not in the scene): taken out of the scene with its children, so it gets no
+        /// Update, no ray hit and is not found; Instantiate copies it into the scene.</summary>
+        public static void Prefab(GameObject prefab)
+        {
+            foreach (Transform t in prefab.transform.Descendants().ToList())
+            {
+                objects.Remove(t.gameObject);
+                behaviours.RemoveAll(mb => mb.go == t.gameObject);
+            }
+        }
+
         /// <summary>One frame: Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, deferred Destroy; then time advances.</summary>
         public static void RunFrame()
         {
