@@ -5,6 +5,13 @@ using Xunit;
 
 public class DigTests
 {
+    // Starts the game as a new process would: no pickups left over from an earlier run in this one.
+    public static Game Fresh(Run run, string player = "one")
+    {
+        Game.Pickups = null;
+        return run.Start(player);
+    }
+
     // A tap where the camera shows the point, as a player's finger lands on it.
     public static void TapAt(Vector3 world)
     {
@@ -29,7 +36,7 @@ public class DigTests
     public void TapsBreakBlocksThePickupsRaiseTheCountersTheCameraGoesDeeperAndARestartKeepsThemGone()
     {
         using var run = new Run();
-        Game g = run.Start();
+        Game g = Fresh(run);
         Engine.RunFrames(60);
         Assert.Equal("+2.0m", g.TapDepth.text);
 
@@ -60,7 +67,7 @@ public class DigTests
         Assert.Empty(Engine.Exceptions);
 
         int stoneBefore = Saver.GetInt("Stone");
-        run.Start();
+        Fresh(run);
         Assert.False(Has(0, -1, 0));
         Assert.False(Has(1, -2, 0));
         Assert.True(Has(0, -2, 0));
@@ -72,7 +79,7 @@ public class DigTests
     public void ATapOnEmptySpaceDoesNothing()
     {
         using var run = new Run();
-        Game g = run.Start();
+        Game g = Fresh(run);
         Engine.RunFrames(60);
         int blocks = Game.TargetDictionary.Count;
         Host.Command("tap 1 1", TextWriter.Null);             // past the edge of the dig
@@ -87,7 +94,7 @@ public class DigTests
     public void EachTapTakesTheNextDamageLabel()
     {
         using var run = new Run();
-        run.Start();
+        Fresh(run);
         Engine.RunFrames(60);
         TapBlock(0, -1, 0);
         TapBlock(1, -1, 0);
@@ -100,7 +107,7 @@ public class DigTests
     public void AHitThatLeavesASpecialBlockStandingRecoloursIt()
     {
         using var run = new Run();
-        Game g = run.Start();
+        Game g = Fresh(run);
         Engine.RunFrames(60);
         TapBlock(0, -1, 0);
         CollectPickups();
