@@ -52,8 +52,8 @@ public static class Host
         Main.transform.position = new Vector3(0, 4, 0);   // the camera starts above ground, over the first row
         game.Block.layer = 29; game.Block.AddComponent<BoxCollider>(); game.Block.GetComponent<MeshFilter>().sharedMesh = Cube();
         Engine.Prefab(game.Block);
-        // A pickup's model is its child on layer 28 (GatherPickup looks for it), with a collider and mesh.
         for (int i = 0; i < game.BoostPrefabs.Length; i++) game.BoostPrefabs[i].name = i.ToString();   // a boost pickup's name is its kind
+        // A pickup's model is its child on layer 28 (GatherPickup looks for it), with a collider and mesh.
         foreach (GameObject pickup in new[] { game.GoldPickup, game.RubyPickup, game.StonePickup, game.FossilPickup, game.OilPickup }.Concat(game.BoostPrefabs))
         {
             Transform model = pickup.transform.Find("Model");
