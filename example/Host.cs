@@ -54,19 +54,25 @@ public static class Host
     static void Prefabs(Game game)
     {
         RenderSettings.fogEndDistance = 16;
-        game.Block.layer = 29; game.Block.AddComponent<BoxCollider>();
-        foreach (GameObject pickup in new[] { game.GoldPickup, game.RubyPickup, game.StonePickup, game.FossilPickup, game.OilPickup })
+        Main.transform.position = new Vector3(0, 4, 0);   // the camera starts above ground, over the first row
+        game.Block.layer = 29; game.Block.AddComponent<BoxCollider>(); game.Block.GetComponent<MeshFilter>().sharedMesh = Cube();
+        Engine.Prefab(game.Block);
+        for (int i = 0; i < game.BoostPrefabs.Length; i++) game.BoostPrefabs[i].name = i.ToString();   // a boost pickup's name is its kind
+        // A pickup's model (the film reel's too) is its child on layer 28 (GatherPickup looks for it), with a collider and mesh.
+        foreach (GameObject pickup in new[] { game.GoldPickup, game.RubyPickup, game.StonePickup, game.FossilPickup, game.OilPickup, game.VideoPickup }.Concat(game.BoostPrefabs))
         {
-            pickup.layer = 28; pickup.AddComponent<BoxCollider>();
+            Transform model = pickup.transform.Find("Model");
+            model.gameObject.layer = 28; model.gameObject.AddComponent<BoxCollider>();
+            model.GetComponent<MeshFilter>().sharedMesh = Cube();
+            Engine.Prefab(pickup);
         }
-        // The film reel is a pickup (its model on layer 28, as GatherPickup and a tap look for); the video chest (26) waits hidden
-        // in front of the camera until a watched video brings it out.
-        Transform reel = game.VideoPickup.transform.Find("Model"); reel.gameObject.layer = 28; reel.gameObject.AddComponent<BoxCollider>();
+        // The video chest (26) waits hidden in front of the camera until a watched video brings it out.
         game.VideoChest.SetParent(Main.transform); game.VideoChest.localPosition = new Vector3(0, 0, 2);
         game.VideoChest.gameObject.layer = 26; game.VideoChest.gameObject.AddComponent<BoxCollider>(); game.VideoChest.gameObject.SetActive(false);
         // The trade unlock row's cost label (GainedTradeUpgrade reads the cost from it).
         game.TradeRow.transform.Find("PurchaseCenter/Requirements/Amount0").GetComponent<Text>().text = "100";
-        game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
+        for (int i = 0; i < 10; i++) game.PlusesMenu.transform.Find("Plus" + i);   // the floating "+N" labels under PlusesMenu
+        game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>(); game.Boss.SetActive(false);   // hidden until a fight
         // The popup is one in the scene: Game's popup button and text are the Menus popup's (MainCanvas/Popup); the name entry shows in its label.
         Transform popup = Main.GetComponent<Menus>().MainCanvas.transform.Find("Popup");
         game.PopupButton1 = popup.Find("PopupButtons/PopupTwo1").GetComponent<Button>();
@@ -87,6 +93,14 @@ public static class Host
         game.CivLinkButton.onClick.AddListener(game.CivLinkSubmit);
         game.ProfileCivDeliverButton.onClick.AddListener(game.ProfileCivDeliver);
         Main.GetComponent<Menus>().UseEvbebexLeaderboards = true;
+    }
+
+    // The cube mesh of the block prefab: Unity's primitive cube, 24 vertices in its order (4, 5, 8 and 9 are the top face).
+    static Mesh Cube()
+    {
+        float[] v = { 1, -1, 1, -1, -1, 1, 1, 1, 1, -1, 1, 1, 1, 1, -1, -1, 1, -1, 1, -1, -1, -1, -1, -1, 1, 1, 1, -1, 1, 1, 1, 1, -1, -1, 1, -1,
+            1, -1, -1, 1, -1, 1, -1, -1, 1, -1, -1, -1, -1, -1, 1, -1, 1, 1, -1, 1, -1, -1, -1, -1, 1, -1, -1, 1, 1, -1, 1, 1, 1, 1, -1, 1 };
+        return new Mesh { vertices = Enumerable.Range(0, 24).Select(i => new Vector3(v[3 * i], v[3 * i + 1], v[3 * i + 2]) * 0.5f).ToArray() };
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>
