@@ -50,12 +50,15 @@ public static class Host
     {
         RenderSettings.fogEndDistance = 16;
         game.Block.layer = 29; game.Block.AddComponent<BoxCollider>();
+        // A pickup's model is its child on layer 28 (GatherPickup looks for it), with a collider.
         foreach (GameObject pickup in new[] { game.GoldPickup, game.RubyPickup, game.StonePickup, game.FossilPickup, game.OilPickup })
         {
-            pickup.layer = 28; pickup.AddComponent<BoxCollider>();
+            Transform model = pickup.transform.Find("Model");
+            model.gameObject.layer = 28; model.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
         }
         game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>();
-        game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>();
+        for (int i = 0; i < 10; i++) game.PlusesMenu.transform.Find("Plus" + i);   // the floating "+N" labels under PlusesMenu
+        game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>(); game.Boss.SetActive(false);   // hidden until a fight
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>

@@ -71,7 +71,7 @@ public partial class Game : MonoBehaviour {
 						// Neighbouring blocks get relit only after the block leaves
 						// TargetDictionary, so they see it as gone.
 						Blocks.SetLighting (BlockPosition, true);
-						StartCoroutine (DropBlock (TargetDictionary [new VoxPos (BlockPosition)].Obj.transform.gameObject));
+						StartCoroutine (DropBlock (TargetDictionary [new VoxPos (BlockPosition)].Obj.transform));
 						TargetDictionary.Remove (new VoxPos (BlockPosition));
 						foreach (Vector3 Direction in Blocks.dir) {
 							Blocks.SetLighting (BlockPosition + Direction);
@@ -87,9 +87,7 @@ public partial class Game : MonoBehaviour {
 		}
 
 		StartCoroutine (Menu.FadeAudio (AudioCaveIn, 0, 1f));
-		// Random.Range on ints leaves out its upper bound, so the last clip in BossClips is never
-		// picked here.
-		BossRoar.clip = BossClips [Random.Range (0, BossClips.Length - 1)];
+		BossRoar.clip = BossClips [Random.Range (0, BossClips.Length)];
 		BossRoar.Play ();
 
 		// The destroyed positions are saved as "x,y,z" joined by semicolons.
@@ -152,7 +150,7 @@ public partial class Game : MonoBehaviour {
 		}
 
 		StartCoroutine (Menu.FadeAudio (BossMusic, 0, 1f));
-		BossRoar.clip = BossClips [Random.Range (0, BossClips.Length - 1)];
+		BossRoar.clip = BossClips [Random.Range (0, BossClips.Length)];
 		BossRoar.Play ();
 		Saver.Set ("InBossFight", false);
 		Saver.Save ();

@@ -153,8 +153,8 @@ public partial class Game : MonoBehaviour
 		transform.position = transform.position.WithY (PreviousLevelStart + (PreviousLevelEnd - PreviousLevelStart) * 0.3f);
 		
 	
-		// A defeat message shows only when no upgrade is affordable and only once; that branch
-		// also resets depth tracking.
+		// A defeat message shows only when no upgrade is affordable and only once; depth tracking
+		// is reset after either branch.
 		if (CanAffordNextUpgrade ()) {
 			Menu.Popup (Loc.L ("ToolUpgradeReady"));
 			ShowPopulationNotification ();
@@ -165,6 +165,7 @@ public partial class Game : MonoBehaviour
 						Menu.Popup ("You were defeated! Collect some more rubies to upgrade your tool and take that boss down!");
 					}
 				}
+		}
 
 				UsableDepth = transform.position.y - 2;
 				EndSpot = transform.position.y;
@@ -173,7 +174,6 @@ public partial class Game : MonoBehaviour
 				AtBoss = false;
 				PreviousLevel = DepthLevel ();
 				YouDied = false;
-		}
 	}
 
 	public bool CanAffordNextUpgrade ()

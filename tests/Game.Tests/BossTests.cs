@@ -1,0 +1,111 @@
+// The boss battle at each new level (Game.18 BossSequence, Game.5's fight branch, Game.9 Died/DropIn/BossQuit),
+// driven as a player does: a scene button's message, taps at the boss's place on the screen, the popup's buttons.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class BossTests
+{
+    static T F<T>(string name) => (T)typeof(Game).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).GetValue(Game.TheGame);
+
+    static void Do(string command) => Host.Command(command, TextWriter.Null);
+
+    // The boss skip button takes the player to the bottom of the level; the next frame sees the new level.
+    static void NextLevelBoss()
+    {
+        UnityEngine.Random.InitState(7);
+        Do("send BossSkip");
+        Assert.True(F<bool>("AtBoss"));
+        Assert.True(Run.Until(() => F<bool>("AllowBossAttack"), 400));
+    }
+
+    static void TapBoss()
+    {
+        Vector3 p = Game.TheGame.GetComponent<Camera>().WorldToScreenPoint(Game.TheGame.Boss.transform.position);
+        Do("tap " + p.x + " " + p.y);
+    }
+
+    static int Active(string name) => Engine.Objects.Count(o => o.activeInHierarchy && o.name == name);
+
+    [Fact]
+    public void ALevelChangeBringsTheBossTapsBeatItForRubiesAndAFossilThenTheNextLevelBringsAnother()
+    {
+        using var run = new Run();
+        Game g = run.Start(frames: 60);
+        NextLevelBoss();
+        Assert.True(Saver.GetBoolean("InBossFight"));
+        Assert.NotEqual("", Saver.Get("DestroyedBlockList"));
+        string screen = Run.Screen();
+        Assert.Equal(2, g.DepthLevel());
+        Assert.Contains("TapBossHP: 50 hp", screen);
+        Assert.Contains("TapBossTimer: 30.0", screen);
+        Assert.Contains("TapBossName: ", screen);
+        Assert.False(g.BossQuitButton.activeSelf);
+
+        TapBoss();
+        Assert.Contains("TapBossHP: 49 hp", Run.Screen());
+        for (int i = 0; i < 60 && F<float>("BossHealth") > 0; i++) TapBoss();
+        Assert.Contains("TapBossHP: 0 hp", Run.Screen());
+        Assert.Equal(10, Active("-3"));
+        Assert.Equal(1, Active("-5"));
+        Assert.True(Run.Until(() => !g.Boss.activeSelf && !g.TapBossMenu.activeSelf, 400));
+        Assert.False(F<bool>("AtBoss"));
+        Assert.False(Saver.GetBoolean("InBossFight"));
+
+        NextLevelBoss();
+        float health = Menus.Tune("TuneBossHealthBase") + Menus.Tune("TuneBossHealthScalar") * Mathf.Pow(2, Menus.Tune("TuneBossHealthPower"));
+        if (Settings.Quality <= 4) health *= Menus.Tune("TuneLowQualBossScalar");
+        Assert.Equal(3, g.DepthLevel());
+        Assert.Contains("TapBossHP: " + Mathf.Ceil(health) + " hp", Run.Screen());
+        Assert.True(g.BossQuitButton.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void WhenTheTimeRunsOutThePlayerLosesAndGoesBackIntoTheLevelAboveThenTheBossComesAgain()
+    {
+        using var run = new Run();
+        Game g = run.Start(frames: 60);
+        NextLevelBoss();
+        Assert.True(Run.Until(() => !F<bool>("AtBoss"), 1000));
+        // Died: 30% of the way from the top of level 0 (y 6) to the bottom of level 1 (y -5).
+        Assert.Equal(6 + (-5 - 6) * 0.3f, g.transform.position.y, 3);
+        Assert.False(F<bool>("YouDied"));
+        Assert.Equal(1, F<int>("PreviousLevel"));
+        Assert.Equal(1, Saver.GetInt("PlaysOfLevel1"));
+        Assert.False(Saver.GetBoolean("InBossFight"));
+        Assert.Contains("You were defeated!", Run.Screen());
+        Assert.True(Run.Until(() => !g.Boss.activeSelf, 400));
+
+        NextLevelBoss();
+        Assert.Contains("TapBossHP: 50 hp", Run.Screen());
+        TapBoss();
+        Assert.Contains("TapBossHP: 49 hp", Run.Screen());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void GivingUpAsksFirstNoKeepsTheFightYesLosesIt()
+    {
+        using var run = new Run();
+        Game g = run.Start(frames: 60);
+        NextLevelBoss();
+        Do("send BossQuit");
+        Assert.Contains("give up on this boss", Run.Screen());
+        Do("frames 40");
+        Do("click PopupTwo2");
+        Do("frames 30");
+        Assert.True(F<bool>("AtBoss"));
+        Assert.InRange(F<float>("BossCount"), 1, 29);
+
+        Do("send BossQuit");
+        Do("frames 40");
+        Do("click PopupTwo1");
+        Assert.True(Run.Until(() => !F<bool>("AtBoss"), 200));
+        Assert.Equal(1, F<int>("PreviousLevel"));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
