@@ -19,10 +19,15 @@ public static class Host
         Main.AddComponent<Camera>();
         Main.AddComponent<AudioListener>();
         Game game = Main.AddComponent<Game>();
-        Main.AddComponent<Menus>();
+        Menus menus = Main.AddComponent<Menus>();
+        // The canvas holds the loading screen, which InitializeLoading looks for by name (MenuParentExists) before using it.
+        menus.MainCanvas = (GameObject)Engine.BlankObject(typeof(GameObject), "MainCanvas");
+        menus.MainCanvas.transform.Find("Loading");
         SizeArrays(game);
         Engine.AddToScene(Main);
         Prefabs(game);
+        Listeners(game);
+        Galleries(game);
         return Main;
     }
 
@@ -56,9 +61,32 @@ public static class Host
             Transform model = pickup.transform.Find("Model");
             model.gameObject.layer = 28; model.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
         }
-        game.VideoPickup.layer = 26; game.VideoPickup.AddComponent<BoxCollider>();
+        // The film reel is a pickup (its model on layer 28, as GatherPickup and a tap look for); the video chest (26) waits hidden
+        // in front of the camera until a watched video brings it out.
+        Transform reel = game.VideoPickup.transform.Find("Model"); reel.gameObject.layer = 28; reel.gameObject.AddComponent<BoxCollider>();
+        game.VideoChest.SetParent(Main.transform); game.VideoChest.localPosition = new Vector3(0, 0, 2);
+        game.VideoChest.gameObject.layer = 26; game.VideoChest.gameObject.AddComponent<BoxCollider>(); game.VideoChest.gameObject.SetActive(false);
+        // The trade unlock row's cost label (GainedTradeUpgrade reads the cost from it).
+        game.TradeRow.transform.Find("PurchaseCenter/Requirements/Amount0").GetComponent<Text>().text = "100";
         for (int i = 0; i < 10; i++) game.PlusesMenu.transform.Find("Plus" + i);   // the floating "+N" labels under PlusesMenu
         game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>(); game.Boss.SetActive(false);   // hidden until a fight
+        // The popup is one in the scene: Game's popup button and text are the Menus popup's (MainCanvas/Popup); the name entry shows in its label.
+        Transform popup = Main.GetComponent<Menus>().MainCanvas.transform.Find("Popup");
+        game.PopupButton1 = popup.Find("PopupButtons/PopupTwo1").GetComponent<Button>();
+        game.PopupText = popup.Find("PopupImage/PopupText").GetComponent<Text>();
+        game.PopupNameEntry.textComponent = game.PopupNameEntryText;
+        // The oil row's title names its other need (UpdatePurchaseRow turns it red while the player is in no clan).
+        game.OilRow.transform.Find("PurchaseCenter/PurchaseCenterTop").GetComponent<Text>().text = "CLAN REQUIRED";
+    }
+
+    // The scene's persistent listeners and inspector values of the profile pane: the link code field and its submit, the
+    // delivery button; scores post to the game's own boards.
+    static void Listeners(Game game)
+    {
+        game.CivLinkInput.onValueChanged.AddListener(_ => game.CivLinkCheck());
+        game.CivLinkButton.onClick.AddListener(game.CivLinkSubmit);
+        game.ProfileCivDeliverButton.onClick.AddListener(game.ProfileCivDeliver);
+        Main.GetComponent<Menus>().UseEvbebexLeaderboards = true;
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>
@@ -72,7 +100,8 @@ public static class Host
             case "tap": Engine.Tap(float.Parse(words[1]), float.Parse(words[2])); Engine.RunFrames(2); break;
             case "click":
                 Button button = Active<Button>().FirstOrDefault(b => b.name == words[1]);
-                if (button == null) output.WriteLine("no button " + words[1]); else { button.onClick.Invoke(); Engine.RunFrame(); }
+                if (button == null) output.WriteLine("no button " + words[1]);
+                else if (!button.interactable) output.WriteLine("button " + words[1] + " is not interactable"); else { button.onClick.Invoke(); Engine.RunFrame(); }
                 break;
             case "send": Send(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); Engine.RunFrame(); break;
             case "type":
@@ -101,4 +130,24 @@ public static class Host
 
     static T[] Active<T>() where T : Component =>
         Engine.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).ToArray();
+
+    // The scene's artifacts, Artifact0 and on (Game.Start collects them): each holds its model on layer 28, named after
+    // the artifact, with the mesh under it; the gallery's panel template holds the star image; the stone list's template
+    // holds the stone's icon, name and description; the excavate button's listener.
+    static void Galleries(Game game)
+    {
+        string[] names = { "Urn", "Mask", "Idol", "Coin", "Horn", "Bowl" };
+        for (int i = 0; i < names.Length; i++)
+        {
+            GameObject model = new GameObject(names[i]) { layer = 28 };
+            model.AddComponent<BoxCollider>();
+            model.transform.SetParent(new GameObject("Artifact" + i).transform);
+            new GameObject("Mesh").AddComponent<MeshRenderer>().transform.SetParent(model.transform);
+        }
+        new GameObject("Star").AddComponent<Image>().transform.SetParent(game.Artifact3DPanel.transform);
+        new GameObject("StoneIcon").AddComponent<MeshRenderer>().transform.SetParent(game.StoneButtonPanel.transform);
+        new GameObject("StoneName").AddComponent<Text>().transform.SetParent(game.StoneButtonPanel.transform);
+        new GameObject("StoneDescription").AddComponent<Text>().transform.SetParent(game.StoneButtonPanel.transform);
+        game.ArtifactExcavateButton.onClick.AddListener(game.ArtifactExcavate);
+    }
 }

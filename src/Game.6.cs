@@ -36,8 +36,8 @@ public partial class Game : MonoBehaviour
 			OilGainedValue.text = OilGained.ToString();
 		}
 		
-		// Both operands are integers, so the division truncates before ToString("F2"): any record
-		// short of all wins shows 0.00. Clamping the total to at least 1 keeps a player with no
+		// Clamp with Mathf.Infinity is the float overload, so the ratio divides in floats (one win
+		// and one loss show 0.50). Clamping the total to at least 1 keeps a player with no
 		// raids from dividing by zero.
 		OilWinRatio.text = (Saver.GetInt("OilWins") / Mathf.Clamp(Saver.GetInt("OilLosses") + Saver.GetInt("OilWins"), 1, Mathf.Infinity)).ToString("F2");
 	}
@@ -47,16 +47,8 @@ public partial class Game : MonoBehaviour
 	}
 	public virtual IEnumerator StartRaid()
 	{
-		while (AsyncRaid == false)
-		{
-			yield return null;
-		}
-		
-		RaidDuration = AsyncRaidTimePassed;
-		
-		Saver.SetInt("RaidRemaining", RaidDuration);
-		
-		invade(Saver.GetInt("OilOpponentCivSizeIndex"), Saver.Get("OilOpponentRulerName"), Saver.Get("OilOpponentCivName"), Saver.Get("OilOpponentTag"), Saver.GetInt("OilOpponentCrewIcon"));
+		// Matchmaking asks Raid.php for an opponent and invades on a good reply.
+		return new MatchmakeRaidGenerator(this).GetEnumerator();
 	}
 	public virtual void invade(int CivSizeIndex, string OpponentRulerName, string OpponentCivName, string OpponentTag, int OpponentCrewIcon)
 	{

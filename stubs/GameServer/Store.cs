@@ -32,6 +32,7 @@ namespace GameServer
         public sealed class Match { public int Id; public string Device, System, Mode, Name, Seed, Prefix, Action; }
 
         private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
+        public IEnumerable<Player> Players => players.Values;
         private readonly List<Clan> clans = new List<Clan>();
         private readonly Dictionary<int, StoneName> stones = new Dictionary<int, StoneName>();
         private readonly List<Civ> civs = new List<Civ>();
@@ -229,11 +230,13 @@ namespace GameServer
                 case "Raid.php":
                 {
                     if (p == null) return "0";
-                    if ((DateTime.UtcNow - p.LastRaid).TotalSeconds < RaidCooldownSeconds) return "x";
+                    // With CrewID it is the idle fetch of who will raid you (Game.18), not a raid of yours: no cooldown.
+                    bool own = Get(f, "CrewID") == null;
+                    if (own && (DateTime.UtcNow - p.LastRaid).TotalSeconds < RaidCooldownSeconds) return "x";
                     var pool = players.Values.Where(o => o != p && o.Name != "" && (o.Clan == null || o.Clan != p.Clan)).ToList();
                     if (pool.Count == 0) return "0";
                     Player o2 = pool[rng.Next(pool.Count)];
-                    p.LastRaid = DateTime.UtcNow;
+                    if (own) p.LastRaid = DateTime.UtcNow;
                     return string.Join("`", o2.Num, Raw(o2.Name), Raw(o2.CivName), Raw(o2.Clan?.Tag ?? ""), o2.Clan?.Icon ?? 0);
                 }
 
