@@ -95,12 +95,13 @@ public static class Host
         Main.GetComponent<Menus>().UseEvbebexLeaderboards = true;
     }
 
-    // The cube mesh of the block prefab: Unity's primitive cube, 24 vertices in its order (4, 5, 8 and 9 are the top face).
+    // The cube mesh of the block prefab: Unity's primitive cube, 24 vertices in its order (4, 5, 8 and 9 are the top face),
+    // white vertex colours (the shading lighting rewrites; a pickup landing on a block not yet lit reads them).
     static Mesh Cube()
     {
         float[] v = { 1, -1, 1, -1, -1, 1, 1, 1, 1, -1, 1, 1, 1, 1, -1, -1, 1, -1, 1, -1, -1, -1, -1, -1, 1, 1, 1, -1, 1, 1, 1, 1, -1, -1, 1, -1,
             1, -1, -1, 1, -1, 1, -1, -1, 1, -1, -1, -1, -1, -1, 1, -1, 1, 1, -1, 1, -1, -1, -1, -1, 1, -1, -1, 1, 1, -1, 1, 1, 1, 1, -1, 1 };
-        return new Mesh { vertices = Enumerable.Range(0, 24).Select(i => new Vector3(v[3 * i], v[3 * i + 1], v[3 * i + 2]) * 0.5f).ToArray() };
+        return new Mesh { vertices = Enumerable.Range(0, 24).Select(i => new Vector3(v[3 * i], v[3 * i + 1], v[3 * i + 2]) * 0.5f).ToArray(), colors = Enumerable.Repeat(Color.white, 24).ToArray() };
     }
 
     /// <summary>Runs one typed command; returns false on "quit".</summary>

@@ -13,11 +13,19 @@ public class BossTests
 
     static void Do(string command) => Host.Command(command, TextWriter.Null);
 
-    // The boss skip button takes the player to the bottom of the level; the next frame sees the new level.
+    // Digs down as a player does, the top block of the shaft each tap, until the camera passes into the
+    // next level and the boss comes. (The skip button drops the camera into the solid rock of the shaft,
+    // and the barrier rule lifts it back into the level above.)
     static void NextLevelBoss()
     {
         UnityEngine.Random.InitState(7);
-        Do("send BossSkip");
+        for (int taps = 0; taps < 3000 && !F<bool>("AtBoss"); taps++)
+        {
+            var shaft = Game.TargetDictionary.Keys.Where(k => Game.WithinRequiredArea(new Vector3(k.X, k.Y, k.Z))).ToList();
+            if (shaft.Count == 0) { Engine.RunFrame(); continue; }
+            VoxPos top = shaft.OrderByDescending(k => k.Y).First();
+            DigTests.TapBlock(top.X, top.Y, top.Z);
+        }
         Assert.True(F<bool>("AtBoss"));
         Assert.True(Run.Until(() => F<bool>("AllowBossAttack"), 400));
     }
@@ -34,7 +42,7 @@ public class BossTests
     public void ALevelChangeBringsTheBossTapsBeatItForRubiesAndAFossilThenTheNextLevelBringsAnother()
     {
         using var run = new Run();
-        Game g = run.Start(frames: 60);
+        Game g = DigTests.Fresh(run);
         NextLevelBoss();
         Assert.True(Saver.GetBoolean("InBossFight"));
         Assert.NotEqual("", Saver.Get("DestroyedBlockList"));
@@ -47,10 +55,11 @@ public class BossTests
 
         TapBoss();
         Assert.Contains("TapBossHP: 49 hp", Run.Screen());
+        int rubies = Active("-3"), fossils = Active("-5");
         for (int i = 0; i < 60 && F<float>("BossHealth") > 0; i++) TapBoss();
         Assert.Contains("TapBossHP: 0 hp", Run.Screen());
-        Assert.Equal(10, Active("-3"));
-        Assert.Equal(1, Active("-5"));
+        Assert.Equal(rubies + 10, Active("-3"));
+        Assert.Equal(fossils + 1, Active("-5"));
         Assert.True(Run.Until(() => !g.Boss.activeSelf && !g.TapBossMenu.activeSelf, 400));
         Assert.False(F<bool>("AtBoss"));
         Assert.False(Saver.GetBoolean("InBossFight"));
@@ -68,7 +77,7 @@ public class BossTests
     public void WhenTheTimeRunsOutThePlayerLosesAndGoesBackIntoTheLevelAboveThenTheBossComesAgain()
     {
         using var run = new Run();
-        Game g = run.Start(frames: 60);
+        Game g = DigTests.Fresh(run);
         NextLevelBoss();
         Assert.True(Run.Until(() => !F<bool>("AtBoss"), 1000));
         // Died: 30% of the way from the top of level 0 (y 6) to the bottom of level 1 (y -5).
@@ -91,7 +100,7 @@ public class BossTests
     public void GivingUpAsksFirstNoKeepsTheFightYesLosesIt()
     {
         using var run = new Run();
-        Game g = run.Start(frames: 60);
+        Game g = DigTests.Fresh(run);
         NextLevelBoss();
         Do("send BossQuit");
         Assert.Contains("give up on this boss", Run.Screen());
