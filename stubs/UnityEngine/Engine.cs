@@ -79,6 +79,7 @@ namespace UnityEngine
         /// <summary>One frame: Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, deferred Destroy; then time advances.</summary>
         public static void RunFrame()
         {
+            WWW.Pace();
             Time.frameCount++;
             Input.BeginFrame();
             foreach (MonoBehaviour mb in Live())

@@ -56,6 +56,7 @@ namespace UnityEngine
             }
             if (headers != null)
                 foreach (var h in headers.Where(h => h.Key != "Content-Type")) req.Headers.TryAddWithoutValidation(h.Key, h.Value);
+            System.Threading.Interlocked.Increment(ref inFlight);
             Task.Run(async () =>
             {
                 try
@@ -71,7 +72,16 @@ namespace UnityEngine
                 }
                 catch (Exception e) { err = e is TaskCanceledException ? "Request timeout" : e.InnerException?.Message ?? e.Message; }
                 done = true;
+                System.Threading.Interlocked.Decrement(ref inFlight);
             });
+        }
+
+        // A frame takes real time while a request is out (as on a device), so the code's frame-counted time-outs mean seconds.
+        static int inFlight;
+        internal static void Pace()
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (inFlight > 0 && clock.Elapsed.TotalSeconds < Time.deltaTime) System.Threading.Thread.Sleep(1);
         }
 
         void Fail(string message) { err = message; done = true; }
