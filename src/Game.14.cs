@@ -888,6 +888,7 @@ public partial class Game : MonoBehaviour
             internal float secondValue;
             internal int index;
             internal Game game;
+            internal IEnumerator routine;
 
             public IndexedRoutineEnumerator(int Index, Game self_)
             {
@@ -895,45 +896,21 @@ public partial class Game : MonoBehaviour
                 game = self_;
             }
 
-            // The boost timer of PowerupUse: firstValue is the duration, secondValue the time run.
+            // The fields above are those of PowerupUse (Game.5); this steps through it.
             public override bool MoveNext()
             {
                 switch (_state)
                 {
                     case 0:
-                        firstValue = 15;
-                        Saver.Set("Boosts" + index.ToString(), Saver.GetInt("Boosts" + index.ToString()) - 1);
-                        game.PowerupsActive[index] = true;
-                        game.CheckBoosts();
-                        if (index == 3)
-                        {
-                            Saver.Set("BoostUsed" + index.ToString(), System.DateTime.Now.ToString());
-                        }
-                        else
-                        {
-                            game.BoostUsedSource.Play();
-                            Saver.Set("BoostUsed" + index.ToString(), System.DateTime.Now.AddSeconds(firstValue).ToString());
-                        }
-                        Saver.Save();
-                        if (index == 3)
-                        {
-                            firstValue = 0;
-                        }
-                        secondValue = 0;
+                        routine = game.PowerupUse(index);
                         break;
                     case 1:
                         return false;
-                    case 2:
-                        secondValue += Time.deltaTime;
-                        break;
                 }
-                if (secondValue < firstValue)
+                if (routine.MoveNext())
                 {
-                    game.PowerupButtonImages[index].fillAmount = Mathf.Lerp(0, 1, secondValue / firstValue);
-                    return YieldDefault(2);
+                    return Yield(2, routine.Current);
                 }
-                game.PowerupsActive[index] = false;
-                game.CheckBoosts();
                 YieldDefault(1);
                 return false;
             }

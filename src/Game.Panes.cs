@@ -59,7 +59,6 @@ public partial class Game : MonoBehaviour
 
     public void ExportTypeSelect()
     {
-        DemTypeSelect(TypeForDeleting);
     }
 
     public void DemTypeSelect(int Type)
@@ -117,51 +116,28 @@ public partial class Game : MonoBehaviour
         public static List<AchievementClass> Rect = new List<AchievementClass>();
     }
 
-    // The breadcrumb trail over a pane: each crumb a label, what pressing it runs, and its pane.
+    // The breadcrumb trail over a pane: no trail is drawn here, so nothing is kept.
     public static class BreadManager
     {
-        public class Crumb
-        {
-            public string Label;
-            public Action OnPress;
-            public string SubPane;
-            public string Pane;
-        }
-
-        public static List<Crumb> Crumbs = new List<Crumb>();
-
         public static void Clear()
         {
-            Crumbs.Clear();
         }
 
         public static void Add(string Label, Action OnPress = null, string Pane = null)
         {
-            Crumb NewCrumb = new Crumb();
-            NewCrumb.Label = Label;
-            NewCrumb.OnPress = OnPress;
-            NewCrumb.Pane = Pane;
-            Crumbs.Add(NewCrumb);
         }
 
+        // SubPane is object so that a null second argument picks the Action overload.
         public static void Add(string Label, object SubPane, string Pane)
         {
-            Crumb NewCrumb = new Crumb();
-            NewCrumb.Label = Label;
-            NewCrumb.SubPane = (string)SubPane;
-            NewCrumb.Pane = Pane;
-            Crumbs.Add(NewCrumb);
         }
     }
 
-    // The raid confirmation channel. No socket is open here, so nothing is read back.
+    // The raid confirmation channel. No socket is open here, so nothing is sent or read back.
     public static class SocketConnection
     {
-        public static List<string> Sent = new List<string>();
-
         public static void WriteData(string Data)
         {
-            Sent.Add(Data);
         }
 
         public static string ReadData()
