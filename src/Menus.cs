@@ -2,6 +2,7 @@ using Boo.Lang.Runtime;
 using Heyzap;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -1022,40 +1023,19 @@ public partial class Menus : MonoBehaviour
 			FirstMenuInitialization = true;
 			TraverseMenuHierarchy(GUI.transform);
 			FirstMenuInitialization = false;
-			ne = new GameObject[MenusArray.length];
-			OriginalMenuNames = new string[MenusArray.length];
-			OriginalState = new bool[MenusArray.length];
-			for (int i = 0; i < ne.Length; i++)
+			ne = MenusArray.Cast<GameObject>().ToArray();
+			OriginalMenuNames = ne.Select(m => m.name).ToArray();
+			OriginalState = ne.Select(m => m.activeSelf).ToArray();
+			foreach (GameObject m in ne)
 			{
-				ne[i] = (GameObject)MenusArray[i];
-				OriginalMenuNames[i] = ne[i].name;
-				OriginalState[i] = ne[i].activeSelf;
-				ne[i].name = ne[i].name.Split(' ')[0];
+				m.name = m.name.Split(' ')[0];
 			}
-			Parents = new GameObject[ParentsArray.length];
-			for (int i = 0; i < Parents.Length; i++)
-			{
-				Parents[i] = (GameObject)ParentsArray[i];
-			}
-			Children = new GameObject[ChildrenArray.length];
-			for (int i = 0; i < Children.Length; i++)
-			{
-				Children[i] = (GameObject)ChildrenArray[i];
-			}
-			Buttons = new GameObject[ButtonsArray.length];
-			ButtonsTouchZones = new Vector2[ButtonsArray.length];
-			for (int i = 0; i < Buttons.Length; i++)
-			{
-				Buttons[i] = (GameObject)ButtonsArray[i];
-				ButtonsTouchZones[i] = (Vector2)ButtonsTouchZonesArray[i];
-			}
-			Scrolls = new GameObject[ScrollsArray.length];
-			ScrollsDirection = new bool[ScrollsArray.length];
-			for (int i = 0; i < Scrolls.Length; i++)
-			{
-				Scrolls[i] = (GameObject)ScrollsArray[i];
-				ScrollsDirection[i] = (bool)ScrollsDirectionArray[i];
-			}
+			Parents = ParentsArray.Cast<GameObject>().ToArray();
+			Children = ChildrenArray.Cast<GameObject>().ToArray();
+			Buttons = ButtonsArray.Cast<GameObject>().ToArray();
+			ButtonsTouchZones = ButtonsTouchZonesArray.Cast<Vector2>().ToArray();
+			Scrolls = ScrollsArray.Cast<GameObject>().ToArray();
+			ScrollsDirection = ScrollsDirectionArray.Cast<bool>().ToArray();
 		}
 		StartCoroutine(DetectResolutionChanges());
 		InitializeLoading();
@@ -1113,12 +1093,7 @@ public partial class Menus : MonoBehaviour
 	}
 
 	// Server calls
-	public virtual IEnumerator CallScript(string Script, System.Action<string[]> ReturnFunction)
-	{
-		return CallScript(Script, ReturnFunction, null);
-	}
-
-	public virtual IEnumerator CallScript(string Script, System.Action<string[]> ReturnFunction, System.Action FailFunction)
+	public virtual IEnumerator CallScript(string Script, System.Action<string[]> ReturnFunction, System.Action FailFunction = null)
 	{
 		return new ko(Script, ReturnFunction == null ? null : new CompilerGenerated.jl(ReturnFunction), FailFunction == null ? null : new CompilerGenerated.ao(FailFunction)).GetEnumerator();
 	}
@@ -1136,7 +1111,7 @@ public partial class Menus : MonoBehaviour
 
 	public static string NUnEscapeURL(string Text)
 	{
-		return System.Uri.UnescapeDataString((Text ?? string.Empty).Replace("+", " "));
+		return WWW.UnEscapeURL(Text);
 	}
 
 	public static string Clean(string Text)
@@ -1177,36 +1152,19 @@ public partial class Menus : MonoBehaviour
 
 	public virtual void KeyboardWasPressed(string Name)
 	{
-		if (TargetText == null)
-		{
-			return;
-		}
 		string Key = Name.Substring("Keyboard".Length);
-		string Text = TargetText.text;
-		if (Key == "Delete" || Key == "Back")
-		{
-			if (Text.Length > 0)
-			{
-				Text = Text.Substring(0, Text.Length - 1);
-			}
-		}
-		else if (Key == "Done" || Key == "Enter")
+		if (Key == "Done")
 		{
 			CustomKeyboard.SetActive(false);
 		}
-		else
+		else if (Key == "Delete")
 		{
-			Text += Key == "Space" ? " " : Key;
+			TargetText.text = TargetText.text.Substring(0, Mathf.Max(0, TargetText.text.Length - 1));
 		}
-		if (CheckFunction != null)
+		else if (TargetText.text.Length < MaxLength)
 		{
-			Text = CheckFunction(Text);
+			TargetText.text = CheckFunction(TargetText.text + Key);
 		}
-		if (MaxLength > 0 && Text.Length > MaxLength)
-		{
-			Text = Text.Substring(0, MaxLength);
-		}
-		TargetText.text = Text;
 	}
 
 	// Numbers
@@ -1238,16 +1196,9 @@ public partial class Menus : MonoBehaviour
 		return Saver.GetInt("Stone");
 	}
 
-	public virtual IEnumerator FadeAlpha(int Frames, float TargetAlpha)
+	public virtual IEnumerator FadeAlpha(float Speed, float TargetAlpha)
 	{
-		float StartAlpha = FadeImage.color.a;
-		for (int i = 1; i <= Frames; i++)
-		{
-			Color ImageColor = FadeImage.color;
-			ImageColor.a = Mathf.Lerp(StartAlpha, TargetAlpha, (float)i / Frames);
-			FadeImage.color = ImageColor;
-			yield return null;
-		}
+		return Fade(TargetAlpha, Speed);
 	}
 
 	// Ads
@@ -1338,7 +1289,7 @@ public partial class Menus : MonoBehaviour
 
 	public virtual string GameCenterGenerateSyncData()
 	{
-		return NextMode + ",0," + WWW.EscapeURL(PlayerName) + "," + RandomSeed + ",,,,";
+		return string.Empty;
 	}
 
 	public virtual void GameCenterYouDisconnected()
