@@ -36,8 +36,8 @@ namespace Unity.Lang
 
         static void RGBToHSV(Color C, out float H, out float S, out float V)
         {
-            float Max = System.Math.Max(C.r, System.Math.Max(C.g, C.b));
-            float Min = System.Math.Min(C.r, System.Math.Min(C.g, C.b));
+            float Max = Mathf.Max(C.r, C.g, C.b);
+            float Min = Mathf.Min(C.r, C.g, C.b);
             float Delta = Max - Min;
             V = Max;
             S = Max > 0 ? Delta / Max : 0;
@@ -67,7 +67,7 @@ namespace Unity.Lang
         {
             float H, S, V;
             RGBToHSV(C, out H, out S, out V);
-            Color Out = HSVToRGB(H, Crop(Sat, 0, 1), Crop(Val, 0, 1));
+            Color Out = HSVToRGB(H, Mathf.Clamp01(Sat), Mathf.Clamp01(Val));
             Out.a = C.a;
             return Out;
         }
@@ -89,7 +89,7 @@ namespace Unity.Lang
         /// </summary>
         public static Color DimTowards(Color From, Color To, float Amount)
         {
-            return Color.Lerp(From, To, Crop(Amount, 0, 1));
+            return Color.Lerp(From, To, Amount);
         }
 
         /// <summary>
@@ -97,17 +97,16 @@ namespace Unity.Lang
         /// </summary>
         public static float Crop(float Value, float Min, float Max)
         {
-            return Value < Min ? Min : (Value > Max ? Max : Value);
+            return Mathf.Clamp(Value, Min, Max);
         }
 
         /// <summary>
-        /// Build flavour, from the setting GAME_C4MOD ("1" or "true"; default off): on shows
+        /// Build flavour, from the setting GAME_C4MOD ("1"; default off): on shows
         /// trade and store prices and hides the leaderboards, off keeps the leaderboards.
         /// </summary>
         public static bool isC4Mod()
         {
-            string Flag = Environment.GetEnvironmentVariable("GAME_C4MOD");
-            return Flag == "1" || string.Equals(Flag, "true", StringComparison.OrdinalIgnoreCase);
+            return Environment.GetEnvironmentVariable("GAME_C4MOD") == "1";
         }
 
     }

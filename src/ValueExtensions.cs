@@ -9,7 +9,7 @@ public static class ValueExtensions
 
     public static int ToInt(this string Text)
     {
-        return int.Parse(Text.Trim(), CultureInfo.InvariantCulture);
+        return int.Parse(Text, CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -18,23 +18,12 @@ public static class ValueExtensions
     /// </summary>
     public static float ToFloat(this string Text)
     {
-        Text = Text.Trim();
-        float Scale = 1;
-        if (Text.Length > 0)
+        int Power = "KMBT".IndexOf(Text[Text.Length - 1]) + 1;
+        if (Power > 0)
         {
-            switch (char.ToUpperInvariant(Text[Text.Length - 1]))
-            {
-                case 'K': Scale = 1e3f; break;
-                case 'M': Scale = 1e6f; break;
-                case 'B': Scale = 1e9f; break;
-                case 'T': Scale = 1e12f; break;
-            }
-            if (Scale != 1)
-            {
-                Text = Text.Substring(0, Text.Length - 1);
-            }
+            Text = Text.Substring(0, Text.Length - 1);
         }
-        return float.Parse(Text.Replace(",", ""), CultureInfo.InvariantCulture) * Scale;
+        return float.Parse(Text, CultureInfo.InvariantCulture) * Mathf.Pow(1000, Power);
     }
 
     /// <summary>

@@ -36,9 +36,4 @@ public struct VoxPos : IEquatable<VoxPos>
     {
         return (X * 73856093) ^ (Y * 19349663) ^ (Z * 83492791);
     }
-
-    public override string ToString()
-    {
-        return X + "," + Y + "," + Z;
-    }
 }
