@@ -13,20 +13,11 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         internal static float frameTime = 1f / 30f;   // length of one frame: Engine.FrameTime
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float timeSinceLevelLoad => time;
-        public static float timeScale { get; set; } = 1f;
-        public static float deltaTime => frameTime * timeScale;
-        public static float unscaledDeltaTime => frameTime;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
+        public static float deltaTime => frameTime;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        internal static void Reset() { time = 0; unscaledTime = 0; timeScale = 1f; frameCount = 0; frameTime = 1f / 30f; }
+        internal static void Reset() { time = 0; frameCount = 0; frameTime = 1f / 30f; }
     }
 
     /// <summary>Host API of the headless engine: builds the scene, runs frames, feeds input, resets.</summary>
@@ -35,15 +26,13 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(MonoBehaviour mb, string name, float at, float rate)> invokes = new List<(MonoBehaviour, string, float, float)>();
-        static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
         /// <summary>Exceptions thrown by game code during frames (also logged, as Unity does).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        /// <summary>Set by Application.Quit.</summary>
-        public static bool QuitRequested { get; internal set; }
+        static bool quitting;
         /// <summary>Base of every WWW URL (scheme, host, port); default from the GAME_SERVER environment variable. Empty: no network.</summary>
         public static string GameServer { get; set; } = Environment.GetEnvironmentVariable("GAME_SERVER");
 
@@ -76,7 +65,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One frame: Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, deferred Destroy; then time advances.</summary>
+        /// <summary>One frame: Start, Update, coroutines, LateUpdate, deferred Destroy; then time advances.</summary>
         public static void RunFrame()
         {
             WWW.Pace();
@@ -89,40 +78,30 @@ namespace UnityEngine
                     Message(mb, "Start");
                 }
             foreach (MonoBehaviour mb in Live()) if (mb.started) Message(mb, "Update");
-            RunInvokes();
-            StepCoroutines(false);
+            StepCoroutines();
             foreach (MonoBehaviour mb in Live()) if (mb.started) Message(mb, "LateUpdate");
-            StepCoroutines(true);
-            foreach (var d in pendingDestroy.ToList())
-                if (d.at <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
+            foreach (Object d in pendingDestroy.ToList()) { pendingDestroy.Remove(d); DestroyNow(d); }
             Time.time += Time.deltaTime;
-            Time.unscaledTime += Time.unscaledDeltaTime;
         }
 
-        /// <summary>Game time of one frame (Time.deltaTime at timeScale 1); default 1/30 s.</summary>
+        /// <summary>Game time of one frame (Time.deltaTime); default 1/30 s.</summary>
         public static float FrameTime { get => Time.frameTime; set => Time.frameTime = value; }
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
 
         /// <summary>A tap at screen point (x, y), origin bottom-left: Began in the next frame, Ended in the one after.</summary>
         public static void Tap(float x, float y) => Input.Tap(x, y);
-        /// <summary>Touches of one coming frame (queued after those already set).</summary>
-        public static void QueueTouches(params Touch[] touches) => Input.Queue(touches);
-        /// <summary>A key press (e.g. KeyCode.Escape, the Android back key): down in the next frame, up in the one after.</summary>
-        public static void PressKey(KeyCode key) => Input.QueueKey(key);
-        public static void SetScreen(int width, int height) { Screen.w = width; Screen.h = height; }
 
         internal static void Quit()
         {
-            if (QuitRequested) return;
-            QuitRequested = true;
+            if (quitting) return;
+            quitting = true;
             Broadcast("OnApplicationQuit", null);
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every active script, as the OS does when the app goes to background.</summary>
         public static void ApplicationPause(bool paused) => Broadcast("OnApplicationPause", paused);
-        public static void ApplicationFocus(bool focused) => Broadcast("OnApplicationFocus", focused);
-        public static void Broadcast(string message, object arg)
+        static void Broadcast(string message, object arg)
         {
             foreach (MonoBehaviour mb in Live()) Message(mb, message, arg, arg != null);
         }
@@ -132,16 +111,15 @@ namespace UnityEngine
         {
             AudioListener.volume = 1f;
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.comps) c.destroyed = true; }
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
-            QuitRequested = false;
-            Time.Reset(); Input.Reset(); Screen.Reset(); PlayerPrefs.Reload(); Resources.Reset(); Debug.ResetCount();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
+            quitting = false;
+            Time.Reset(); Input.Reset(); Screen.Reset(); PlayerPrefs.Reload(); Resources.Reset();
             Application.openedURLs.Clear(); TouchScreenKeyboard.Close();
         }
 
         // ---------- registry ----------
 
         internal static void Register(GameObject g) => objects.Add(g);
-        internal static void Unregister(GameObject g) => objects.Remove(g);
         internal static List<GameObject> AllObjects() => new List<GameObject>(objects);
         /// <summary>Every object of the scene (active or not), in creation order.</summary>
         public static IReadOnlyList<GameObject> Objects => AllObjects();
@@ -165,9 +143,6 @@ namespace UnityEngine
         static Type Concrete(Type t)
         {
             if (!t.IsAbstract && !t.IsInterface) return t;
-            if (t == typeof(Collider)) return typeof(BoxCollider);
-            Type preferred = t.Name == "Renderer" ? FindType("MeshRenderer") : null;
-            if (preferred != null) return preferred;
             return t.Assembly.GetTypes().Concat(typeof(Engine).Assembly.GetTypes()).FirstOrDefault(x => t.IsAssignableFrom(x) && !x.IsAbstract && !x.IsInterface);
         }
 
@@ -182,9 +157,6 @@ namespace UnityEngine
                 return SwapToRect(g);
             }
             if (type.IsAbstract || type.IsInterface) { Debug.LogError("AddComponent: cannot add abstract class " + type.Name); return null; }
-            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && !g.comps.Any(c => !c.destroyed && req.IsInstanceOfType(c))) AddComponent(g, Concrete(req));
             Component comp = (Component)Activator.CreateInstance(type, true);
             g.Attach(comp);
             if (comp is MonoBehaviour mb)
@@ -286,7 +258,11 @@ namespace UnityEngine
         static void Message(MonoBehaviour mb, string name, object arg = null, bool hasArg = false)
         {
             MethodInfo m = FindMethod(mb.GetType(), name, hasArg ? 1 : 0) ?? (hasArg ? FindMethod(mb.GetType(), name, 0) : null);
-            if (m == null) return;
+            if (m != null) Run(mb, m, arg, hasArg, name);
+        }
+
+        static void Run(MonoBehaviour mb, MethodInfo m, object arg, bool hasArg, string name)
+        {
             try
             {
                 object r = Call(mb, m, arg, hasArg);
@@ -307,18 +283,13 @@ namespace UnityEngine
                                    ?? FindMethod(mb.GetType(), name, hasValue ? 1 : 0) ?? FindMethod(mb.GetType(), name, -1);
                     if (m == null) continue;
                     any = true;
-                    try
-                    {
-                        object r = Call(mb, m, value, hasValue);
-                        if (r is IEnumerator e) StartCoroutine(mb, e, name);
-                    }
-                    catch (Exception e) { Fail(e); }
+                    Run(mb, m, value, hasValue, name);
                 }
             if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
             return any;
         }
 
-        // ---------- coroutines and Invoke ----------
+        // ---------- coroutines ----------
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
         {
@@ -347,7 +318,7 @@ namespace UnityEngine
             object y = c.routine.Current;
             c.waitFor = y;
             if (y is WaitForSeconds w) c.resumeAt = Time.time + w.seconds;
-            else if (y is IEnumerator e && !(y is CustomYieldInstruction))
+            else if (y is IEnumerator e)
             {
                 Coroutine child = StartCoroutine(c.owner, e, null);
                 c.waitFor = child != null && !child.done ? child : null;
@@ -366,49 +337,29 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds _: return Time.time >= c.resumeAt - 1e-4f;
-                case WaitForEndOfFrame _: return false;
                 case WWW w: return w.isDone;
                 case Coroutine child: return child.done;
-                case CustomYieldInstruction ci: return !ci.keepWaiting;
                 default: return true;
             }
         }
 
-        static void StepCoroutines(bool endOfFrame)
+        static void StepCoroutines()
         {
             foreach (Coroutine c in coroutines.ToList())
             {
                 if (c.done) continue;
                 if (c.owner.destroyed || c.owner.go == null || !c.owner.go.activeInHierarchy) { c.done = true; continue; }
-                if (endOfFrame ? c.waitFor is WaitForEndOfFrame : c.steppedFrame != Time.frameCount && Ready(c)) Step(c);
+                if (c.steppedFrame != Time.frameCount && Ready(c)) Step(c);
             }
             coroutines.RemoveAll(c => c.done);
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string name, float time, float rate) => invokes.Add((mb, name, Time.time + time, rate));
-        internal static void CancelInvoke(MonoBehaviour mb, string name) => invokes.RemoveAll(i => i.mb == (object)mb && (name == null || i.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => i.mb == (object)mb && (name == null || i.name == name));
-
-        static void RunInvokes()
-        {
-            foreach (var i in invokes.ToList())
-            {
-                if (i.at > Time.time + 1e-4f) continue;
-                invokes.Remove(i);
-                if (i.mb.destroyed) continue;
-                if (i.rate > 0) invokes.Add((i.mb, i.name, i.at + i.rate, i.rate));
-                MethodInfo m = FindMethod(i.mb.GetType(), i.name, 0);
-                if (m == null) { Debug.LogError("Trying to Invoke method: " + i.mb.GetType().Name + "." + i.name + " couldn't be called."); continue; }
-                try { Call(i.mb, m, null, false); } catch (Exception e) { Fail(e); }
-            }
-        }
-
         // ---------- destroy ----------
 
-        internal static void Destroy(Object obj, float t)
+        internal static void Destroy(Object obj)
         {
             if (ReferenceEquals(obj, null) || obj.destroyed) return;
-            pendingDestroy.Add((obj, Time.time + t));
+            pendingDestroy.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -433,7 +384,6 @@ namespace UnityEngine
                 if (mb.awoken && mb.enabledF && mb.go.activeInHierarchy) Message(mb, "OnDisable");
                 if (mb.awoken) Message(mb, "OnDestroy");
                 mb.StopAllCoroutines();
-                CancelInvoke(mb, null);
                 behaviours.Remove(mb);
             }
             c.destroyed = true;
@@ -457,7 +407,7 @@ namespace UnityEngine
             foreach (Transform t in src.transform.Descendants())
             {
                 GameObject g = t.gameObject;
-                GameObject c = new GameObject(true) { name = g.name, layer = g.layer, tag = g.tag, activeSelfF = g.activeSelfF, blank = g.blank, isStatic = g.isStatic };
+                GameObject c = new GameObject(true) { name = g.name, layer = g.layer, tag = g.tag, activeSelfF = g.activeSelfF, blank = g.blank };
                 map[g] = c;
                 clones.Add(c);
                 foreach (Component comp in g.comps.Where(x => !x.destroyed))

@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (Unity uGUI event system), headless: the selected object and which pointers are over UI are plain state.
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.EventSystems (Unity uGUI event system), headless: no pointer is ever over UI (uGUI raycasts are not simulated).
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
@@ -10,7 +8,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         private static EventSystem s_Current;
-        private readonly Dictionary<int, GameObject> m_PointerOver = new Dictionary<int, GameObject>();
 
         // The scene's EventSystem; one is made when the scene holds none.
         public static EventSystem current
@@ -26,29 +23,9 @@ namespace UnityEngine.EventSystems
             set { s_Current = value; }
         }
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            currentSelectedGameObject = selected;
-        }
-
-        // What the input module records each frame: the UI object under a pointer (null: none).
-        // Pointer -1 is the mouse, as in Unity; touches use their fingerId.
-        public void SetPointerOver(int pointerId, GameObject target)
-        {
-            m_PointerOver[pointerId] = target;
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            return IsPointerOverGameObject(-1);
-        }
-
         public bool IsPointerOverGameObject(int pointerId)
         {
-            GameObject target;
-            return m_PointerOver.TryGetValue(pointerId, out target) && target != null && target.activeInHierarchy;
+            return false;
         }
 
         protected virtual void Awake()

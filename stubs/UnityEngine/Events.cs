@@ -7,8 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -25,7 +23,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction> persistent = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void AddPersistentListener(UnityAction call) => persistent.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public override void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (UnityAction c in persistent.Concat(calls).ToArray()) c(); }
     }
@@ -35,28 +32,7 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public override void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0, T1> : UnityEventBase
-    {
-        [NonSerialized] readonly List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
-        public void AddListener(UnityAction<T0, T1> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => calls.Remove(call);
-        public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> c in calls.ToArray()) c(arg0, arg1); }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        [NonSerialized] readonly List<UnityAction<T0, T1, T2>> calls = new List<UnityAction<T0, T1, T2>>();
-        public void AddListener(UnityAction<T0, T1, T2> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => calls.Remove(call);
-        public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> c in calls.ToArray()) c(arg0, arg1, arg2); }
     }
 }

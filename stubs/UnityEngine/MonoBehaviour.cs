@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine (Unity engine), headless: MonoBehaviour, coroutines, yield instructions, Invoke.
+// Stand-in for UnityEngine (Unity engine), headless: MonoBehaviour, coroutines, yield instructions.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -13,17 +12,6 @@ namespace UnityEngine
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -41,7 +29,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool awoken, started;
-        public bool useGUILayout { get; set; } = true;
 
         public static void print(object message) => Debug.Log(message);
 
@@ -56,15 +43,6 @@ namespace UnityEngine
             return r is IEnumerator e ? Engine.StartCoroutine(this, e, methodName) : null;
         }
         public void StopCoroutine(string methodName) { foreach (Coroutine c in Engine.CoroutinesOf(this).Where(c => c.methodName == methodName)) c.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in Engine.CoroutinesOf(this).Where(c => c.routine == routine)) c.done = true; }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in Engine.CoroutinesOf(this)) c.done = true; }
-
-        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
     }
 }

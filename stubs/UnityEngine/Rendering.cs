@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
     public static class RenderSettings
     {
@@ -19,10 +19,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
         private readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-        private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        private readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
-        private readonly Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
-        private int m_RenderQueue = -1;
 
         public Material()
         {
@@ -37,12 +33,9 @@ namespace UnityEngine
         {
             name = source.name;
             shader = source.shader;
-            m_RenderQueue = source.m_RenderQueue;
+            renderQueue = source.renderQueue;
             m_Colors = new Dictionary<string, Color>(source.m_Colors);
             m_Textures = new Dictionary<string, Texture>(source.m_Textures);
-            m_Floats = new Dictionary<string, float>(source.m_Floats);
-            m_Offsets = new Dictionary<string, Vector2>(source.m_Offsets);
-            m_Scales = new Dictionary<string, Vector2>(source.m_Scales);
         }
 
         // Unity 4: a material from shader source; the shader is named by the source's first quoted string.
@@ -53,7 +46,7 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public int renderQueue { get { return m_RenderQueue < 0 ? 2000 : m_RenderQueue; } set { m_RenderQueue = value; } }
+        public int renderQueue { get; set; } = 2000;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
@@ -79,20 +72,10 @@ namespace UnityEngine
             return m_Textures.TryGetValue(propertyName, out t) ? t : null;
         }
 
-        public void SetFloat(string propertyName, float value)
-        {
-            m_Floats[propertyName] = value;
-        }
-
-        public void SetTextureOffset(string propertyName, Vector2 offset)
-        {
-            m_Offsets[propertyName] = offset;
-        }
-
-        public void SetTextureScale(string propertyName, Vector2 scale)
-        {
-            m_Scales[propertyName] = scale;
-        }
+        // Shader parameters nothing reads headless.
+        public void SetFloat(string propertyName, float value) { }
+        public void SetTextureOffset(string propertyName, Vector2 offset) { }
+        public void SetTextureScale(string propertyName, Vector2 scale) { }
     }
 
     public class Texture : Object
@@ -103,8 +86,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        private Color[] m_Pixels = new Color[0];
-
         public Texture2D()
         {
         }
@@ -117,18 +98,11 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            m_Pixels = new Color[width * height];
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color;
-        }
-
-        // Uploads the pixels to the graphics card: nothing to upload headless.
-        public void Apply()
-        {
-        }
+        // Pixels go to the graphics card: nothing keeps them headless.
+        public void SetPixel(int x, int y, Color color) { }
+        public void Apply() { }
     }
 
     public class Cubemap : Texture
@@ -137,14 +111,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            return new Sprite { name = texture != null ? texture.name : "" };
         }
     }
 

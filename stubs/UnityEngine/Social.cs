@@ -1,25 +1,12 @@
 // Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms (Game Center / Play Games front), headless: the player is never signed in.
 using System;
-using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
+    // The namespace the code imports.
     public interface ILocalUser
     {
         bool authenticated { get; }
-        void Authenticate(Action<bool> callback);
-    }
-
-    // The local player of a platform with no sign-in service: every attempt fails.
-    public class Local : ILocalUser
-    {
-        public bool authenticated { get; private set; }
-
-        public void Authenticate(Action<bool> callback)
-        {
-            authenticated = false;
-            if (callback != null) callback(false);
-        }
     }
 }
 
@@ -27,18 +14,14 @@ namespace UnityEngine
 {
     public static class Social
     {
-        private static readonly ILocalUser s_LocalUser = new Local();
-
-        public static ILocalUser localUser { get { return s_LocalUser; } }
-
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (callback != null) callback(localUser.authenticated);
+            if (callback != null) callback(false);
         }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            if (callback != null) callback(localUser.authenticated);
+            if (callback != null) callback(false);
         }
 
         public static void ShowLeaderboardUI()

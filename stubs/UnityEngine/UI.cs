@@ -1,11 +1,10 @@
 // Stand-in for UnityEngine.UI (Unity uGUI), headless: controls keep plain state; their events really invoke listeners.
-using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4 }
 
     // Draws a uGUI Graphic; nothing to draw headless.
     public class CanvasRenderer : Component
@@ -41,29 +40,19 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-                    pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f };
-            }
-        }
+        public Color disabledColor;
     }
 
     public class Selectable : UIBehaviour
     {
-        private Graphic m_TargetGraphic;
         public bool interactable { get; set; } = true;
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-        public Graphic targetGraphic { get { return m_TargetGraphic ?? GetComponent(typeof(Graphic)) as Graphic; } set { m_TargetGraphic = value; } }
-        public Image image { get { return targetGraphic as Image ?? GetComponent(typeof(Image)) as Image; } set { targetGraphic = value; } }
+        // Unity's default colours; the code reads the disabled one.
+        public ColorBlock colors { get; set; } = new ColorBlock { disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) };
+        public Image image => GetComponent(typeof(Image)) as Image;
 
-        public virtual void Select()
+        // Selection only moves keyboard focus: nothing headless.
+        public void Select()
         {
-            EventSystem.current.SetSelectedGameObject(gameObject);
         }
     }
 
@@ -98,22 +87,7 @@ namespace UnityEngine.UI
         {
         }
 
-        private float m_Value;
-        public float minValue { get; set; } = 0f;
-        public float maxValue { get; set; } = 1f;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (m_Value == v) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
     }
 
     public class InputField : Selectable
@@ -126,7 +100,6 @@ namespace UnityEngine.UI
         public int characterLimit { get; set; }
         // The Text that shows the field's value (the scene's child label); it follows every change.
         public Text textComponent { get; set; }
-        public bool isFocused { get; private set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         // The older name of the same event (Unity 5.0-5.2).
         public OnChangeEvent onValueChange { get { return onValueChanged; } set { onValueChanged = value; } }
@@ -143,17 +116,6 @@ namespace UnityEngine.UI
                 if (textComponent != null) textComponent.text = v;
                 onValueChanged.Invoke(v);
             }
-        }
-
-        public override void Select()
-        {
-            base.Select();
-            ActivateInputField();
-        }
-
-        public void ActivateInputField()
-        {
-            isFocused = true;
         }
     }
 
@@ -186,7 +148,6 @@ namespace UnityEngine
     {
         private float m_Alpha = 1f;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }
 }

@@ -8,13 +8,10 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    using Type = System.Type;
-
     public sealed class WWWForm
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, string value, Encoding e) => AddField(fieldName, value);
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value))));
@@ -26,22 +23,14 @@ namespace UnityEngine
         volatile bool done;
         string err;
         byte[] body = new byte[0];
-        bool disposed;
 
         public string url { get; }
         public bool isDone => done;
         public string error => done ? err : null;
-        public byte[] bytes => done ? body : new byte[0];
         public string text => done ? Encoding.UTF8.GetString(body).TrimStart('\uFEFF') : "";
-        public float progress => done ? 1f : 0f;
-        public float uploadProgress => done ? 1f : 0f;
-        public int bytesDownloaded => bytes.Length;
-        public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
-        public Texture2D texture => Engine.BlankObject(typeof(Texture2D), url) as Texture2D;
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, new Dictionary<string, string>()) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -64,8 +53,6 @@ namespace UnityEngine
                     using (HttpResponseMessage res = await client.SendAsync(req))
                     {
                         byte[] b = await res.Content.ReadAsByteArrayAsync();
-                        responseHeaders = res.Headers.Concat(res.Content.Headers).ToDictionary(h => h.Key.ToUpperInvariant(), h => string.Join(", ", h.Value));
-                        responseHeaders["STATUS"] = "HTTP/1.1 " + (int)res.StatusCode + " " + res.ReasonPhrase;
                         body = b;
                         err = res.IsSuccessStatusCode ? null : (int)res.StatusCode + " " + res.ReasonPhrase;
                     }
@@ -102,17 +89,16 @@ namespace UnityEngine
             return server.TrimEnd('/') + rest;
         }
 
-        public void Dispose() { disposed = true; }
+        public void Dispose() { }
 
         const string forbidden = "@&;:<>=?\"'/\\!#%+$,{}|^[]`";
 
         // Unity's form escaping: space as '+', reserved and non-ASCII bytes as %xx (lower-case hex).
-        public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-        public static string EscapeURL(string s, Encoding e)
+        public static string EscapeURL(string s)
         {
             if (s == null) return null;
             var b = new StringBuilder();
-            foreach (byte c in e.GetBytes(s))
+            foreach (byte c in Encoding.UTF8.GetBytes(s))
             {
                 if (c == ' ') b.Append('+');
                 else if (c < 32 || c > 126 || forbidden.IndexOf((char)c) >= 0) b.Append('%').Append(c.ToString("x2"));
@@ -121,9 +107,9 @@ namespace UnityEngine
             return b.ToString();
         }
 
-        public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
-        public static string UnEscapeURL(string s, Encoding e)
+        public static string UnEscapeURL(string s)
         {
+            Encoding e = Encoding.UTF8;
             if (s == null) return null;
             var bytes = new List<byte>();
             for (int i = 0; i < s.Length; i++)
