@@ -17,9 +17,9 @@ public class HeroWidgetServiceWrapper
     public GroupedListHeroWidget.ListEntryList CreateGroupedListListEntryList() { return new GroupedListHeroWidget.ListEntryList(); }
     public GroupedListHeroWidget.ListEntry CreateGroupedListListEntry() { return new GroupedListHeroWidget.ListEntry(); }
 
-    public object LastWidget { get; private set; }
+    private object widget;
 
-    public void UpdateWidget(object widget) { LastWidget = widget; }
+    public void UpdateWidget(object widget) { this.widget = widget; }
 }
 
 // The plugin passes these as Java objects; here GetAndroidJavaObject gives the object itself.
@@ -27,44 +27,42 @@ public class GroupedListHeroWidget
 {
     public enum VisualStyle { DEFAULT, HIGHLIGHTED }
 
-    public object Groups { get; private set; }
-    public void SetGroups(object groups) { Groups = groups; }
+    private object groups;
+    public void SetGroups(object groups) { this.groups = groups; }
     public object GetAndroidJavaObject() { return this; }
 
     public class GroupList
     {
-        public readonly List<Group> Items = new List<Group>();
-        public void Add(Group group) { Items.Add(group); }
+        private readonly List<Group> items = new List<Group>();
+        public void Add(Group group) { items.Add(group); }
         public object GetAndroidJavaObject() { return this; }
     }
 
     public class Group
     {
-        public string GroupName { get; private set; }
-        public object ListEntries { get; private set; }
-        public void SetGroupName(string name) { GroupName = name; }
-        public void SetListEntries(object entries) { ListEntries = entries; }
+        private string name;
+        private object entries;
+        public void SetGroupName(string name) { this.name = name; }
+        public void SetListEntries(object entries) { this.entries = entries; }
         public object GetAndroidJavaObject() { return this; }
     }
 
     public class ListEntryList
     {
-        public readonly List<ListEntry> Items = new List<ListEntry>();
-        public void Add(ListEntry entry) { Items.Add(entry); }
+        private readonly List<ListEntry> items = new List<ListEntry>();
+        public void Add(ListEntry entry) { items.Add(entry); }
         public object GetAndroidJavaObject() { return this; }
     }
 
     public class ListEntry
     {
-        public string ContentIntent { get; private set; }
-        public VisualStyle Style { get; private set; }
-        public string PrimaryText { get; private set; }
-        public string SecondaryText { get; private set; }
-        public readonly Dictionary<int, string> Icons = new Dictionary<int, string>();
-        public void SetContentIntent(string intent) { ContentIntent = intent; }
-        public void SetVisualStyle(VisualStyle style) { Style = style; }
-        public void SetPrimaryText(string text) { PrimaryText = text; }
-        public void SetSecondaryText(string text) { SecondaryText = text; }
-        public void SetIcon(int index, string url) { Icons[index] = url; }
+        private string intent, primaryText, secondaryText;
+        private VisualStyle style;
+        private readonly Dictionary<int, string> icons = new Dictionary<int, string>();
+        public void SetContentIntent(string intent) { this.intent = intent; }
+        public void SetVisualStyle(VisualStyle style) { this.style = style; }
+        public void SetPrimaryText(string text) { primaryText = text; }
+        public void SetSecondaryText(string text) { secondaryText = text; }
+        public void SetIcon(int index, string url) { icons[index] = url; }
     }
 }

@@ -9,7 +9,6 @@ namespace Boo.Lang
     {
         public abstract IEnumerator<T> GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-        public override string ToString() { return "generator(" + typeof(T) + ")"; }
     }
 
     // A state machine: MoveNext switches on _state; Yield/YieldDefault store the next state and the current value.

@@ -98,7 +98,7 @@ namespace GameServer
         }
 
         /// <summary>Query string fields, then form fields of a POST (a field in both takes the form's value).</summary>
-        public static Dictionary<string, string> ReadFields(HttpListenerRequest req)
+        private static Dictionary<string, string> ReadFields(HttpListenerRequest req)
         {
             var fields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             string query = req.Url.Query;
@@ -129,7 +129,7 @@ namespace GameServer
             return fields;
         }
 
-        public static void ParseUrlEncoded(string text, Dictionary<string, string> fields)
+        private static void ParseUrlEncoded(string text, Dictionary<string, string> fields)
         {
             foreach (string pair in text.Split('&'))
             {

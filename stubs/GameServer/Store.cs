@@ -22,13 +22,13 @@ namespace GameServer
         }
         public sealed class Clan
         {
-            public int Id, Icon; public string Name, Tag, Motto, Invite, CivID = ""; public bool Private; public DateTime Founded;
+            public int Id, Icon; public string Name, Tag, Motto, Invite; public bool Private; public DateTime Founded;
             public Player Admin; public List<Player> Members = new List<Player>(); public List<string[]> Chat = new List<string[]>();
             public int Trophies => Members.Sum(m => m.Trophies);
             public int Skulls => Members.Sum(m => m.Skulls);
         }
         public sealed class Civ { public string Id, Code, Name, Ruler; public long Stone, Gold, Deliveries; }
-        public sealed class StoneName { public int Id; public string Player, Name, Device; public DateTime When; }
+        public sealed class StoneName { public string Player, Name, Device; public DateTime When; }
         public sealed class Match { public int Id; public string Device, System, Mode, Name, Seed, Prefix, Action; }
 
         private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
@@ -41,7 +41,7 @@ namespace GameServer
         private readonly Random rng = new Random();
         private int nextClan = 1, nextChat = 1;
 
-        /// <summary>The tunes of Game.InitializeTune, in its order, with its defaults; SetTune.php changes one.</summary>
+        /// <summary>The tunes of Game.InitializeTune, in its order, with its defaults; SetTune changes one.</summary>
         private readonly List<KeyValuePair<string, float>> tunes = new List<KeyValuePair<string, float>>();
 
         public Store()
@@ -55,12 +55,20 @@ namespace GameServer
         }
 
         /// <summary>Registers a civilisation (what the companion civ game does) and returns its six-character link code.</summary>
-        public string AddCiv(string code, string name, string ruler)
+        public string AddCiv(string name, string ruler)
         {
-            code = string.IsNullOrEmpty(code) ? NewCode(6, c => civs.Any(v => v.Code == c)) : code.ToUpperInvariant();
-            civs.RemoveAll(v => v.Code == code);
-            civs.Add(new Civ { Id = (1000 + civs.Count + 1).ToString(), Code = code, Name = name ?? "", Ruler = ruler ?? "" });
+            string code = NewCode(6, c => civs.Any(v => v.Code == c));
+            civs.Add(new Civ { Id = (1000 + civs.Count + 1).ToString(), Code = code, Name = name, Ruler = ruler });
             return code;
+        }
+
+        /// <summary>Sets one tune checkUnlocks.php sends (what an operator would do); false for an unknown tune.</summary>
+        public bool SetTune(string name, float value)
+        {
+            int i = tunes.FindIndex(t => t.Key == name);
+            if (i < 0) return false;
+            tunes[i] = new KeyValuePair<string, float>(name, value);
+            return true;
         }
 
         /// <summary>Reply to one request for the file name of its path, or null for an unknown path.</summary>
@@ -68,10 +76,6 @@ namespace GameServer
         {
             string who = Get(f, "DeviceID") ?? Get(f, "uID") ?? Get(f, "tag") ?? Get(f, "");
             Player p = string.IsNullOrEmpty(who) ? null : Seen(who);
-            if (p == null && !string.IsNullOrEmpty(Get(f, "CivID")))
-            {
-                p = players.Values.FirstOrDefault(x => x.CivID == Get(f, "CivID"));
-            }
             if (p != null)
             {
                 if (!string.IsNullOrEmpty(Get(f, "PlayerName"))) p.Name = Get(f, "PlayerName");
@@ -90,8 +94,8 @@ namespace GameServer
                     return clan == null ? "-1:" + p.Secret : "1:" + YourCrew(clan, p) + ":" + p.Secret;
                 case "CrewAdvanceSubtractCost.php":
                     if (p == null) return "-1";
-                    if (Get(f, "SoloTrophies") != null) p.Trophies = Int(f, "SoloTrophies"); else p.Trophies += Int(f, "TrophiesEarned");
-                    if (Get(f, "SoloSkulls") != null) p.Skulls = Int(f, "SoloSkulls"); else p.Skulls += Int(f, "SkullsEarned");
+                    p.Trophies = Int(f, "SoloTrophies");
+                    p.Skulls = Int(f, "SoloSkulls");
                     return clan == null ? "-1" : YourCrew(clan, p);
                 case "CrewAdvance.php":
                     if (p == null) return "-1:";
@@ -160,11 +164,9 @@ namespace GameServer
                 case "CrewCivLink.php":
                     if (p == null || p.CivID == "") return "-1";
                     if (clan == null || clan.Id != Int(f, "CrewID")) return "-2";
-                    clan.CivID = p.CivID;
                     return "1";
                 case "LinkCrew.php":
                     if (p == null || clan == null || clan.Admin != p) return "-1";
-                    clan.CivID = Get(f, "CivID") ?? p.CivID;
                     return "1:" + YourCrew(clan, p);
                 case "CrewChatSend.php":
                     if (p == null || clan == null) return "-1";
@@ -210,7 +212,7 @@ namespace GameServer
                     int id = Int(f, "ResourceID");
                     if (p == null || id <= 0) return "0";
                     if (stones.TryGetValue(id, out StoneName s)) return "-1:" + Esc(s.Player) + ":" + Esc(s.Name) + ":" + Day(s.When);
-                    stones[id] = new StoneName { Id = id, Player = Get(f, "PlayerName") ?? p.Name, Name = Get(f, "ResourceName") ?? "", Device = p.Device, When = DateTime.UtcNow };
+                    stones[id] = new StoneName { Player = Get(f, "PlayerName") ?? p.Name, Name = Get(f, "ResourceName") ?? "", Device = p.Device, When = DateTime.UtcNow };
                     return "1";
                 }
                 case "GetResources.php":
@@ -345,17 +347,6 @@ namespace GameServer
                     Match pick = pool.FirstOrDefault(m => m.Id == Int(f, "OpponentDatabaseID")) ?? (pool.Count == 0 ? null : pool[rng.Next(pool.Count)]);
                     if (pick == null) return "";
                     return pick.Mode + "," + pick.Id + "," + Esc(pick.Name) + "," + pick.Seed + ",,,," + pick.Prefix + ",,,," + pick.Action;
-                }
-
-                // ----- stand-in controls (no caller in src/: what the companion civ game and an operator would do) -----
-                case "CivRegister.php":
-                    return AddCiv(Get(f, "code"), Get(f, "name"), Get(f, "ruler"));
-                case "SetTune.php":
-                {
-                    int i = tunes.FindIndex(t => t.Key == Get(f, "name"));
-                    if (i < 0 || !float.TryParse(Get(f, "value"), NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) return "0";
-                    tunes[i] = new KeyValuePair<string, float>(tunes[i].Key, v);
-                    return "1";
                 }
             }
             return null;

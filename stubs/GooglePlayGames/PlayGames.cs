@@ -16,8 +16,6 @@ namespace GooglePlayGames
         }
 
         public IRealTimeMultiplayerClient RealTime { get { return client; } }
-
-        public bool IsAuthenticated() { return client.IsAuthenticated(); }
     }
 }
 
@@ -26,8 +24,6 @@ namespace GooglePlayGames.BasicApi
     // The client used where the Play Games app is absent: not authenticated; a room cannot be set up.
     public class DummyClient : IRealTimeMultiplayerClient
     {
-        public bool IsAuthenticated() { return false; }
-
         public void CreateWithInvitationScreen(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener)
         {
             if (listener != null) listener.OnRoomConnected(false);
@@ -54,24 +50,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
     public interface RealTimeMultiplayerListener
     {
-        void OnRoomSetupProgress(float percent);
         void OnRoomConnected(bool success);
-        void OnLeftRoom();
-        void OnParticipantLeft(Participant participant);
-        void OnPeersConnected(string[] participantIds);
-        void OnPeersDisconnected(string[] participantIds);
-        void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data);
-    }
-
-    public class Participant
-    {
-        public string ParticipantId { get; private set; }
-        public string DisplayName { get; private set; }
-
-        public Participant(string participantId, string displayName)
-        {
-            ParticipantId = participantId;
-            DisplayName = displayName;
-        }
     }
 }

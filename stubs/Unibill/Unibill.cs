@@ -7,9 +7,9 @@ using System.Collections.Generic;
 using Unibill;
 using UnityEngine;
 
-public enum PurchaseType { Consumable, NonConsumable, Subscription }
+public enum PurchaseType { Consumable, NonConsumable }
 
-public enum UnibillState { SUCCESS, SUCCESS_WITH_ERRORS, CRITICAL_ERROR }
+public enum UnibillState { SUCCESS }
 
 public class ProductDefinition
 {
@@ -28,7 +28,7 @@ public class PurchasableItem
     public string Id { get; private set; }
     public PurchaseType PurchaseType { get; private set; }
     // Filled in by the store's product list; with no store there is no price to show.
-    public string localizedPriceString { get; internal set; }
+    public string localizedPriceString { get; private set; }
 
     internal PurchasableItem(string id, PurchaseType type)
     {
@@ -73,12 +73,12 @@ public static class Unibiller
         PurchasableItem item = GetPurchasableItemById(purchasableId);
         if (!ready || item == null)
         {
-            Fail(item, ready ? PurchaseFailureReason.ITEM_UNAVAILABLE : PurchaseFailureReason.BILLER_NOT_READY, purchasableId);
+            Fail(ready ? PurchaseFailureReason.ITEM_UNAVAILABLE : PurchaseFailureReason.BILLER_NOT_READY);
             return;
         }
         if (!NextPurchaseSucceeds)
         {
-            Fail(item, PurchaseFailureReason.PAYMENT_DECLINED, "No payment was made");
+            Fail(PurchaseFailureReason.PAYMENT_DECLINED);
             return;
         }
         NextPurchaseSucceeds = false;
@@ -99,9 +99,9 @@ public static class Unibiller
         Report(onTransactionsRestored, ready);
     }
 
-    private static void Fail(PurchasableItem item, PurchaseFailureReason reason, string message)
+    private static void Fail(PurchaseFailureReason reason)
     {
-        PurchaseFailedEvent failed = new PurchaseFailedEvent(item, reason, message);
+        PurchaseFailedEvent failed = new PurchaseFailedEvent(reason);
         Later(() => Report(onPurchaseFailed, failed));
     }
 
@@ -134,19 +134,15 @@ public static class Unibiller
 
 namespace Unibill
 {
-    public enum PurchaseFailureReason { ITEM_UNAVAILABLE, BILLER_NOT_READY, PAYMENT_DECLINED, USER_CANCELLED, UNKNOWN }
+    public enum PurchaseFailureReason { ITEM_UNAVAILABLE, BILLER_NOT_READY, PAYMENT_DECLINED, USER_CANCELLED }
 
     public class PurchaseFailedEvent
     {
-        public PurchasableItem PurchasedItem { get; private set; }
         public PurchaseFailureReason Reason { get; private set; }
-        public string Message { get; private set; }
 
-        public PurchaseFailedEvent(PurchasableItem item, PurchaseFailureReason reason, string message)
+        public PurchaseFailedEvent(PurchaseFailureReason reason)
         {
-            PurchasedItem = item;
             Reason = reason;
-            Message = message;
         }
     }
 }

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace UnityScript.Lang
 {
-    public class Array : IEnumerable
+    public class Array
     {
         private readonly List<object> items = new List<object>();
 
         public Array() { }
 
-        public Array(IEnumerable values)
+        private Array(IEnumerable values)
         {
             foreach (object v in values) items.Add(v);
         }
@@ -18,21 +18,9 @@ namespace UnityScript.Lang
         // A built-in array (e.g. string[] from Split) becomes a dynamic Array holding its elements.
         public static implicit operator Array(System.Array values) { return values == null ? null : new Array(values); }
 
-        public int length
-        {
-            get { return items.Count; }
-            set
-            {
-                if (value < items.Count) items.RemoveRange(value, items.Count - value);
-                while (items.Count < value) items.Add(null);
-            }
-        }
+        public int length { get { return items.Count; } }
 
-        public object this[int index]
-        {
-            get { return items[index]; }
-            set { items[index] = value; }
-        }
+        public object this[int index] { get { return items[index]; } }
 
         public void Add(object value) { items.Add(value); }
 
@@ -46,9 +34,5 @@ namespace UnityScript.Lang
             items.RemoveAt(0);
             return first;
         }
-
-        public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
-
-        public override string ToString() { return string.Join(",", items); }
     }
 }

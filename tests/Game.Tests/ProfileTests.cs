@@ -20,7 +20,7 @@ public class ProfileTests
     public void ATypedLinkCodeLinksTheCivAndShowsItsNameAShortOrUnknownCodeDoesNot()
     {
         using var run = new Run();
-        string code = Run.Server.State.AddCiv(null, "Zanthia", "Queen Ix");
+        string code = Run.Server.State.AddCiv("Zanthia", "Queen Ix");
         Game g = run.Start();
         g.paneSelect("profile");
         g.ShowCivLink();
@@ -47,7 +47,7 @@ public class ProfileTests
     public void ADeliverySendsTheStoneAndGoldAndZeroesThemTooLittleIsRefused()
     {
         using var run = new Run();
-        string code = Run.Server.State.AddCiv(null, "Brasslane", "Duke Oro");
+        string code = Run.Server.State.AddCiv("Brasslane", "Duke Oro");
         Game g = run.Start();
         Saver.Set("CivID", Run.Server.State.Answer("linkcode.php", new Dictionary<string, string> { ["code"] = code }).Split(',')[1]);
         Saver.Set("Stone", 49);
@@ -123,7 +123,7 @@ public class ProfileTests
     public void TuneValuesFromTheServerReplaceTheDefaults()
     {
         using var run = new Run();
-        Assert.Equal("1", Run.Server.State.Answer("SetTune.php", new Dictionary<string, string> { ["name"] = "TuneCritChance", ["value"] = "0.3" }));
+        Assert.True(Run.Server.State.SetTune("TuneCritChance", 0.3f));
         try
         {
             run.Start(frames: 1);
@@ -133,7 +133,7 @@ public class ProfileTests
         }
         finally
         {
-            Run.Server.State.Answer("SetTune.php", new Dictionary<string, string> { ["name"] = "TuneCritChance", ["value"] = "0.01" });
+            Run.Server.State.SetTune("TuneCritChance", 0.01f);
         }
     }
 
