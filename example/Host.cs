@@ -12,7 +12,7 @@ public static class Host
     public static GameObject Main;
 
     /// <summary>Creates the main object as the scene holds it and loads it; Start runs on the first frame.</summary>
-    public static GameObject Load()
+    public static void Load()
     {
         Engine.Reset();
         Main = Engine.CreateSceneObject("Main");
@@ -28,7 +28,6 @@ public static class Host
         Prefabs(game);
         Listeners(game);
         Galleries(game);
-        return Main;
     }
 
     // The scene's array lengths (the inspector's values): tools, conditions, upgrades, boosts, tabs, art and sounds.

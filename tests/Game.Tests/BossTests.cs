@@ -1,18 +1,12 @@
 // The boss battle at each new level (Game.18 BossSequence, Game.5's fight branch, Game.9 Died/DropIn/BossQuit),
 // driven as a player does: a scene button's message, taps at the boss's place on the screen, the popup's buttons.
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Run;
 
 public class BossTests
 {
-    static T F<T>(string name) => (T)typeof(Game).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).GetValue(Game.TheGame);
-
-    static void Do(string command) => Host.Command(command, TextWriter.Null);
-
     // Digs down as a player does, the top block of the shaft each tap, until the camera passes into the
     // next level and the boss comes. (The skip button drops the camera into the solid rock of the shaft,
     // and the barrier rule lifts it back into the level above.)
@@ -24,17 +18,13 @@ public class BossTests
             var shaft = Game.TargetDictionary.Keys.Where(k => Game.WithinRequiredArea(new Vector3(k.X, k.Y, k.Z))).ToList();
             if (shaft.Count == 0) { Engine.RunFrame(); continue; }
             VoxPos top = shaft.OrderByDescending(k => k.Y).First();
-            DigTests.TapBlock(top.X, top.Y, top.Z);
+            TapBlock(top.X, top.Y, top.Z);
         }
         Assert.True(F<bool>("AtBoss"));
         Assert.True(Run.Until(() => F<bool>("AllowBossAttack"), 400));
     }
 
-    static void TapBoss()
-    {
-        Vector3 p = Game.TheGame.GetComponent<Camera>().WorldToScreenPoint(Game.TheGame.Boss.transform.position);
-        Do("tap " + p.x + " " + p.y);
-    }
+    static void TapBoss() => TapAt(Game.TheGame.Boss.transform.position);
 
     static int Active(string name) => Engine.Objects.Count(o => o.activeInHierarchy && o.name == name);
 
@@ -42,7 +32,7 @@ public class BossTests
     public void ALevelChangeBringsTheBossTapsBeatItForRubiesAndAFossilThenTheNextLevelBringsAnother()
     {
         using var run = new Run();
-        Game g = DigTests.Fresh(run);
+        Game g = run.Start();
         NextLevelBoss();
         Assert.True(Saver.GetBoolean("InBossFight"));
         Assert.NotEqual("", Saver.Get("DestroyedBlockList"));
@@ -77,7 +67,7 @@ public class BossTests
     public void WhenTheTimeRunsOutThePlayerLosesAndGoesBackIntoTheLevelAboveThenTheBossComesAgain()
     {
         using var run = new Run();
-        Game g = DigTests.Fresh(run);
+        Game g = run.Start();
         NextLevelBoss();
         Assert.True(Run.Until(() => !F<bool>("AtBoss"), 1000));
         // Died: 30% of the way from the top of level 0 (y 6) to the bottom of level 1 (y -5).
@@ -100,19 +90,15 @@ public class BossTests
     public void GivingUpAsksFirstNoKeepsTheFightYesLosesIt()
     {
         using var run = new Run();
-        Game g = DigTests.Fresh(run);
+        Game g = run.Start();
         NextLevelBoss();
         Do("send BossQuit");
         Assert.Contains("give up on this boss", Run.Screen());
-        Do("frames 40");
-        Do("click PopupTwo2");
-        Do("frames 30");
+        Do("frames 40", "click PopupTwo2", "frames 30");
         Assert.True(F<bool>("AtBoss"));
         Assert.InRange(F<float>("BossCount"), 1, 29);
 
-        Do("send BossQuit");
-        Do("frames 40");
-        Do("click PopupTwo1");
+        Do("send BossQuit", "frames 40", "click PopupTwo1");
         Assert.True(Run.Until(() => !F<bool>("AtBoss"), 200));
         Assert.Equal(1, F<int>("PreviousLevel"));
         Assert.Empty(Engine.Exceptions);

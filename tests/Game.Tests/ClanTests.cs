@@ -1,19 +1,12 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Run;
 
 public class ClanTests
 {
-    static void Do(params string[] lines)
-    {
-        foreach (string line in lines) Host.Command(line, TextWriter.Null);
-    }
-
     static int Count(string text) => Run.Screen().Split('\n').Count(l => l.Contains(text));
 
     // A player with a name and stone enough for the clan unlock (250) and a new clan (50), on the clan pane;
@@ -46,16 +39,8 @@ public class ClanTests
 
     static void JoinRow(Game g, int row)
     {
-        var rows = (GameObject[])typeof(Game).GetField("JoinCrewRows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g);
-        rows[row].transform.Find("PurchaseButtonPositive").GetComponent<Button>().onClick.Invoke();
+        F<GameObject[]>("JoinCrewRows")[row].transform.Find("PurchaseButtonPositive").GetComponent<Button>().onClick.Invoke();
         Assert.True(Run.Until(() => g.CrewInMenu.activeSelf));
-    }
-
-    static string Ask(string file, params string[] pairs)
-    {
-        var f = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        for (int i = 0; i < pairs.Length; i += 2) f[pairs[i]] = pairs[i + 1];
-        return Run.Server.State.Answer(file, f);
     }
 
     [Fact]
@@ -151,8 +136,7 @@ public class ClanTests
         for (int i = 0; i < 8; i++)
             Ask("CrewCreate.php", "DeviceID", "row-bot" + i + Guid.NewGuid(), "PlayerName", "Bot", "CrewName", "Row%20" + Guid.NewGuid().ToString("N").Substring(0, 8), "CrewTag", "R" + Guid.NewGuid().ToString("N").Substring(0, 4));
         Game g = Player(run, "Di");
-        var rows = (GameObject[])typeof(Game).GetField("JoinCrewRows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g);
-        string sixth = rows[5].transform.Find("PurchaseCenter/PurchaseCenterValue").GetComponent<Text>().text;
+        string sixth = F<GameObject[]>("JoinCrewRows")[5].transform.Find("PurchaseCenter/PurchaseCenterValue").GetComponent<Text>().text;
         JoinRow(g, 5);
         Assert.Contains("MyCrewName: " + sixth, Run.Screen());
     }

@@ -1,42 +1,14 @@
-using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Run;
 
 public class DigTests
 {
-    // Starts the game as a new process would: no pickups left over from an earlier run in this one.
-    public static Game Fresh(Run run, string player = "one")
-    {
-        Game.Pickups = null;
-        return run.Start(player);
-    }
-
-    // A tap where the camera shows the point, as a player's finger lands on it.
-    public static void TapAt(Vector3 world)
-    {
-        Vector3 s = Game.TheGame.GetComponent<Camera>().WorldToScreenPoint(world);
-        Host.Command("tap " + s.x + " " + s.y, TextWriter.Null);
-    }
-
-    // The top face of the block at x, y, z.
-    public static void TapBlock(int x, int y, int z) => TapAt(new Vector3(x, y + 0.5f, z));
-
-    public static bool Has(int x, int y, int z) => Game.TargetDictionary.ContainsKey(new VoxPos(x, y, z));
-
-    // Lets the dropped pickups land, then taps each one.
-    public static void CollectPickups()
-    {
-        Engine.RunFrames(60);
-        foreach (GameObject pickup in Game.Pickups.Where(p => p.activeSelf).ToList()) TapAt(pickup.transform.position);
-        Engine.RunFrames(5);
-    }
-
     [Fact]
     public void TapsBreakBlocksThePickupsRaiseTheCountersTheCameraGoesDeeperAndARestartKeepsThemGone()
     {
         using var run = new Run();
-        Game g = Fresh(run);
+        Game g = run.Start();
         Engine.RunFrames(60);
         Assert.Equal("+2.0m", g.TapDepth.text);
 
@@ -44,12 +16,14 @@ public class DigTests
         TapBlock(0, -1, 0);                                   // the surface row breaks at one tap
         Assert.False(Has(0, -1, 0));
         Assert.Contains("0,-1,0", Saver.Get("DestroyedBlockList"));
+        Assert.Contains("Plus0:", Run.Screen());
         CollectPickups();
         int stone = (int)Mathf.Ceil(Game.TypeDictionary[type].Toughness / Menus.Tune("TuneToughnessScalar"));
         Assert.Equal(stone, Saver.GetInt("Stone"));
         Assert.Equal(stone.ToString(), g.TapStoneValue.text);
 
         TapBlock(1, -1, 0);
+        Assert.Contains("Plus1:", Run.Screen());            // each tap takes the next damage label
         CollectPickups();
         Assert.Equal(-3, Game.TargetDictionary[new VoxPos(1, -2, 0)].TypeIndex);   // the first ruby lies under it
         for (int i = 0; i < 3; i++) TapBlock(1, -2, 0);
@@ -67,7 +41,7 @@ public class DigTests
         Assert.Empty(Engine.Exceptions);
 
         int stoneBefore = Saver.GetInt("Stone");
-        Fresh(run);
+        run.Start();
         Assert.False(Has(0, -1, 0));
         Assert.False(Has(1, -2, 0));
         Assert.True(Has(0, -2, 0));
@@ -79,10 +53,10 @@ public class DigTests
     public void ATapOnEmptySpaceDoesNothing()
     {
         using var run = new Run();
-        Game g = Fresh(run);
+        Game g = run.Start();
         Engine.RunFrames(60);
         int blocks = Game.TargetDictionary.Count;
-        Host.Command("tap 1 1", TextWriter.Null);             // past the edge of the dig
+        Do("tap 1 1");             // past the edge of the dig
         Engine.RunFrames(30);
         Assert.Equal(blocks, Game.TargetDictionary.Count);
         Assert.Equal("", Saver.Get("DestroyedBlockList"));
@@ -91,23 +65,10 @@ public class DigTests
     }
 
     [Fact]
-    public void EachTapTakesTheNextDamageLabel()
-    {
-        using var run = new Run();
-        Fresh(run);
-        Engine.RunFrames(60);
-        TapBlock(0, -1, 0);
-        TapBlock(1, -1, 0);
-        string screen = Run.Screen();
-        Assert.Contains("Plus0:", screen);
-        Assert.Contains("Plus1:", screen);
-    }
-
-    [Fact]
     public void AHitThatLeavesASpecialBlockStandingRecoloursIt()
     {
         using var run = new Run();
-        Game g = Fresh(run);
+        Game g = run.Start();
         Engine.RunFrames(60);
         TapBlock(0, -1, 0);
         CollectPickups();

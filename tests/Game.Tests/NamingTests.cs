@@ -1,17 +1,9 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static Run;
 
 public class NamingTests
 {
-    // Typed commands as a player gives them to the example; returns what they print.
-    static string Do(params string[] lines)
-    {
-        var output = new StringWriter();
-        foreach (string line in lines) Host.Command(line, output);
-        return output.ToString();
-    }
-
     // The first launch's welcome popup through both names, from typed input; the button waits out each popup's delay.
     static void NameBoth(string ruler, string civ)
     {

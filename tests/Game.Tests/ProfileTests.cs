@@ -1,21 +1,11 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static Run;
 
 public class ProfileTests
 {
-    static string Type(InputField field, string text) { field.text = text; Engine.RunFrame(); return field.text; }
-
-    static bool Click(Button button)
-    {
-        if (!button.interactable) return false;
-        button.onClick.Invoke();
-        Engine.RunFrame();
-        return true;
-    }
-
     [Fact]
     public void ATypedLinkCodeLinksTheCivAndShowsItsNameAShortOrUnknownCodeDoesNot()
     {
@@ -25,16 +15,17 @@ public class ProfileTests
         g.paneSelect("profile");
         g.ShowCivLink();
 
-        Type(g.CivLinkInput, code.Substring(0, 5).ToLower());
-        Assert.False(Click(g.CivLinkButton));
+        Do("type CivLinkInput " + code.Substring(0, 5).ToLower());
+        Assert.Contains("not interactable", Do("click CivLinkButton"));
 
-        Type(g.CivLinkInput, "QQQQQ9");
-        Assert.True(Click(g.CivLinkButton));
+        Do("type CivLinkInput QQQQQ9");
+        Assert.Equal("", Do("click CivLinkButton"));
         Assert.True(Run.Until(() => Run.Screen().Contains("Please check the code and try again.")));
         Assert.Equal("", Saver.Get("CivID"));
 
-        Assert.Equal(code, Type(g.CivLinkInput, code.ToLower()));
-        Assert.True(Click(g.CivLinkButton));
+        Do("type CivLinkInput " + code.ToLower());
+        Assert.Equal(code, g.CivLinkInput.text);
+        Assert.Equal("", Do("click CivLinkButton"));
         Assert.True(Run.Until(() => Saver.Get("CivID") != ""));
         Assert.Equal("Zanthia", Saver.Get("CivName"));
         Assert.False(g.CivLinkMenu.activeSelf);
@@ -49,15 +40,15 @@ public class ProfileTests
         using var run = new Run();
         string code = Run.Server.State.AddCiv(null, "Brasslane", "Duke Oro");
         Game g = run.Start();
-        Saver.Set("CivID", Run.Server.State.Answer("linkcode.php", new Dictionary<string, string> { ["code"] = code }).Split(',')[1]);
+        Saver.Set("CivID", Ask("linkcode.php", "code", code).Split(',')[1]);
         Saver.Set("Stone", 49);
         g.paneSelect("profile");
-        Assert.True(Click(g.ProfileCivDeliverButton));
+        Assert.Equal("", Do("click ProfileCivDeliverButton"));
         Assert.Contains("You must have at least 1 gold or 50 stone", Run.Screen());
 
         Saver.Set("Stone", 120);
         Saver.Set("GoldStored", 3);
-        Assert.True(Click(g.ProfileCivDeliverButton));
+        Assert.Equal("", Do("click ProfileCivDeliverButton"));
         Assert.True(Run.Until(() => Saver.Get("CivSummary") != ""));
         Assert.Equal("Brasslane: 120 stone, 3 gold, 1 deliveries", Saver.Get("CivSummary"));
         Assert.Contains("Your delivery was added to Brasslane", Run.Screen());
@@ -73,8 +64,7 @@ public class ProfileTests
         using var run = new Run();
         for (int i = 0; i < 7; i++)
         {
-            Run.Server.State.Answer("Soards.php", new Dictionary<string, string>
-            { ["uID"] = "rival" + i, ["tag"] = "Rival" + i, ["game"] = App.SystemName, ["cat"] = "2", ["score"] = (100 + i).ToString() });
+            Ask("Soards.php", "uID", "rival" + i, "tag", "Rival" + i, "game", App.SystemName, "cat", "2", "score", (100 + i).ToString());
         }
         run.Start();
         Menus.HighScore("boardDepth", 42);
@@ -91,7 +81,7 @@ public class ProfileTests
             typeof(Menus).GetField("Boards" + name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Menus.Menu, texts[name]);
         }
         Menus.CurrentBoard = 1;
-        Assert.True(Run.Until(() => Run.Server.State.Answer("Boards.php", new Dictionary<string, string> { ["game"] = App.SystemName, ["cat"] = "2" }).Contains("-42")));
+        Assert.True(Run.Until(() => Ask("Boards.php", "game", App.SystemName, "cat", "2").Contains("-42")));
         Menus.Menu.LeaderboardsSetup();
         Assert.True(Run.Until(() => texts["RightName"].text != ""));
         Assert.StartsWith("Rival6\nRival5", texts["LeftName"].text);
@@ -123,7 +113,7 @@ public class ProfileTests
     public void TuneValuesFromTheServerReplaceTheDefaults()
     {
         using var run = new Run();
-        Assert.Equal("1", Run.Server.State.Answer("SetTune.php", new Dictionary<string, string> { ["name"] = "TuneCritChance", ["value"] = "0.3" }));
+        Assert.Equal("1", Ask("SetTune.php", "name", "TuneCritChance", "value", "0.3"));
         try
         {
             run.Start(frames: 1);
@@ -133,7 +123,7 @@ public class ProfileTests
         }
         finally
         {
-            Run.Server.State.Answer("SetTune.php", new Dictionary<string, string> { ["name"] = "TuneCritChance", ["value"] = "0.01" });
+            Ask("SetTune.php", "name", "TuneCritChance", "value", "0.01");
         }
     }
 

@@ -1,31 +1,20 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Run;
 
 public class RaidTests
 {
-    // A server of the test's own, so Raid.php can draw no opponent but the ones the test makes.
+    // A server of the test's own in place of Run's, so Raid.php can draw no opponent but the ones the test makes.
     sealed class OwnServer : IDisposable
     {
         readonly GameServer.Server server = new GameServer.Server();
-        readonly string url;
-        public OwnServer() { url = "http://127.0.0.1:" + server.Start(0); }
+        public OwnServer() { Engine.GameServer = "http://127.0.0.1:" + server.Start(0); }
         public void Dispose() => server.Stop();
-
-        // Host.Load resets the engine, GameServer too: it is set again before the first frame.
-        public void Start(Run run, string player)
-        {
-            run.Start(player, 0);
-            Engine.GameServer = url;
-            Engine.RunFrames(5);
-        }
     }
-
-    static void Do(string line) => Host.Command(line, TextWriter.Null);
 
     static string Shown(string name) =>
         Run.Screen().Split('\n').Select(l => l.TrimEnd('\r')).LastOrDefault(l => l.StartsWith(name + ": "))?.Substring(name.Length + 2);
@@ -33,29 +22,25 @@ public class RaidTests
     // A player makes a clan with the game's own create form; the server's crew text gives CrewID.
     static void MakeClan(string tag)
     {
-        Do("send paneSelect crew");
-        Do("type CreateCrewName Clan" + tag + Guid.NewGuid().ToString("N").Substring(0, 6));
-        Do("type CreateCrewTag " + tag);
-        Do("send CrewCreateButtonEvent");
+        Do("send paneSelect crew", "type CreateCrewName Clan" + tag, "type CreateCrewTag " + tag, "send CrewCreateButtonEvent");
         Assert.True(Run.Until(() => Saver.GetInt("CrewID") != 0));
     }
 
     // The rival: a player in another clan, known to the server by name.
-    static string Rival(Run run, OwnServer own)
+    static string Rival(Run run)
     {
-        own.Start(run, "rival");
+        run.Start("rival");
         MakeClan("RIV");
         return Menus.PlayerName;
     }
 
     // Me: in a clan, oil bought with the stone it costs.
-    static void Me(Run run, OwnServer own)
+    static void Me(Run run)
     {
-        own.Start(run, "me");
-        MakeClan("ME" + (char)('A' + new System.Random().Next(26)));
+        run.Start("me");
+        MakeClan("MEX");
         Saver.Set("Stone", 1000);
-        Do("send paneSelect conquest");
-        Do("send GainedOilUpgrade");
+        Do("send paneSelect conquest", "send GainedOilUpgrade");
     }
 
     [Fact]
@@ -63,8 +48,8 @@ public class RaidTests
     {
         using var run = new Run();
         using var own = new OwnServer();
-        string rival = Rival(run, own);
-        Me(run, own);
+        string rival = Rival(run);
+        Me(run);
 
         Do("send RaidButtonEvent");
         Assert.True(Run.Until(() => Saver.GetBoolean("RaidInProgress")));
@@ -105,14 +90,14 @@ public class RaidTests
     {
         using var run = new Run();
         using var own = new OwnServer();
-        Me(run, own);
+        Me(run);
         Do("send RaidButtonEvent");
         Assert.True(Run.Until(() => Shown("PopupText") == "MatchmakingFailed"));
         Assert.False(Saver.GetBoolean("RaidInProgress"));
         Assert.Equal("", Saver.Get("LastRaidTime"));
 
-        Rival(run, own);
-        own.Start(run, "me");
+        Rival(run);
+        run.Start("me");
         Do("send RaidButtonEvent");
         Assert.True(Run.Until(() => Saver.GetBoolean("RaidInProgress")));
         Assert.Equal(1, Saver.GetInt("boardRaids"));
@@ -126,14 +111,14 @@ public class RaidTests
     {
         using var run = new Run();
         using var own = new OwnServer();
-        Rival(run, own);
-        Me(run, own);
+        Rival(run);
+        Me(run);
         Saver.Set("Skulls", 20);
         Do("send RaidButtonEvent");
         Assert.True(Run.Until(() => Saver.GetBoolean("RaidInProgress")));
         Engine.RunFrames(90);
 
-        own.Start(run, "me");
+        run.Start("me");
         int left = Saver.GetInt("RaidRemaining"), progress = Math.Min(Saver.GetInt("RaidProgress"), 0);
         Assert.InRange(left, 20, 29);
         Assert.False(Saver.GetBoolean("RaidInProgress"));
@@ -145,8 +130,8 @@ public class RaidTests
     {
         using var run = new Run();
         using var own = new OwnServer();
-        string rival = Rival(run, own);
-        Me(run, own);
+        string rival = Rival(run);
+        Me(run);
         Engine.RunFrames(45 * 30);
         Assert.True(Run.Until(() => Saver.Get("NextRaidData") != ""));
         Assert.Equal(rival, Regex.Split(Saver.Get("NextRaidData"), "`")[1]);
@@ -156,7 +141,7 @@ public class RaidTests
         Saver.Set("Skulls", 20);
         Saver.Set("NextRaidTime", DateTime.Now.AddMinutes(-5).ToString());
         Saver.Save();
-        own.Start(run, "me");
+        run.Start("me");
         Assert.True(Run.Until(() => Saver.GetInt("OilLosses") == 1, 60));
         Assert.EndsWith(rival + "!", Shown("PopupText"));
         Assert.Equal("DEFEAT", Shown("PlunderTitle"));

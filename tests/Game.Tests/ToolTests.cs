@@ -1,31 +1,28 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static DigTests;
+using static Run;
 
 public class ToolTests
 {
-    static void Send(string command) => Host.Command("send " + command, TextWriter.Null);
-
     [Fact]
     public void BuyingTheNextConditionWithEnoughRubiesRaisesThePowerShownAndTheDamageOfATap()
     {
         using var run = new Run();
-        Game g = Fresh(run);
+        Game g = run.Start();
         Engine.RunFrames(60);
         Saver.Set("Currency", 20);                           // rubies the player has gathered
-        Send("paneSelect population");
-        Send("ToolConditionPressed 1");
+        Do("send paneSelect population");
+        Do("send ToolConditionPressed 1");
         int cost = g.CalculateToolUpgradeCost(0, 0, 1);
         Assert.Contains("ToolUpgradeCost: -" + cost, Run.Screen());
-        Send("ToolUnlock");
+        Do("send ToolUnlock");
         Assert.Equal(20 - cost, Saver.GetInt("Currency"));
         Assert.Equal(1, Saver.GetInt("ToolCondition00"));
         Assert.Equal(g.ToolPower(0, 0, 1).ToString("F1"), g.ToolPowerTotal.text);
         Assert.True(g.ToolPower(0, 0, 1) > 1);
 
-        Send("paneSelect tap");
+        Do("send paneSelect tap");
         TapBlock(0, -1, 0);
         CollectPickups();
         TapBlock(0, -2, 0);                                  // plain stone, toughness 2.2: one tap of the better tool breaks it
@@ -37,19 +34,19 @@ public class ToolTests
     public void WithoutEnoughRubiesThePopupLeadsToTradeAndNothingIsCharged()
     {
         using var run = new Run();
-        Game g = Fresh(run);
+        Game g = run.Start();
         Engine.RunFrames(60);
         Saver.Set("Currency", 5);
-        Send("paneSelect population");
-        Send("ToolConditionPressed 1");
-        Send("ToolUnlock");
+        Do("send paneSelect population");
+        Do("send ToolConditionPressed 1");
+        Do("send ToolUnlock");
         Assert.Contains("PopupText: Not enough Rubies.", Run.Screen());
         Assert.Equal(5, Saver.GetInt("Currency"));
         Assert.Equal(0, Saver.GetInt("ToolCondition00"));
-        Host.Command("click PopupTwo1", TextWriter.Null);   // YES: get more rubies
+        Do("click PopupTwo1");   // YES: get more rubies
         Assert.True(g.TradePane.activeSelf);
 
-        Send("paneSelect tap");
+        Do("send paneSelect tap");
         TapBlock(0, -1, 0);
         CollectPickups();
         TapBlock(0, -2, 0);                                  // the first shovel leaves it standing
@@ -60,10 +57,10 @@ public class ToolTests
     public void ABoostSpendsOneAndDoublesEachTapForFifteenSeconds()
     {
         using var run = new Run();
-        Game g = Fresh(run);
+        Game g = run.Start();
         Engine.RunFrames(60);
         Saver.Set("Boosts2", 1);
-        Send("Powerup 2");
+        Do("send Powerup 2");
         Assert.Equal(0, Saver.GetInt("Boosts2"));
         TapBlock(0, -1, 0);
         Assert.Contains("Plus0: 2.0", Run.Screen());        // smash: power 1 times 2
@@ -81,7 +78,7 @@ public class ToolTests
     public void APickedUpBoostShowsOnItsButtonAtOnce()
     {
         using var run = new Run();
-        Game g = Fresh(run);
+        Game g = run.Start();
         Engine.RunFrames(60);
         g.ResourceSetup(-8);                                 // a boost block on the surface
         Game.TargetDictionary[new VoxPos(0, -1, 0)].TypeIndex = -8;
@@ -97,14 +94,14 @@ public class ToolTests
     public void TheBoostsTabShowsItsRowsAndTheToolsTabHidesThem()
     {
         using var run = new Run();
-        Game g = Fresh(run);
+        Game g = run.Start();
         Engine.RunFrames(30);
-        Send("paneSelect population");
-        Send("ChangeToolCategory 1");
+        Do("send paneSelect population");
+        Do("send ChangeToolCategory 1");
         Assert.True(g.ToolBoostsMenu.activeInHierarchy);
         Assert.False(g.ToolToolsMenu.activeSelf);
         Assert.Equal(5, g.ToolBoostsMenu.transform.Cast<Transform>().Count(r => r.gameObject.activeInHierarchy));
-        Send("ChangeToolCategory 0");
+        Do("send ChangeToolCategory 0");
         Assert.False(g.ToolBoostsMenu.activeSelf);
         Assert.True(g.ToolToolsMenu.activeSelf);
     }

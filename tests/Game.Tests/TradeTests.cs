@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Run;
 
 public class TradeTests
 {
@@ -63,7 +64,7 @@ public class TradeTests
         using var run = new Run();
         Game g = run.Start();
         Saver.Set("Stone", 150);
-        Host.Command("send GainedTradeUpgrade", System.IO.TextWriter.Null);
+        Do("send GainedTradeUpgrade");
         Assert.Equal(50, Saver.GetInt("Stone"));
         Assert.True(Saver.GetBoolean("UnlockedTrade"));
         Assert.False(g.TradeRow.activeSelf);
