@@ -36,8 +36,8 @@ namespace Unity.Lang
 
         static void RGBToHSV(Color C, out float H, out float S, out float V)
         {
-            float Max = Mathf.Max(C.r, C.g, C.b);
-            float Min = Mathf.Min(C.r, C.g, C.b);
+            float Max = Mathf.Max(C.r, Mathf.Max(C.g, C.b));
+            float Min = Mathf.Min(C.r, Mathf.Min(C.g, C.b));
             float Delta = Max - Min;
             V = Max;
             S = Max > 0 ? Delta / Max : 0;

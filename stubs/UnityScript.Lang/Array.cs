@@ -4,9 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityScript.Lang
 {
-    public class Array
+    public class Array : IEnumerable
     {
         private readonly List<object> items = new List<object>();
+
+        public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 
         public Array() { }
 
