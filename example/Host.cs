@@ -68,8 +68,18 @@ public static class Host
         // The video chest (26) waits hidden in front of the camera until a watched video brings it out.
         game.VideoChest.SetParent(Main.transform); game.VideoChest.localPosition = new Vector3(0, 0, 2);
         game.VideoChest.gameObject.layer = 26; game.VideoChest.gameObject.AddComponent<BoxCollider>(); game.VideoChest.gameObject.SetActive(false);
-        // The trade unlock row's cost label (GainedTradeUpgrade reads the cost from it).
-        game.TradeRow.transform.Find("PurchaseCenter/Requirements/Amount0").GetComponent<Text>().text = "100";
+        // The unlock rows: the cost label (GainedTradeUpgrade reads the trade cost from it; the others are rewritten after
+        // their first check), the cost icon (UpdatePurchaseRow tells stone from rubies by it) and the button's persistent listener.
+        var unlocks = new (GameObject row, string cost, Sprite icon, UnityEngine.Events.UnityAction gained)[] {
+            (game.StatueRow, "-5000", game.StoneSprite, game.GainedStatueUpgrade), (game.CrewRow, "-250", game.StoneSprite, game.GainedCrewUpgrade),
+            (game.OilRow, "-1000", game.StoneSprite, game.GainedOilUpgrade), (game.TradeRow, "100", game.StoneSprite, game.GainedTradeUpgrade),
+            (game.StoneSculptorRow, "-1", game.RubySprite, game.AddSculptor) };
+        foreach (var (row, cost, icon, gained) in unlocks)
+        {
+            row.transform.Find("PurchaseCenter/Requirements/Amount0").GetComponent<Text>().text = cost;
+            row.transform.Find("PurchaseCenter/Requirements/Image0").GetComponent<Image>().sprite = icon;
+            row.transform.Find("PurchaseButtonPositive").GetComponent<Button>().onClick.AddPersistentListener(gained);
+        }
         for (int i = 0; i < 10; i++) game.PlusesMenu.transform.Find("Plus" + i);   // the floating "+N" labels under PlusesMenu
         game.Boss.layer = 30; game.Boss.AddComponent<BoxCollider>(); game.Boss.SetActive(false);   // hidden until a fight
         // The popup is one in the scene: Game's popup button and text are the Menus popup's (MainCanvas/Popup); the name entry shows in its label.

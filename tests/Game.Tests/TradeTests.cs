@@ -63,8 +63,12 @@ public class TradeTests
     {
         using var run = new Run();
         Game g = run.Start();
+        Saver.Set("Stone", 99);
+        Engine.RunFrames(31);
+        Assert.False(g.Rows["TradeRow"].PurchaseButtonP.interactable);
         Saver.Set("Stone", 150);
-        Do("send GainedTradeUpgrade");
+        Engine.RunFrames(31);
+        Press(g, "TradeRow");
         Assert.Equal(50, Saver.GetInt("Stone"));
         Assert.True(Saver.GetBoolean("UnlockedTrade"));
         Assert.False(g.TradeRow.activeSelf);
