@@ -20,6 +20,7 @@ public static class Host
         Main.AddComponent<AudioListener>();
         Game game = Main.AddComponent<Game>();
         Menus menus = Main.AddComponent<Menus>();
+        Main.AddComponent<Splash>();   // the start-up time check
         // The canvas holds the loading screen, which InitializeLoading looks for by name (MenuParentExists) before using it.
         menus.MainCanvas = (GameObject)Engine.BlankObject(typeof(GameObject), "MainCanvas");
         menus.MainCanvas.transform.Find("Loading");

@@ -143,30 +143,29 @@ public class ProfileTests
     }
 
     [Fact]
-    public void OnResumeTheServerTimeIsTakenAndAFailedCheckSwitchesToOffline()
+    public void AStartVerifiesTheTimeAResumeAsksAgainAndAFailedCheckSwitchesToOffline()
     {
         using var run = new Run();
         run.Start();
+        Assert.True(Run.Until(() => Splash.Verified));
+        Assert.InRange((Game.NowTime() - System.DateTime.UtcNow).TotalSeconds, -5, 5);
         Engine.FrameTime = 3f;
         Engine.RunFrames(25);
         Engine.FrameTime = 1f / 30f;
         Menus.ServerTimeSynced = false;
         Engine.ApplicationPause(false);
-        Assert.True(Run.Until(() => Menus.ServerTimeSynced));
+        Assert.True(Run.Until(() => Menus.ServerTimeSynced && Game.ReVerifySubtraction >= 75));
         Assert.InRange((Menus.Menu.ServerTime() - System.DateTime.UtcNow).TotalSeconds, -5, 5);
+        Assert.False(Splash.PlayOffline);
 
-        Splash.Verified = true;
-        try
-        {
-            Engine.GameServer = "http://127.0.0.1:1";
-            Engine.ApplicationPause(false);
-            Assert.True(Run.Until(() => Splash.PlayOffline));
-            Assert.Contains("switched to offline mode", Run.Screen());
-        }
-        finally
-        {
-            Splash.Verified = false;
-            Splash.PlayOffline = false;
-        }
+        Engine.GameServer = "http://127.0.0.1:1";
+        Engine.ApplicationPause(false);
+        Assert.True(Run.Until(() => Splash.PlayOffline));
+        Assert.Contains("switched to offline mode", Run.Screen());
+        // Offline, a raid that came due is dropped, not played.
+        Saver.Set("NextRaidData", "0`Rival`Civ`RIV`0");
+        Saver.Set("NextRaidTime", System.DateTime.Now.AddMinutes(-5).ToString());
+        Assert.True(Run.Until(() => Saver.Get("NextRaidData") == ""));
+        Assert.Equal(0, Saver.GetInt("OilLosses"));
     }
 }

@@ -36,6 +36,7 @@ public sealed class Run : IDisposable
     public Game Start(string player = "one", int frames = 5)
     {
         Game.Pickups = null;
+        Splash.Verified = Splash.PlayOffline = false;
         PlayerPrefs.FilePath = Path.Combine(Folder, player + ".prefs");
         Host.Load();
         Engine.RunFrames(frames);
