@@ -25,8 +25,8 @@ public class NamingTests
         Assert.True(depth < 4f, "dug down: " + depth);
         Do("send paneSelect profile");
         string profile = Run.Screen();
-        Assert.Contains("TapBannerTitle: CivDescription_1 Civ CivDescription_2 Lovelace", profile);
-        Assert.Contains("TapBannerRuler: CivRuler_1 Ada", profile);
+        Assert.Contains("TapBannerTitle: The Civ of Lovelace", profile);
+        Assert.Contains("TapBannerRuler: Ruler Ada", profile);
         PlayerPrefs.Save();   // what quitting does
 
         Game game = run.Start();
@@ -35,7 +35,7 @@ public class NamingTests
         Assert.DoesNotContain("Time to begin", Run.Screen());
         Do("send paneSelect profile");
         Assert.Contains("Lovelace", Run.Screen());
-        Assert.Contains("CivRuler_1 Ada", Run.Screen());
+        Assert.Contains("Ruler Ada", Run.Screen());
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -69,7 +69,7 @@ public class NamingTests
 
         Do("send Rename", "type PopupNameEntry Grace", "frames 2", "click PopupTwo1",
            "type PopupNameEntry Hopper", "frames 2", "click PopupTwo1");
-        Assert.Contains("CivDescription_2 Hopper", Run.Screen());
+        Assert.Contains("The Civ of Hopper", Run.Screen());
         run.Start();   // no quit: only what the game saved itself is there
         Assert.Equal("Hopper", Saver.Get("CivName"));
         Assert.Equal("Grace", Saver.Get("PlayerName"));

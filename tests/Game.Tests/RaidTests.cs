@@ -92,7 +92,7 @@ public class RaidTests
         using var own = new OwnServer();
         Me(run);
         Do("send RaidButtonEvent");
-        Assert.True(Run.Until(() => Shown("PopupText") == "MatchmakingFailed"));
+        Assert.True(Run.Until(() => Shown("PopupText") == "No opponent was found."));
         Assert.False(Saver.GetBoolean("RaidInProgress"));
         Assert.Equal("", Saver.Get("LastRaidTime"));
 

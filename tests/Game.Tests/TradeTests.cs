@@ -27,7 +27,7 @@ public class TradeTests
         int rubies = Saver.GetInt("Currency");
 
         Press(g, "Rubies0");
-        Assert.Contains("PurchaseFailed", Run.Screen());
+        Assert.Contains("Purchase failed.", Run.Screen());
         Assert.Equal(rubies, Saver.GetInt("Currency"));
         Assert.False(Saver.GetBoolean("MadePurchase"));
 
