@@ -1280,7 +1280,7 @@ public partial class Menus : MonoBehaviour
 
 	public static bool GameCenterAuthenticated()
 	{
-		return false;
+		return Social.localUser.authenticated;
 	}
 
 	public static void GameCenterSend(string ObjectName, string Method, string Data, bool Reliable)

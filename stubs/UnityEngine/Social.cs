@@ -14,6 +14,13 @@ namespace UnityEngine
 {
     public static class Social
     {
+        sealed class LocalUser : SocialPlatforms.ILocalUser
+        {
+            public bool authenticated => false;
+        }
+
+        public static SocialPlatforms.ILocalUser localUser { get; } = new LocalUser();
+
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             if (callback != null) callback(false);

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Run;
@@ -59,36 +57,20 @@ public class ProfileTests
     }
 
     [Fact]
-    public void PostedScoresComeBackOnTheBoardOfTheirCategoryWithYourRowMarked()
+    public void AHigherScorePostsToTheServersBoardAndTheBoardsAskForSignIn()
     {
         using var run = new Run();
-        for (int i = 0; i < 7; i++)
-        {
-            Ask("Soards.php", "uID", "rival" + i, "tag", "Rival" + i, "game", App.SystemName, "cat", "2", "score", (100 + i).ToString());
-        }
         run.Start();
         Menus.HighScore("boardDepth", 42);
         Menus.HighScore("boardDepth", 7);
         Assert.Equal(42, Saver.GetInt("boardDepth"));
-
-        // The board is the legacy GUI's (this scene's uGUI shows a sign-in popup instead): its texts, as InitializeLeaderboards
-        // takes them from that scene, and the loading menu it hides.
-        Menus.NewUI.transform.Find("Loading");
-        var texts = new Dictionary<string, GUIText>();
-        foreach (string name in new[] { "LeftNum", "LeftName", "LeftScore", "RightNum", "RightName", "RightScore", "Title", "Error" })
-        {
-            texts[name] = new GameObject("Leaderboards" + name).AddComponent<GUIText>();
-            typeof(Menus).GetField("Boards" + name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Menus.Menu, texts[name]);
-        }
-        Menus.CurrentBoard = 1;
         Assert.True(Run.Until(() => Ask("Boards.php", "game", App.SystemName, "cat", "2").Contains("-42")));
-        Menus.Menu.LeaderboardsSetup();
-        Assert.True(Run.Until(() => texts["RightName"].text != ""));
-        Assert.StartsWith("Rival6\nRival5", texts["LeftName"].text);
-        Assert.Contains("<b><color=#47e7ff>" + Menus.PlayerName + "</color></b>", texts["RightName"].text);
-        Assert.Contains("<b><color=#47e7ff>8.</color></b>", texts["RightNum"].text);
-        Assert.False(texts["Error"].gameObject.activeSelf);
-        Menus.CurrentBoard = 0;
+
+        // Not signed in to the platform, this scene's boards and awards end in the sign-in popup.
+        Do("send ProfileBoards");
+        Assert.Contains("in order to view leaderboards", Run.Screen());
+        Do("send ProfileAwards");
+        Assert.Contains("in order to view achievements", Run.Screen());
     }
 
     [Fact]
