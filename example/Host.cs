@@ -124,7 +124,9 @@ public static class Host
             case "frames": Engine.RunFrames(int.Parse(words[1])); break;
             case "tap": Engine.Tap(float.Parse(words[1]), float.Parse(words[2])); Engine.RunFrames(2); break;
             case "click":
-                Button button = Active<Button>().FirstOrDefault(b => b.name == words[1]);
+                // A second word picks, among buttons of one name, the one whose row (its parent) shows a text with that word.
+                Button button = Active<Button>().FirstOrDefault(b => b.name == words[1] && (words.Length < 3 || b.transform.parent.gameObject
+                    .GetComponentsInChildren(typeof(Text), false).Any(t => ((Text)t).text.Split().Contains(words[2]))));
                 if (button == null) output.WriteLine("no button " + words[1]);
                 else if (!button.interactable) output.WriteLine("button " + words[1] + " is not interactable"); else { button.onClick.Invoke(); Engine.RunFrame(); }
                 break;
@@ -138,7 +140,7 @@ public static class Host
                     output.WriteLine(text.name + ": " + text.text.Replace("\n", " / "));
                 break;
             case "quit": return false;
-            default: output.WriteLine("commands: frames N | tap X Y | click NAME | send METHOD [ARG] | type NAME TEXT | show | quit"); break;
+            default: output.WriteLine("commands: frames N | tap X Y | click NAME [WORD] | send METHOD [ARG] | type NAME TEXT | show | quit"); break;
         }
         return true;
     }

@@ -37,9 +37,10 @@ public class ClanTests
         Assert.True(Run.Until(() => g.CrewOutMenu.activeSelf));
     }
 
-    static void JoinRow(Game g, int row)
+    // The join button of the row that shows the word (every row's button has one name).
+    static void JoinRow(Game g, string word)
     {
-        F<GameObject[]>("JoinCrewRows")[row].transform.Find("PurchaseButtonPositive").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("", Do("click PurchaseButtonPositive " + word));
         Assert.True(Run.Until(() => g.CrewInMenu.activeSelf));
     }
 
@@ -68,7 +69,7 @@ public class ClanTests
         g = Player(run, "Bo");
         Find(g, code);
         Assert.Contains("PurchaseCenterValue: Quarry Kin", Run.Screen());
-        JoinRow(g, 0);
+        JoinRow(g, "Quarry");
         Assert.Contains("MyCrewMembersValue: 2/20", Run.Screen());
         Assert.Equal(1, Count(". [Lord] Ada"));
         Do("send ChangeInCrewCategory 3", "type CrewChatInput hi from bo", "send CrewSendMessagePressed");
@@ -100,7 +101,7 @@ public class ClanTests
         g = Player(run, "Bo");
         Assert.True(g.CrewOutMenu.activeSelf);
         Find(g, code);
-        JoinRow(g, 0);
+        JoinRow(g, "Quarry");
         Do("send CrewLeaveButtonEvent", "click PopupTwo1");
         Assert.True(Run.Until(() => Saver.GetInt("CrewID") == 0 && g.CrewOutMenu.activeSelf));
         Assert.Equal("1", Ask("CrewSearch.php", "InviteCode", code).Split(';')[2]);
@@ -137,7 +138,7 @@ public class ClanTests
             Ask("CrewCreate.php", "DeviceID", "row-bot" + i + Guid.NewGuid(), "PlayerName", "Bot", "CrewName", "Row%20" + Guid.NewGuid().ToString("N").Substring(0, 8), "CrewTag", "R" + Guid.NewGuid().ToString("N").Substring(0, 4));
         Game g = Player(run, "Di");
         string sixth = F<GameObject[]>("JoinCrewRows")[5].transform.Find("PurchaseCenter/PurchaseCenterValue").GetComponent<Text>().text;
-        JoinRow(g, 5);
+        JoinRow(g, sixth.Split()[1]);
         Assert.Contains("MyCrewName: " + sixth, Run.Screen());
     }
 

@@ -26,7 +26,7 @@ public class TradeTests
         Assert.False(g.TradeTrader.activeSelf);
         int rubies = Saver.GetInt("Currency");
 
-        Press(g, "Rubies0");
+        Assert.Equal("", Do("click PurchaseButtonPositive HANDFUL"));
         Assert.Contains("Purchase failed.", Run.Screen());
         Assert.Equal(rubies, Saver.GetInt("Currency"));
         Assert.False(Saver.GetBoolean("MadePurchase"));
@@ -65,10 +65,11 @@ public class TradeTests
         Game g = run.Start();
         Saver.Set("Stone", 99);
         Engine.RunFrames(31);
-        Assert.False(g.Rows["TradeRow"].PurchaseButtonP.interactable);
+        Assert.Contains("not interactable", Do("click PurchaseButtonPositive 100"));
+        Assert.Equal(99, Saver.GetInt("Stone"));
         Saver.Set("Stone", 150);
         Engine.RunFrames(31);
-        Press(g, "TradeRow");
+        Assert.Equal("", Do("click PurchaseButtonPositive 100"));
         Assert.Equal(50, Saver.GetInt("Stone"));
         Assert.True(Saver.GetBoolean("UnlockedTrade"));
         Assert.False(g.TradeRow.activeSelf);
