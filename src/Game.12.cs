@@ -153,11 +153,12 @@ public virtual System.Collections.IEnumerator CrewMottoSubmitExecute(){
 		// stored after the request returns.
 		YourCrew.IsPrivate=CrewMottoPrivacy.isOn;
 		var Call=new WWW("http://evbebex.com/System/CivMiner/CrewMottoP.php",Form);
-		// The coroutine waits for the response, but the reply is only printed. The menu closes and
-		// the motto is stored even if the request failed.
+		// The coroutine waits for the response, and the reply is only printed. The menu closes; the
+		// motto is stored unless the request failed.
 		yield return Call;
 		print(Call.text);
 		CrewMottoMenu.SetActive(false);
+		if(!string.IsNullOrEmpty(Call.error)){ CrewConnectionError(); yield break; }
 		YourCrew.Motto=CrewMottoSubmitBox.text;
 		MyCrewShowMotto();
 }

@@ -42,14 +42,14 @@ public string ConvertToK1(float input, int LimitPoint){
 		// ten, the tenths digit is zero and is dropped. For example, 2,000,000 becomes "2m" while
 		// 2,500,000 becomes "2.5m".
 		if(Mathf.Round(input/100000) == Mathf.Round(input/1000000)*10){
-			float Output2 = Mathf.Floor(input * 1.0f/1000000);
+			float Output2 = Mathf.Round(input * 1.0f/1000000);
 			return Output2.ToString("F0")  + "m";
 		}else{
 			return (input * 1.0f/1000000).ToString("F1") + "m";
 		}
 	}else if(input >= LimitPoint){
 		if(Mathf.Round(input/100) == Mathf.Round(input/1000)*10){
-			return Mathf.Floor(input * 1.0f/1000).ToString("F0")  + "k";
+			return Mathf.Round(input * 1.0f/1000).ToString("F0")  + "k";
 		}else{
 			return (input * 1.0f/1000).ToString("F1") + "k";
 		}

@@ -94,15 +94,15 @@ public partial class Game : MonoBehaviour
 				Saver.Set("DroppedAnArtifactBefore", true);
 				Saver.Save();
 				PickupPrefab.name = PickupPrefab.name + ",0";
-				pickupModel.renderer.sharedMaterial.shader = ArtifactDiffuseShader;
+				pickupModel.renderer.material.shader = ArtifactDiffuseShader;
 			}
 			else
 			{
 				PickupPrefab.name = PickupPrefab.name + ",1";
-				pickupModel.renderer.sharedMaterial.shader = ArtifactShinyShader;
-				pickupModel.renderer.sharedMaterial.SetColor("_Color", new Color(1.0f, 1.0f, 0.8f));
-				pickupModel.renderer.sharedMaterial.SetColor("_SpecColor", new Color(1, 1, 0));
-				pickupModel.renderer.sharedMaterial.SetFloat("_Shininess", 0.01f);
+				pickupModel.renderer.material.shader = ArtifactShinyShader;
+				pickupModel.renderer.material.SetColor("_Color", new Color(1.0f, 1.0f, 0.8f));
+				pickupModel.renderer.material.SetColor("_SpecColor", new Color(1, 1, 0));
+				pickupModel.renderer.material.SetFloat("_Shininess", 0.01f);
 			}
 		}
 		else if(Type == -3 && !Saver.GetBoolean("PickedUpRuby"))
@@ -115,7 +115,7 @@ public partial class Game : MonoBehaviour
 
 		while(child.collider.enabled)
 		{
-			if(PickupPrefab.transform.position.y >= transform.position.y) { PickupPrefab.SetActive(false); Pickups.Remove(PickupPrefab); }
+			if(PickupPrefab.transform.position.y >= transform.position.y) { PickupPrefab.SetActive(false); Pickups.Remove(PickupPrefab); yield break; }
 			var landed = false;
 			//Which floor to fall to.
 			for(var i = (int)Mathf.Ceil(PickupPrefab.transform.position.y); i >= Deepest; i--)
@@ -445,7 +445,7 @@ public partial class Game : MonoBehaviour
 		wwwForm.AddField("ArtString", particleArtifacts);
 		wwwForm.AddField("Secret", Saver.Get("Secret"));
 		wwwForm.AddField("scra", Menus.Hash(Menus.Hash("SALT_1"+Settings.DeviceID+"SALT_2")+"SALT_3"+Menus.Hash(particleArtifacts+"SALT_4"+Saver.Get("Secret"))));
-		var www = new WWW("http://studio.example/System/CivMiner/AddArtifacts.php", wwwForm);
+		var www = new WWW("https://studio.example/System/CivMiner/AddArtifacts.php", wwwForm);
 		print("addArt");
 		yield return www;
 		if(string.IsNullOrEmpty(www.error))

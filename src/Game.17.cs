@@ -94,7 +94,7 @@ public partial class Game : MonoBehaviour
                             }
                             else
                             {
-                                Menu.Popup(Loc.L("Error" + ". " + Loc.L("TryLater") + "."));
+                                Menu.Popup(Loc.L("Error") + ". " + Loc.L("TryLater") + ".");
                             }
                         }
                         else if (Settings.Language == "English")
@@ -103,7 +103,7 @@ public partial class Game : MonoBehaviour
                         }
                         else
                         {
-                            Menu.Popup(Loc.L("Error" + ". " + Loc.L("TryLater") + "."));
+                            Menu.Popup(Loc.L("Error") + ". " + Loc.L("TryLater") + ".");
                         }
                         // The state is set to finished before returning false, so further MoveNext
                         // calls fall to the default case and stop.

@@ -142,7 +142,7 @@ public partial class Game : MonoBehaviour {
 			Boss.transform.position = BossPosition;
 
 			Quaternion PreviousRotation = Boss.transform.rotation;
-			Boss.transform.LookAt (Vector3.Lerp (TargetOffset, transform.position, 0.5f), -transform.up);
+			Boss.transform.LookAt (Vector3.Lerp (TargetOffset + transform.position, transform.position, 0.5f), -transform.up);
 			Boss.transform.rotation = Quaternion.Lerp (PreviousRotation, Boss.transform.rotation, Time.deltaTime * 2.5f);
 			LookTarget = Vector3.Lerp (LookTarget, new Vector3 ((Boss.transform.position.x + transform.position.x) / 2, Boss.transform.position.y, (Boss.transform.position.z + transform.position.z) / 2), Time.deltaTime * 2f);
 			CameraLookAt (LookTarget);

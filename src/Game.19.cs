@@ -38,7 +38,7 @@ public partial class Game : MonoBehaviour
 		form.AddField("CivName",Menus.NEscapeURL(CivName));
 		form.AddField("ReachedLevel",DepthLevel().ToString());
 		form.AddField("scra",scra);
-		var www = new WWW("http://crewserver.example/System/CivMiner/CrewAdvance.php", form);
+		var www = new WWW("https://crewserver.example/System/CivMiner/CrewAdvance.php", form);
 		yield return www;
 		
 		if (string.IsNullOrEmpty(www.error)) {
@@ -231,6 +231,7 @@ public partial class Game : MonoBehaviour
 			{
 				Menu.Popup("This clan is full");
 				CrewLoadingWheel.SetActive(false);
+				CrewOutMenu.SetActive(true);
 			}
 			else if (ParseYourCrew(www.text))
 			{

@@ -93,7 +93,7 @@ public partial class Game : MonoBehaviour {
 		PostForm.AddField("LastMID",CrewChatLastMessageID.ToString());
 		string Engbunit = Menus.Hash(Menus.Hash(Settings.DeviceID+"SALT_C"+Menus.NEscapeURL(Menus.PlayerName))+"SALT_D"+Menus.Hash(Saver.Get("Secret")+"SALT_E"+Menus.NEscapeURL(CrewChatInput.text)+"SALT_F"+Saver.GetInt("CrewID")));
 		PostForm.AddField("scra",Engbunit);
-		WWW MessageThread = new WWW("http://api.example/System/CivMiner/SendMessage.php", PostForm);
+		WWW MessageThread = new WWW("https://api.example/System/CivMiner/SendMessage.php", PostForm);
 		yield return MessageThread;
 		if( string.IsNullOrEmpty(MessageThread.error) ){
 			string[] ResponseLines = Regex.Split(MessageThread.text, ":");
@@ -164,7 +164,7 @@ public partial class Game : MonoBehaviour {
 				ParseUnfilled(ResponseLines[1]);
 				for( i = 0; i < ParsedUnfilledCrew.Count; i++ ) {
 
-					if( i == 0 ) {
+					if( i == 0 && ParsedUnfilledCrew.Count > 1 ) {
 						TheNewCrews.Add(ParsedUnfilledCrew[1]);
 					} else if( i == 1 ) {
 						TheNewCrews.Add(ParsedUnfilledCrew[0]);
@@ -207,6 +207,7 @@ public partial class Game : MonoBehaviour {
 		print(DownloadThing.text);
 
 		CrewMottoMenu.SetActive(false);
+		if( !string.IsNullOrEmpty(DownloadThing.error) ) { CrewConnectionError(); yield break; }
 		YourCrew.Motto = CrewMottoSubmitBox.text;
 		MyCrewShowMotto();
 

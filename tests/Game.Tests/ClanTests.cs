@@ -128,6 +128,15 @@ public class ClanTests
         Assert.False(g.CrewSearchButton.interactable);
         Find(g, "ZZZZZZZZ");
         Assert.Contains(Loc.L("NoCode"), Run.Screen());
+
+        // A full clan refuses the join and leaves the out-of-clan menu to choose another.
+        string full = Ask("CrewCreate.php", "DeviceID", "full-bot" + Guid.NewGuid(), "PlayerName", "Bot", "CrewName", "Full%20" + Guid.NewGuid().ToString("N").Substring(0, 8), "CrewTag", "F" + Guid.NewGuid().ToString("N").Substring(0, 4));
+        for (int i = 1; i < 20; i++) Ask("CrewJoin.php", "DeviceID", "full-bot" + i + Guid.NewGuid(), "CrewID", full.Split(';')[0]);
+        Find(g, full.Split(';')[5]);
+        Assert.Equal("", Do("click PurchaseButtonPositive Full"));
+        Assert.True(Run.Until(() => Run.Screen().Contains("This clan is full")));
+        Assert.True(g.CrewOutMenu.activeSelf);
+        Assert.Equal(0, Saver.GetInt("CrewID"));
     }
 
     [Fact]

@@ -47,6 +47,12 @@ public class DigTests
         Assert.True(Has(0, -2, 0));
         Assert.Equal(stoneBefore, Saver.GetInt("Stone"));
         Assert.Empty(Engine.Exceptions);
+
+        // Large counts show the nearest whole thousand or million when the tenth is zero.
+        Game.TheGame.AddStone(129960 - stoneBefore);
+        Assert.Equal("130k", Game.TheGame.TapStoneValue.text);
+        Game.TheGame.AddStone(129960000 - 129960);
+        Assert.Equal("130m", Game.TheGame.TapStoneValue.text);
     }
 
     [Fact]
