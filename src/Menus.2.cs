@@ -94,11 +94,10 @@ public partial class Menus : MonoBehaviour
                     Text UIText = Child.gameObject.GetComponent (typeof(Text)) as Text;
                     // Every double-quoted span in the caption is a localization key. Each pass
                     // replaces the first key with Loc.L of it and splits again, stopping once no
-                    // quote pair is left. If Loc.L returns text that still contains a quote, the
-                    // loop does not end.
+                    // quote pair is left. An unpaired quote is left as it is.
                     string[] parts = UIText.text.Split (new char[] {'"'});
 
-                    while (parts.Length > 1) {
+                    while (parts.Length > 2) {
                         UIText.text = UIText.text.Replace ('\"' + parts [1].ToString () + '\"', Loc.L (parts [1].ToString ()));
                         // When the key's second character is already upper case (for example "OK"
                         // or "MENU"), the whole caption is made upper case. A key of one character
@@ -133,9 +132,13 @@ public partial class Menus : MonoBehaviour
                 if (Child.gameObject.GetComponent(typeof(GUITexture)) != null)
                 {
                     // After the first initialization the Fade texture is skipped entirely,
-                    // including recursion, so it is not resized a second time.
+                    // including recursion, so it is not resized a second time; its saved inset
+                    // is passed over so the later textures read their own.
                     if (!FirstMenuInitialization && (Child.gameObject).name == "Fade")
+                    {
+                        OriginalTextureIndex++;
                         continue;
+                    }
 
                     ResizeTexture(Child.gameObject.GetComponent(typeof(GUITexture)) as GUITexture);
 
@@ -150,12 +153,11 @@ public partial class Menus : MonoBehaviour
                         for (var i = 1; i < parts.Length; i++) {
                             if (parts [i].ToString ().StartsWith ("B")) {
                                 ButtonsArray.Add (Child.gameObject);
-                                // parts is reassigned to the comma pieces inside the loop, so the
-                                // loop bound now uses that array. Any name tokens after this one
-                                // are read from the wrong array.
-                                parts = parts [i].ToString ().Split (new char[] {','});
-                                if (parts.Length > 1)
-                                    ButtonsTouchZonesArray.Add (new Vector2 (float.Parse (parts [1]), float.Parse (parts [2])));
+                                // The comma pieces go to their own array, so the name tokens after
+                                // this one are still read from parts.
+                                string[] pieces = parts [i].ToString ().Split (new char[] {','});
+                                if (pieces.Length > 1)
+                                    ButtonsTouchZonesArray.Add (new Vector2 (float.Parse (pieces [1], System.Globalization.CultureInfo.InvariantCulture), float.Parse (pieces [2], System.Globalization.CultureInfo.InvariantCulture)));
                                 else
                                     ButtonsTouchZonesArray.Add (new Vector2 (1, 1));
                                 // A button's direct children are added to ChildrenArray here, and
@@ -168,13 +170,13 @@ public partial class Menus : MonoBehaviour
                                 }
                             } else if (parts [i].ToString ().StartsWith ("S")) {
                                 ScrollsArray.Add (Child.gameObject);
-                                parts = parts [i].ToString ().Split (new char[] {','});
-                                if (parts [1] == "H") {
+                                string[] pieces = parts [i].ToString ().Split (new char[] {','});
+                                if (pieces [1] == "H") {
                                     ScrollsDirectionArray.Add (true);
                                 } else {
                                     ScrollsDirectionArray.Add (false);
                                 }
-                                ScrollsLimitArray.Add (float.Parse (parts [2]));
+                                ScrollsLimitArray.Add (float.Parse (pieces [2], System.Globalization.CultureInfo.InvariantCulture));
                             }
                         }
                     }

@@ -50,8 +50,9 @@ public partial class Menus : MonoBehaviour {
 			MoveX = int.Parse(Local1[0]);
 			MoveY = int.Parse(Local1[1]);
 		}
-		// Re-splits after each replacement so every quoted key is swapped for its translation.
-		for (string[] Quoted = Target.text.Split('"'); Quoted.Length > 1; Quoted = Target.text.Split('"')) {
+		// Re-splits after each replacement so every quoted key is swapped for its translation; an
+		// unpaired quote is left as it is.
+		for (string[] Quoted = Target.text.Split('"'); Quoted.Length > 2; Quoted = Target.text.Split('"')) {
 			Target.text = Target.text.Replace("\"" + Quoted[1] + "\"", Loc.L(Quoted[1]));
 			if (Quoted[1].Length > 1) {
 				char Last = Quoted[1][1];

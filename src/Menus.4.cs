@@ -315,7 +315,7 @@ public partial class Menus : MonoBehaviour
                         RaycastHit crosshairHit = new RaycastHit();
                         // The layer test reads the gaze hit, not the crosshair hit. A crosshair
                         // hit is ignored while the gaze is on a menu button.
-                        if (Physics.Raycast(crosshairRay, out crosshairHit, Mathf.Infinity) && aimHit.collider.gameObject.layer != 7)
+                        if (Physics.Raycast(crosshairRay, out crosshairHit, Mathf.Infinity) && !hitMenu)
                         {
                             distance = Vector3.Distance(transform.position, crosshairHit.point);
 

@@ -967,6 +967,7 @@ public partial class Menus:MonoBehaviour
 		// its slot null.
 		for(int i = 0; i < MoreCheckmarks.Length;i++)
 		{
+			if(MoreCheckmarks[i] == null) continue;
 			MoreApp ThisApp = App.MoreApps[i];
 			
 			System.String	ThisID;

@@ -59,7 +59,7 @@ public partial class Menus : MonoBehaviour{
 		string EscapedBody = NEscapeURL(Body);
 		if (IncludeDownloadLinks){
 			Body += "\n\n" + GenerateAllLinks();
-			EscapedBody += "\n\n" + GenerateAllLinks();
+			EscapedBody += NEscapeURL("\n\n" + GenerateAllLinks());
 		}
 		if (PicPath == ""){
 			Application.OpenURL("mailto:" + "" + "?subject=" + EscapedSubject + "&body=" + EscapedBody);
@@ -206,6 +206,8 @@ public partial class Menus : MonoBehaviour{
 								ShowSomething = false;
 							}
 						}
+					}else{
+						ShowSomething = false;
 					}
 				}else{
 					Heyzap.HZInterstitialAd.Show();
@@ -565,7 +567,7 @@ public partial class Menus : MonoBehaviour{
 			Progress = (int)(Progress + TheAchievement.Progress);
 			Num++;
 		}
-		return Progress / (Num * 100);
+		return Num == 0 ? 0 : Progress * 100 / (Num * 100);
 	}
 	public virtual  void InitializeUser (){
 		if (NewUI != null){

@@ -734,7 +734,7 @@ public partial class Menus : MonoBehaviour {
 	
 	public virtual string MultiplayerTrimValue ( float Variable, int SpotsAfterDecimal ) {
 		var RetVariable=Mathf.Pow (10.0f,(float)SpotsAfterDecimal);
-		var DoubleVariable=Mathf.Pow (100.0f,(float)SpotsAfterDecimal);
+		var DoubleVariable=Mathf.Pow (10.0f,(float)(SpotsAfterDecimal-1));
 		var TrimDown = (Mathf.Round (Variable*RetVariable)/RetVariable).ToString("F"+SpotsAfterDecimal.ToString());
 		if (SpotsAfterDecimal!=0) {
 			if ((Mathf.Round (Variable*RetVariable)/RetVariable)==(Mathf.Round (Variable*DoubleVariable)/DoubleVariable)) {

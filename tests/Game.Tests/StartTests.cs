@@ -16,6 +16,13 @@ public class StartTests
         Engine.RunFrames(300);
         Assert.Empty(Engine.Exceptions);
 
+        // The start translates each quoted key of a caption; an unpaired quote stays, and the walk ends.
+        var caption = new GameObject("Caption").AddComponent<UnityEngine.UI.Text>();
+        caption.text = "\"FoundStone\" 5\"";
+        caption.transform.SetParent(new GameObject("Panel").transform);
+        Assert.True(System.Threading.Tasks.Task.Run(() => game.GetComponent<Menus>().TraverseMenuHierarchy(caption.transform.parent)).Wait(5000));
+        Assert.Equal("You found a new stone! 5\"", caption.text);
+
         run.Start();
         Assert.Equal(civ, Saver.Get("CivName"));
         Assert.DoesNotContain("Welcome, traveler!", Run.Screen());
