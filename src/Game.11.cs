@@ -105,8 +105,7 @@ public partial class Game : MonoBehaviour
                 if (JoinCrewRect2.anchoredPosition.x < -JoinCrewRect2.sizeDelta.x)
                 {
                     Vector2 wrapped2 = JoinCrewRect2.anchoredPosition;
-                    // This wrap adds no 70-unit gap, unlike the wrap for the first copy above.
-                    wrapped2.x = Mathf.Max(JoinCrewParent.sizeDelta.x, JoinCrewRect.anchoredPosition.x + JoinCrewRect.sizeDelta.x);
+                    wrapped2.x = Mathf.Max(JoinCrewParent.sizeDelta.x, JoinCrewRect.anchoredPosition.x + JoinCrewRect.sizeDelta.x + 70);
                     JoinCrewRect2.anchoredPosition = wrapped2;
                 }
                 yield return null;
@@ -214,6 +213,7 @@ public partial class Game : MonoBehaviour
         else
         {
             print(Call.text);
+            CrewLoadingWheel.SetActive(false);
             if (Call.text == "-1")
             {
                 CrewFormatError("3");
@@ -665,8 +665,8 @@ public partial class Game : MonoBehaviour
                 CrewChatLastMessageID = sections[0].ToInt();
                 if (CrewChatPlayers != null)
                 {
-                    // Only the first entry of the full list is shown here, and then the whole list
-                    // again below. This adds rows on top of what the lists already hold.
+                    // Only the first entry of the full list is shown here; the lists are then
+                    // refilled from the whole list below, so no row is held twice.
                     CrewShowMessages(allMessages[0]);
                     for (int i = 0; i < newMessages.Length; i++)
                     {
@@ -678,6 +678,8 @@ public partial class Game : MonoBehaviour
                             CrewChatMessages.Add(Menus.NUnEscapeURL(items[1]));
                         }
                     }
+                    CrewChatPlayers.Clear();
+                    CrewChatMessages.Clear();
                     CrewShowMessages(string.Join(";", allMessages));
                 }
                 else
@@ -833,11 +835,12 @@ public partial class Game : MonoBehaviour
             else
             {
                 string[] motds = Regex.Split(Call.text, "--YOUR--");
-                // The "--YOUR--" marker is split off, and the rows before it are split by commas.
-                // When the marker is missing, the whole reply is treated as a single entry.
+                // The rows before the "--YOUR--" marker are split by commas, and your rank after it
+                // is kept as the last entry. When the marker is missing, the whole reply is treated
+                // as a single entry.
                 if (motds.Length == 2)
                 {
-                    motds = Regex.Split(motds[0], ",");
+                    motds = Regex.Split(motds[0] + "," + motds[1], ",");
                 }
                 int rank = -99;
                 List<Crew> crews = new List<Crew>();
@@ -908,9 +911,9 @@ public partial class Game : MonoBehaviour
             LastCareerRank = YourCrewRank;
             CrewBoardsCareerBanner.SetActive(true);
         }
-        for (int i = 0; i < Crews.Count; i++)
+        for (int i = 0; i < CrewBoardsRows.Length; i++)
         {
-            if (Crews[i].Name != null)
+            if (i < Crews.Count && Crews[i].Name != null)
             {
                 CrewBoardsRows[i].SetActive(true);
                 // The first ten rows are the top ten. Rows 10 to 12 show the ranks just above, at,

@@ -319,9 +319,9 @@ public partial class Game : MonoBehaviour
         if (RotatingArtifacts){
             foreach(CustomTouch Touch in Menus.Touches){
                 if (Touch.phase==TouchPhase.Began){
-                    // This raycast uses the mouse position, not Touch.position. Layer mask 1<<14
-                    // restricts hits to layer 14 within 300 units.
-                    CastFromCursor = GetComponent<Camera>().ScreenPointToRay(new Vector3(Input.mousePosition.x,Input.mousePosition.y,0));
+                    // This raycast uses the touch's own position. Layer mask 1<<14 restricts hits
+                    // to layer 14 within 300 units.
+                    CastFromCursor = GetComponent<Camera>().ScreenPointToRay(new Vector3(Touch.position.x,Touch.position.y,0));
                     RayHit = new RaycastHit();
                     if (Physics.Raycast(CastFromCursor, out RayHit, 300, 1<<14)) {
                         StartingPosition = Touch.position;
@@ -572,10 +572,9 @@ public partial class Game : MonoBehaviour
                                     }
                                     PlusThing(ToolPowerCached()*BossMultiplier,false);
                                     ShowFragments(RayHit.normal,RayHit.point,TouchHit.renderer.sharedMaterial.GetTexture("_MainTex") as Texture2D,false);
-                                    // Boss health is reduced by base tool power only. The crit
-                                    // multiplier affects the floating number, not the damage, and
-                                    // health is clamped at 0.
-                                    BossHealth = Mathf.Clamp(BossHealth-ToolPowerCached(), 0, Mathf.Infinity);
+                                    // Boss health is reduced by the tool power times the crit
+                                    // multiplier, as the floating number shows, and is clamped at 0.
+                                    BossHealth = Mathf.Clamp(BossHealth-ToolPowerCached()*BossMultiplier, 0, Mathf.Infinity);
                                     PlayCreateSound(BossHitClips);
                                     if (BossHealth<=0){
                                         // The boss award needs at least 15 seconds left on the

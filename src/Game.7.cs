@@ -84,10 +84,10 @@ public partial class Game : UnityEngine.MonoBehaviour
             UnityEngine.UI.ColorBlock buttonColors = ToolUpgradeButtons[i].colors;
             buttonColors.disabledColor = new UnityEngine.Color(0.75f, 0.75f, 0.75f, 0.36f);
             ToolUpgradeButtons[i].colors = buttonColors;
-            // The next upgrade opens only once the highest condition of the current one is the
+            // The next upgrade opens only once the highest condition of the highest owned one is the
             // last entry in ToolConditions. && binds tighter than ||, so that rule applies only to
             // the +1 case.
-            if (i == ToolHighestUpgrade(ActiveTool) || i == ToolHighestUpgrade(ActiveTool) + 1 && ToolHighestCondition(ActiveTool, ActiveToolType) == ToolConditions.Length - 1)
+            if (i == ToolHighestUpgrade(ActiveTool) || i == ToolHighestUpgrade(ActiveTool) + 1 && ToolHighestCondition(ActiveTool, ToolHighestUpgrade(ActiveTool)) == ToolConditions.Length - 1)
             {
                 // An upgrade of a tool that is not owned cannot be offered until the tool itself
                 // is bought.

@@ -25,12 +25,11 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			else if (ArtifactCategory == 0 && Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString())) == 2 || ArtifactCategory == 1 && (ClanOwnsArtifact(i) == 2 || Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString())) == 2))
 			{
 				((UnityEngine.UI.Selectable) ArtifactButtons[i]).interactable = true;
-				// The shiny look is set on the shared material, so every object using that
-				// material shows it.
-				ArtifactUIObjects[i].renderer.sharedMaterial.shader = ArtifactShinyShader;
-				ArtifactUIObjects[i].renderer.sharedMaterial.SetColor("_Color", new UnityEngine.Color(1f, 1f, 0.8f));
-				ArtifactUIObjects[i].renderer.sharedMaterial.SetColor("_SpecColor", new UnityEngine.Color(1f, 1f, 0f));
-				ArtifactUIObjects[i].renderer.sharedMaterial.SetFloat("_Shininess", 0.01f);
+				// The shiny look is set on this object's own material, as the other looks are.
+				ArtifactUIObjects[i].renderer.material.shader = ArtifactShinyShader;
+				ArtifactUIObjects[i].renderer.material.SetColor("_Color", new UnityEngine.Color(1f, 1f, 0.8f));
+				ArtifactUIObjects[i].renderer.material.SetColor("_SpecColor", new UnityEngine.Color(1f, 1f, 0f));
+				ArtifactUIObjects[i].renderer.material.SetFloat("_Shininess", 0.01f);
 				((UnityEngine.UI.Graphic) ArtifactStars[i]).color = new UnityEngine.Color(1f, 0.8f, 0.13f, 1f);
 			}
 			else

@@ -292,6 +292,7 @@ public partial class Game : MonoBehaviour
 			Counter += Time.deltaTime;
 			yield return null;
 		}
+		CameraSwaySpeed = PS; CameraSwayFactor = PF; CameraLookFactor = PL;
 	}
 
 	public IEnumerator DropBlock (Transform Obj)

@@ -193,8 +193,7 @@ namespace GameServer
                     int rank = clan == null ? 0 : order.IndexOf(clan) + 1;
                     var rows = order.Take(10).ToList();
                     if (rank > 10) rows.AddRange(order.Skip(rank - 2).Take(3));
-                    var text = rows.Select(c => string.Join(";", Esc(c.Name), Esc(c.Tag), c.Trophies, c.Members.Count, c.Icon, c.Skulls)).ToList();
-                    text.Add(rank.ToString());
+                    var text = rows.Select(c => string.Join(";", Esc(c.Name), Esc(c.Tag), c.Trophies, c.Members.Count, c.Icon, c.Skulls));
                     return string.Join(",", text) + "--YOUR--" + rank;
                 }
                 case "CrewBoards.php":

@@ -22,6 +22,7 @@ public class BossTests
         }
         Assert.True(F<bool>("AtBoss"));
         Assert.True(Run.Until(() => F<bool>("AllowBossAttack"), 400));
+        Assert.Equal(1f, F<float>("CameraLookFactor"));       // the cave-in's shake is over: the camera turns at the fight's pace
     }
 
     static void TapBoss() => TapAt(Game.TheGame.Boss.transform.position);

@@ -118,6 +118,7 @@ public class ClanTests
         Do("send CrewCreateButtonEvent");
         Assert.True(Run.Until(() => Run.Screen().Contains("That clan name is taken")));
         Assert.True(g.CreateCrewNameError.gameObject.activeSelf);
+        Assert.False(g.CrewLoadingWheel.activeSelf);
         Create(g, "Untaken Name", "tkn");
         Do("send CrewCreateButtonEvent");
         Assert.True(Run.Until(() => Run.Screen().Contains("That clan tag is taken")));
