@@ -157,7 +157,7 @@ public partial class Menus : MonoBehaviour
                                 // this one are still read from parts.
                                 string[] pieces = parts [i].ToString ().Split (new char[] {','});
                                 if (pieces.Length > 1)
-                                    ButtonsTouchZonesArray.Add (new Vector2 (float.Parse (pieces [1], System.Globalization.CultureInfo.InvariantCulture), float.Parse (pieces [2], System.Globalization.CultureInfo.InvariantCulture)));
+                                    ButtonsTouchZonesArray.Add (new Vector2 (pieces [1].ToFloat (), pieces [2].ToFloat ()));
                                 else
                                     ButtonsTouchZonesArray.Add (new Vector2 (1, 1));
                                 // A button's direct children are added to ChildrenArray here, and
@@ -176,7 +176,7 @@ public partial class Menus : MonoBehaviour
                                 } else {
                                     ScrollsDirectionArray.Add (false);
                                 }
-                                ScrollsLimitArray.Add (float.Parse (pieces [2], System.Globalization.CultureInfo.InvariantCulture));
+                                ScrollsLimitArray.Add (pieces [2].ToFloat ());
                             }
                         }
                     }
