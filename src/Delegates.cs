@@ -1,4 +1,4 @@
-// A popup's one-button callback is the same callable as CompilerGenerated.ao (Game.14 passes
+// A popup's one-button callback is the same callable as CompilerGenerated.ao (the civ link request passes
 // new ao(...) where a SinglePopupCallback is taken), so the name stands for that type.
 global using SinglePopupCallback = CompilerGenerated.ao;
 
@@ -12,7 +12,7 @@ public delegate bool BooleanCallbackString(string Text);
 
 namespace CompilerGenerated
 {
-    // Callback types of the compiled generator classes (Game.14, Menus.8) and the popups.
+    // Callback types of the compiled generator classes (Game and Menus) and the popups.
     public delegate void f(int Value);
     public delegate void ao();
     public delegate void jl(string[] Data);

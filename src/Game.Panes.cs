@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
-// What the pane code of Game.9 (FlashNotifications, the async raid) uses: the pane buttons with
+// What the pane code of FlashNotifications and the async raid uses: the pane buttons with
 // their notification flags, the breadcrumb trail, the texting letters and the raid screen parts.
 public partial class Game : MonoBehaviour
 {

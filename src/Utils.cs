@@ -1,4 +1,4 @@
-// Game.9 calls these as plain Utils, without a using of its own.
+// The depth and terrain code calls these as plain Utils, without a using of its own.
 global using Unity.Lang;
 
 using UnityEngine;

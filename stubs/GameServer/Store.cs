@@ -231,7 +231,7 @@ namespace GameServer
                 case "Raid.php":
                 {
                     if (p == null) return "0";
-                    // With CrewID it is the idle fetch of who will raid you (Game.18), not a raid of yours: no cooldown.
+                    // With CrewID it is the idle fetch of who will raid you (CheckAsyncRaid), not a raid of yours: no cooldown.
                     bool own = Get(f, "CrewID") == null;
                     if (own && (DateTime.UtcNow - p.LastRaid).TotalSeconds < RaidCooldownSeconds) return "x";
                     var pool = players.Values.Where(o => o != p && o.Name != "" && (o.Clan == null || o.Clan != p.Clan)).ToList();

@@ -1,4 +1,4 @@
-// The boss battle at each new level (Game.18 BossSequence, Game.5's fight branch, Game.9 Died/DropIn/BossQuit),
+// The boss battle at each new level (BossSequence, the fight branch of Update, Died/DropIn/BossQuit),
 // driven as a player does: a scene button's message, taps at the boss's place on the screen, the popup's buttons.
 using System.Linq;
 using UnityEngine;

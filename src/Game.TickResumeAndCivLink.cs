@@ -100,7 +100,7 @@ public partial class Game : MonoBehaviour
         JoinCrewButton(4);
     }
 
-    // Started once by InitializeBlocks (Game.3); ticks the per-second counters forever.
+    // Started once by Start; ticks the per-second counters forever.
     IEnumerator TickCiv()
     {
         return new SecondTickLoop(this).GetEnumerator();
@@ -896,7 +896,7 @@ public partial class Game : MonoBehaviour
                 game = self_;
             }
 
-            // The fields above are those of PowerupUse (Game.5); this steps through it.
+            // The fields above are those of PowerupUse; this steps through it.
             public override bool MoveNext()
             {
                 switch (_state)

@@ -464,7 +464,7 @@ public partial class Game : MonoBehaviour {
 			}
 		}
 	}
-	// Started by name when the population pane opens (Game.13), stopped when it closes.
+	// Started by name when the population pane opens (paneSelect), stopped when it closes.
 	IEnumerator RotateTools() {
 		return new SpinIconsGenerator(this).GetEnumerator();
 	}

@@ -602,7 +602,7 @@ public partial class Game : MonoBehaviour
                 self = self_;
             }
 
-            // The fields above are those of BossSequence (Game.18); this steps through it.
+            // The fields above are those of BossSequence; this steps through it.
             public override bool MoveNext()
             {
                 switch (_state)
