@@ -97,26 +97,26 @@ public partial class Game : MonoBehaviour
     public virtual IEnumerator CivLinkSubmitExecute(){
         bool Done;
         {
-            WWWForm ExitForm;
+            WWWForm LinkForm;
             Done = false;
-            ExitForm = new WWWForm();
-            ExitForm.AddField("code",CivLinkInput.text);
-            ExitForm.AddField("cid",Saver.GetString("CivID"));
-            ExitForm.AddField("access",Secrets.AccessKey);
-            WWW ExitReq;
-            ExitReq = new WWW(Secrets.URL+"linkcode.php",ExitForm);
-            yield return ExitReq;
+            LinkForm = new WWWForm();
+            LinkForm.AddField("code",CivLinkInput.text);
+            LinkForm.AddField("cid",Saver.GetString("CivID"));
+            LinkForm.AddField("access",Secrets.AccessKey);
+            WWW LinkRequest;
+            LinkRequest = new WWW(Secrets.URL+"linkcode.php",LinkForm);
+            yield return LinkRequest;
             // The reply is read as a flat comma-separated list of key,value pairs, each written
             // into Saver. For example "CivID,ABC,CivName,Rome" stores two keys.
-            if ((string.IsNullOrEmpty(ExitReq.error) && ExitReq.text!="0")){
-                string[] ExitParsed;
+            if ((string.IsNullOrEmpty(LinkRequest.error) && LinkRequest.text!="0")){
+                string[] LinkParsed;
                 int i;
-                ExitParsed = Regex.Split(ExitReq.text,",");
+                LinkParsed = Regex.Split(LinkRequest.text,",");
                 i = 0;
                 // Stepping by two while i+1 is in range means a trailing key with no value is
                 // dropped instead of indexing past the end.
-                while (i+1<ExitParsed.Length){
-                    Saver.Set(ExitParsed[i], ExitParsed[i+1]);
+                while (i+1<LinkParsed.Length){
+                    Saver.Set(LinkParsed[i], LinkParsed[i+1]);
                     i+=2;
                 }
                 Saver.Save();
@@ -373,7 +373,7 @@ public partial class Game : MonoBehaviour
                 while (X<=ReqXEnd){
                     Z = ReqZStart;
                     while (Z<=ReqZEnd){
-                        if (TargetDictionary.ContainsKey(new VoxPos(Convert.ToSingle(X),Convert.ToSingle(i),Convert.ToSingle(Z)))){
+                        if (TargetDictionary.ContainsKey(new VoxPos(X,i,Z))){
                             BarrierFound = true;
                             YFound = i;
                             i = -9999;
@@ -402,7 +402,7 @@ public partial class Game : MonoBehaviour
             while (X<=ReqXEnd){
                 Z = ReqZStart;
                 while (Z<=ReqZEnd){
-                    if (TargetDictionary.ContainsKey(new VoxPos(Convert.ToSingle(X),Convert.ToSingle(YFound),Convert.ToSingle(Z)))){
+                    if (TargetDictionary.ContainsKey(new VoxPos(X,YFound,Z))){
                         BaseToolLevel += 1;
                     }
                     Z += 1;
@@ -676,7 +676,7 @@ public partial class Game : MonoBehaviour
     public virtual bool DealSplashDamage(GameObject Obj, float Damage){
         Vector3 ObjPos;
         VoxPos[] Surrounding;
-        bool DealtProtectedDamage;
+        bool BrokeAny;
         int i;
         ObjPos = Obj.transform.position;
         Surrounding = new VoxPos[8];
@@ -688,17 +688,17 @@ public partial class Game : MonoBehaviour
         Surrounding[5] = new VoxPos(ObjPos.x+1,ObjPos.y,ObjPos.z-1);
         Surrounding[6] = new VoxPos(ObjPos.x-1,ObjPos.y,ObjPos.z+1);
         Surrounding[7] = new VoxPos(ObjPos.x+1,ObjPos.y,ObjPos.z+1);
-        DealtProtectedDamage = false;
+        BrokeAny = false;
         for (i=0;i<Surrounding.Length;i++){
             if (TargetDictionary.ContainsKey(Surrounding[i])){
                 Voxel Target;
                 Target = TargetDictionary[Surrounding[i]];
                 if (DamageBlock(Target.Obj,Target.TypeIndex,Damage*0.5f,0)){
-                    DealtProtectedDamage = true;
+                    BrokeAny = true;
                 }
             }
         }
-        return DealtProtectedDamage;
+        return BrokeAny;
     }
 
     /// <summary>
@@ -770,7 +770,7 @@ public partial class Game : MonoBehaviour
             while (i>Mathf.Ceil(transform.position.y)-MinimumDistanceFromBarrier-HeightDifference){
                 for (X=ReqXStart;X<ReqXEnd+1;X++){
                     for (Z=ReqZStart;Z<ReqZEnd+1;Z++){
-                        if (TargetDictionary.ContainsKey(new VoxPos(Convert.ToSingle(X),Convert.ToSingle(i),Convert.ToSingle(Z)))){
+                        if (TargetDictionary.ContainsKey(new VoxPos(X,i,Z))){
                             // MaxHeight records the first, highest row hit and is not read
                             // afterwards.
                             if (MaxHeight==-1){
@@ -778,7 +778,7 @@ public partial class Game : MonoBehaviour
                             }
                             Within+=1;
                             Vector3 Position;
-                            Position = new Vector3(Convert.ToSingle(X),Convert.ToSingle(i),Convert.ToSingle(Z));
+                            Position = new Vector3(X,i,Z);
                             DamageBlock(TargetDictionary[new VoxPos(Position)].Obj,TargetDictionary[new VoxPos(Position)].TypeIndex,0,1);
                         }
                     }

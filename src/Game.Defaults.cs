@@ -40,12 +40,12 @@ public partial class Game : MonoBehaviour
 	{
 		CrewMembersLimit = 20;
 		CrewIconsNumber = 20;
-		DarkRed = new Color32((byte)186 ,(byte)37 ,(byte)37,(byte) 255 );
-		LightRed = new Color32((byte)229 ,(byte)89 ,(byte)89,(byte) 255 );
-		DarkTitle = new Color32((byte)66 ,(byte)59 ,(byte)48,(byte) 255 );
-		ResourceNameColor = new Color32((byte)195 ,(byte)179 ,(byte)154,(byte) 255 );
-		ResourceValueColor = new Color32((byte)255 ,(byte)236 ,(byte)206,(byte) 255 );
-		AlmostWhite = new Color32((byte)255 ,(byte)255 ,(byte)255,(byte) 226 );
+		DarkRed = new Color32(186, 37, 37, 255);
+		LightRed = new Color32(229, 89, 89, 255);
+		DarkTitle = new Color32(66, 59, 48, 255);
+		ResourceNameColor = new Color32(195, 179, 154, 255);
+		ResourceValueColor = new Color32(255, 236, 206, 255);
+		AlmostWhite = new Color32(255, 255, 255, 226);
 		RewardedVideoRaidDelay = 999;
 		TradeReq = 100;
 		OilReq = 1000;

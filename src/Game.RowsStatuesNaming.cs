@@ -6,7 +6,7 @@ using UnityEngine.UI;
 public partial class Game : MonoBehaviour
 {
     /// <summary>
-    /// Runs until it is stopped, pulsing the grass brightness between 0.5 and 1 of white. Flasha
+    /// Runs until it is stopped, pulsing the grass brightness between 0.5 and 1 of white. FlashGrass
     /// stops any running copy first so that two copies never run together.
     /// </summary>
     public virtual System.Collections.IEnumerator FlashGrassMat()
@@ -157,130 +157,130 @@ public partial class Game : MonoBehaviour
         RowData Row = new RowData();
         Row.Row = Parent;
         Child = Parent.transform.Find("PurchaseCenter/PurchaseCenterTop");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.Top = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
         }
         Child = Parent.transform.Find("PurchaseCenter/PurchaseCenterName");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.Name = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
         }
         Child = Parent.transform.Find("PurchaseCenter/PurchaseCenterValue");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.Value = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
         }
         Child = Parent.transform.Find("PurchaseCenter/PurchaseCenterImage");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.Image = (UnityEngine.UI.Image)Child.GetComponent(typeof(UnityEngine.UI.Image));
         }
         Child = Parent.transform.Find("PurchaseButtonPositive");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.PurchaseButtonP = (UnityEngine.UI.Button)Child.GetComponent(typeof(UnityEngine.UI.Button));
         }
         Child = Parent.transform.Find("PurchaseButtonPositive/ValueRow/PurchaseButtonValuePositive");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.PurchaseValuePText = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
         }
         Child = Parent.transform.Find("PurchaseButtonNegative");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.PurchaseButtonN = (UnityEngine.UI.Button)Child.GetComponent(typeof(UnityEngine.UI.Button));
         }
         Child = Parent.transform.Find("PurchaseButtonNegative/ValueRow/PurchaseButtonValueNegative");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.PurchaseValueNText = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
         }
         Child = Parent.transform.Find("PurchaseButtonPositive/ValueRow/PurchaseButtonIcon");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.PurchaseButtonIcon = (UnityEngine.UI.Image)Child.GetComponent(typeof(UnityEngine.UI.Image));
         }
         Child = Parent.transform.Find("PurchaseCenter/Requirements");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.Requirements = Child.gameObject;
         }
-        if ((UnityEngine.Object)Row.Requirements != (UnityEngine.Object)null)
+        if (Row.Requirements != null)
         {
             // Requirement slots are fixed at four; slots with missing children stay null, and
             // UpdatePurchaseRow would then fail on them.
             Row.ReqAmounts = new Text[4];
             Child = Parent.transform.Find("PurchaseCenter/Requirements/Amount0");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.ReqAmounts[0] = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
             }
             Child = Parent.transform.Find("PurchaseCenter/Requirements/Amount1");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.ReqAmounts[1] = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
             }
             Child = Parent.transform.Find("PurchaseCenter/Requirements/Amount2");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.ReqAmounts[2] = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
             }
             Child = Parent.transform.Find("PurchaseCenter/Requirements/Amount3");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.ReqAmounts[3] = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
             }
             Row.ReqImages = new Image[4];
             Child = Parent.transform.Find("PurchaseCenter/Requirements/Image0");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.ReqImages[0] = (UnityEngine.UI.Image)Child.GetComponent(typeof(UnityEngine.UI.Image));
             }
             Child = Parent.transform.Find("PurchaseCenter/Requirements/Image1");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.ReqImages[1] = (UnityEngine.UI.Image)Child.GetComponent(typeof(UnityEngine.UI.Image));
             }
             Child = Parent.transform.Find("PurchaseCenter/Requirements/Image2");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.ReqImages[2] = (UnityEngine.UI.Image)Child.GetComponent(typeof(UnityEngine.UI.Image));
             }
             Child = Parent.transform.Find("PurchaseCenter/Requirements/Image3");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.ReqImages[3] = (UnityEngine.UI.Image)Child.GetComponent(typeof(UnityEngine.UI.Image));
             }
         }
         Child = Parent.transform.Find("PurchaseButtonPositive/DurationCounter");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.DurationCounter = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
         }
         Child = Parent.transform.Find("PurchaseButtonPositive/ValueRow/GoldPanel/DurationGold");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.DurationGold = (UnityEngine.UI.Image)Child.GetComponent(typeof(UnityEngine.UI.Image));
             Row.DurationGold.transform.parent.gameObject.SetActive(false);
         }
         Child = Parent.transform.Find("PurchaseCenter/DurationBar");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.DurationBar = Child.gameObject;
             Row.DurationBar.SetActive(false);
         }
         Child = Parent.transform.Find("PurchaseCenter/DurationBar/DurationFillPanel/DurationFill");
-        if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+        if (Child != null)
         {
             Row.DurationFill = (UnityEngine.RectTransform)Child.GetComponent(typeof(UnityEngine.RectTransform));
         }
         // IAP rows keep their name label under an extra NamePanel, so this replaces the name found
         // above.
-        if (((UnityEngine.Object)Parent).name == "PurchaseRowIAP(Clone)")
+        if (Parent.name == "PurchaseRowIAP(Clone)")
         {
             Child = Parent.transform.Find("PurchaseCenter/NamePanel/PurchaseCenterName");
-            if ((UnityEngine.Object)Child != (UnityEngine.Object)null)
+            if (Child != null)
             {
                 Row.Name = (UnityEngine.UI.Text)Child.GetComponent(typeof(UnityEngine.UI.Text));
             }
@@ -684,7 +684,7 @@ public partial class Game : MonoBehaviour
     
     public virtual string CivLinkCompleteText()
     {
-        return Loc.L("Tut3", Menus.PlayerName, Saver.Get("CivName")).ToString();
+        return Loc.L("Tut3", Menus.PlayerName, Saver.Get("CivName"));
     }
     
     public virtual void CivNamingAlmostComplete()
@@ -700,15 +700,15 @@ public partial class Game : MonoBehaviour
         // English shows a fixed string; other languages use the localized Tut4.
         if (Settings.Language == "English")
         {
-            Menu.Popup("Time to begin your journey. Tap the ground to start mining!", this.Flasha, 1.5f);
+            Menu.Popup("Time to begin your journey. Tap the ground to start mining!", this.FlashGrass, 1.5f);
         }
         else
         {
-            Menu.Popup(Loc.L("Tut4"), this.Flasha, 1.5f);
+            Menu.Popup(Loc.L("Tut4"), this.FlashGrass, 1.5f);
         }
     }
     
-    public virtual void Flasha()
+    public virtual void FlashGrass()
     {
         this.StopCoroutine("FlashGrassMat");
         this.StartCoroutine("FlashGrassMat");

@@ -426,16 +426,16 @@ public partial class Game : MonoBehaviour
 		// and then serve as templates.
 		while (I < 999)
 		{
-			GameObject MillObject = GameObject.Find("Artifact" + I);
+			GameObject ArtifactObject = GameObject.Find("Artifact" + I);
 			
-			if (MillObject == null)
+			if (ArtifactObject == null)
 			{
 				break;
 			}
 			
-			MillObject.SetActive(false);
-			MillObject.name = I.ToString();
-			ArtifactPrefabs.Add(MillObject);
+			ArtifactObject.SetActive(false);
+			ArtifactObject.name = I.ToString();
+			ArtifactPrefabs.Add(ArtifactObject);
 			I++;
 		}
 		
@@ -755,18 +755,17 @@ public partial class Game : MonoBehaviour
 		// after the row key, if one exists.
 		while (D.MoveNext())
 		{
-			System.Object DplusE = (string)D.Current;
-			string key = (string)DplusE;
-			((Transform)((RectTransform)Rows[key].Row.GetComponent(typeof(RectTransform)))).localScale = Vector3.one;
+			string key = (string)D.Current;
+			((RectTransform)Rows[key].Row.GetComponent(typeof(RectTransform))).localScale = Vector3.one;
 			Vector3 RowPosition = ((RectTransform)Rows[key].Row.GetComponent(typeof(RectTransform))).localPosition;
 			RowPosition.z = 0;
 			((RectTransform)Rows[key].Row.GetComponent(typeof(RectTransform))).localPosition = RowPosition;
 			((RectTransform)Rows[key].Row.GetComponent(typeof(RectTransform))).localRotation = Quaternion.identity;
-			Sprite JM = (Sprite)Resources.Load(key, typeof(Sprite));
+			Sprite RowSprite = (Sprite)Resources.Load(key, typeof(Sprite));
 			
-			if (JM != null)
+			if (RowSprite != null)
 			{
-				Rows[key].Image.sprite = JM;
+				Rows[key].Image.sprite = RowSprite;
 			}
 		}
 		
