@@ -17,26 +17,26 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			// counts as owned.
 			if (ArtifactCategory == 0 && Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString())) == 0 || ArtifactCategory == 1 && ClanOwnsArtifact(i) == 0 && Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString())) == 0)
 			{
-				((UnityEngine.UI.Selectable) ArtifactButtons[i]).interactable = false;
+				ArtifactButtons[i].interactable = false;
 				ArtifactUIObjects[i].renderer.material.shader = ArtifactSolidShader;
 				ArtifactUIObjects[i].renderer.material.color = new UnityEngine.Color(0.6f, 0.6f, 0.6f, 0.4f);
-				((UnityEngine.UI.Graphic) ArtifactStars[i]).color = new UnityEngine.Color(1f, 1f, 1f, 0.2f);
+				ArtifactStars[i].color = new UnityEngine.Color(1f, 1f, 1f, 0.2f);
 			}
 			else if (ArtifactCategory == 0 && Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString())) == 2 || ArtifactCategory == 1 && (ClanOwnsArtifact(i) == 2 || Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString())) == 2))
 			{
-				((UnityEngine.UI.Selectable) ArtifactButtons[i]).interactable = true;
+				ArtifactButtons[i].interactable = true;
 				// The shiny look is set on this object's own material, as the other looks are.
 				ArtifactUIObjects[i].renderer.material.shader = ArtifactShinyShader;
 				ArtifactUIObjects[i].renderer.material.SetColor("_Color", new UnityEngine.Color(1f, 1f, 0.8f));
 				ArtifactUIObjects[i].renderer.material.SetColor("_SpecColor", new UnityEngine.Color(1f, 1f, 0f));
 				ArtifactUIObjects[i].renderer.material.SetFloat("_Shininess", 0.01f);
-				((UnityEngine.UI.Graphic) ArtifactStars[i]).color = new UnityEngine.Color(1f, 0.8f, 0.13f, 1f);
+				ArtifactStars[i].color = new UnityEngine.Color(1f, 0.8f, 0.13f, 1f);
 			}
 			else
 			{
-				((UnityEngine.UI.Selectable) ArtifactButtons[i]).interactable = true;
+				ArtifactButtons[i].interactable = true;
 				ArtifactUIObjects[i].renderer.material.shader = ArtifactDiffuseShader;
-				((UnityEngine.UI.Graphic) ArtifactStars[i]).color = new UnityEngine.Color(1f, 1f, 1f, 0.2f);
+				ArtifactStars[i].color = new UnityEngine.Color(1f, 1f, 1f, 0.2f);
 			}
 			i++;
 		}
@@ -93,13 +93,13 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			{
 				// The grass tile sharing this x and z is removed once the surface block under it
 				// is gone. The loop stops after the first match.
-				for (global::System.Collections.IEnumerator ie = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator((object) GrassSet); ie.MoveNext(); )
+				for (global::System.Collections.IEnumerator ie = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(GrassSet); ie.MoveNext(); )
 				{
 					global::UnityEngine.Transform g = (global::UnityEngine.Transform) ie.Current;
 					if (g.position.x == pos.x && g.position.z == pos.z)
 					{
-						global::UnityEngine.Object.Destroy((global::UnityEngine.Object) ((global::UnityEngine.Component) g).gameObject);
-						global::UnityScript.Lang.UnityRuntimeServices.Update(ie, (object) g);
+						global::UnityEngine.Object.Destroy(g.gameObject);
+						global::UnityScript.Lang.UnityRuntimeServices.Update(ie, g);
 						break;
 					}
 				}
@@ -128,7 +128,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			{
 				if (global::Saver.GetBoolean("PickedUpBoost"))
 				{
-					PickupCreate(HitObject, BoostPrefabs[global::UnityEngine.Random.Range(0, global::UnityScript.Lang.Extensions.get_length((System.Array) BoostPrefabs))], TypeIndex);
+					PickupCreate(HitObject, BoostPrefabs[global::UnityEngine.Random.Range(0, global::UnityScript.Lang.Extensions.get_length(BoostPrefabs))], TypeIndex);
 				}
 				else
 				{
@@ -164,7 +164,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			int len_dir;
 			// Lighting is refreshed on every neighbour of the removed block, because they may now
 			// be exposed.
-			for (k = 0, dir = Blocks.dir, len_dir = ((System.Array) dir).Length; k < len_dir; k++)
+			for (k = 0, dir = Blocks.dir, len_dir = dir.Length; k < len_dir; k++)
 			{
 				Blocks.SetLighting(pos + dir[k]);
 			}
@@ -178,7 +178,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 				int i;
 				for (i = 0; i < DestroyedBlockList.Count; i++)
 				{
-					if (DestroyedBlockList[i].y > ((UnityEngine.Component) this).transform.position.y)
+					if (DestroyedBlockList[i].y > this.transform.position.y)
 					{
 						DestroyedBlockList.Remove(DestroyedBlockList[i]);
 						found = true;
@@ -256,12 +256,12 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		float Counter = 0;
 		// The loop runs until the target block is gone or the drill powerup turns off. Damage is
 		// applied once every DrillDelay seconds.
-		while (TargetDictionary.ContainsKey(new VoxPos(Pos)) && ((bool) PowerupsActive[0]))
+		while (TargetDictionary.ContainsKey(new VoxPos(Pos)) && PowerupsActive[0])
 		{
 			Counter += global::UnityEngine.Time.deltaTime;
 			if (Counter >= DrillDelay)
 			{
-				ShowFragments(global::UnityEngine.Vector3.up, Obj.transform.position + new global::UnityEngine.Vector3(0f, BlockSize / 2, 0f), (global::UnityEngine.Texture2D) (object) Obj.renderer.sharedMaterial.GetTexture("_MainTex"), true);
+				ShowFragments(global::UnityEngine.Vector3.up, Obj.transform.position + new global::UnityEngine.Vector3(0f, BlockSize / 2, 0f), (global::UnityEngine.Texture2D) Obj.renderer.sharedMaterial.GetTexture("_MainTex"), true);
 				bool DestroyedTopBlock = false;
 				if (DamageBlock(Obj, TypeIndex, 0, 0.3f))
 				{
@@ -283,9 +283,9 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 				// each of them takes a full 1.0 and so breaks too.
 				for (i = 1; i < 4; i++)
 				{
-					if (TargetDictionary.ContainsKey(new VoxPos(Pos - new global::UnityEngine.Vector3(0f, (float) i, 0f))))
+					if (TargetDictionary.ContainsKey(new VoxPos(Pos - new global::UnityEngine.Vector3(0f, i, 0f))))
 					{
-						Voxel NewVox = TargetDictionary[new VoxPos(Pos - new global::UnityEngine.Vector3(0f, (float) i, 0f))];
+						Voxel NewVox = TargetDictionary[new VoxPos(Pos - new global::UnityEngine.Vector3(0f, i, 0f))];
 						if (DestroyedTopBlock)
 						{
 							DamageBlock(NewVox.Obj, NewVox.TypeIndex, 0, 1f);
@@ -354,13 +354,13 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 
 	public virtual IEnumerator RotateFilmReel() //Continuously rotates the film reel while the popup menu is shown.
 	{
-		((UnityEngine.Component) PopupFilmReel).gameObject.SetActive(true);
+		PopupFilmReel.gameObject.SetActive(true);
 		while (PopupMenu.activeInHierarchy)
 		{
-			((UnityEngine.Component) PopupFilmReel).transform.Rotate(global::UnityEngine.Vector3.up * global::UnityEngine.Time.deltaTime * 60f);
+			PopupFilmReel.transform.Rotate(global::UnityEngine.Vector3.up * global::UnityEngine.Time.deltaTime * 60f);
 			yield return null;
 		}
-		((UnityEngine.Component) PopupFilmReel).gameObject.SetActive(false);
+		PopupFilmReel.gameObject.SetActive(false);
 	}
 
 	public virtual void ArtifactExcavate()
@@ -370,7 +370,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 
 	public virtual IEnumerator ArtifactExcavateExecute()
 	{
-		((UnityEngine.UI.Selectable) ArtifactExcavateButton).interactable = false;
+		ArtifactExcavateButton.interactable = false;
 		ExcavateSource.Play();
 		// The cost is charged only after the first light fade ends, so the button is disabled
 		// first to block a second tap.
@@ -387,10 +387,10 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 
 	public virtual IEnumerator RotateExcavate() //Rotate the crate around, until we say stop
 	{
-		((UnityEngine.Component) ExcavateCrate.parent).gameObject.SetActive(true);
+		ExcavateCrate.parent.gameObject.SetActive(true);
 		while (true)
 		{
-			((UnityEngine.Component) ExcavateCrate).transform.Rotate(global::UnityEngine.Vector3.up * global::UnityEngine.Time.deltaTime * 60f);
+			ExcavateCrate.transform.Rotate(global::UnityEngine.Vector3.up * global::UnityEngine.Time.deltaTime * 60f);
 			yield return null;
 		}
 	}
@@ -405,7 +405,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		AudioDing.Play();
 		yield return StartCoroutine(Menu.FadeLight(0.5f, 5f));
 		StartCoroutine(Menu.FadeLight(0f, 3f));
-		((UnityEngine.Component) ExcavateCrate.parent).gameObject.SetActive(false);
+		ExcavateCrate.parent.gameObject.SetActive(false);
 		bool ArtifactShiny = false;
 		int ArtifactFound = global::UnityEngine.Random.Range(0, ArtifactPrefabs.Count);
 		// Shiny when a random value falls below the tuned chance times 1.2; for example, a chance
@@ -437,9 +437,9 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		int owned = 0;
 		for (var i = 0; i < ArtifactUIObjects.Count; i++)
 		{
-			int myOwnage = ClanOwnsArtifact(i);
-			int theirOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
-			if (theirOwnage != 0 || myOwnage != 0)
+			int clanOwnage = ClanOwnsArtifact(i);
+			int yourOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
+			if (yourOwnage != 0 || clanOwnage != 0)
 			{
 				owned++;
 			}
@@ -452,8 +452,8 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		int owned = 0;
 		for (var i = 0; i < ArtifactUIObjects.Count; i++)
 		{
-			int theirOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
-			if (theirOwnage != 0)
+			int yourOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
+			if (yourOwnage != 0)
 			{
 				owned++;
 			}
@@ -466,8 +466,8 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		int owned = 0;
 		for (var i = 0; i < ArtifactUIObjects.Count; i++)
 		{
-			int theirOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
-			if (theirOwnage == 1)
+			int yourOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
+			if (yourOwnage == 1)
 			{
 				owned++;
 			}
@@ -480,8 +480,8 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		int owned = 0;
 		for (var i = 0; i < ArtifactUIObjects.Count; i++)
 		{
-			int theirOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
-			if (theirOwnage == 2)
+			int yourOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
+			if (yourOwnage == 2)
 			{
 				owned++;
 			}
@@ -494,11 +494,11 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		int owned = 0;
 		for (var i = 0; i < ArtifactUIObjects.Count; i++)
 		{
-			int myOwnage = ClanOwnsArtifact(i);
-			int theirOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
+			int clanOwnage = ClanOwnsArtifact(i);
+			int yourOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
 			// A slot counts as regular when one side owns it as 1 and the other side owns it as 0
 			// or 1. If either side holds it as 2, it is counted only as shiny.
-			if ((theirOwnage == 1 && (myOwnage == 1 || myOwnage == 0)) || (myOwnage == 1 && (theirOwnage == 1 || theirOwnage == 0)))
+			if ((yourOwnage == 1 && (clanOwnage == 1 || clanOwnage == 0)) || (clanOwnage == 1 && (yourOwnage == 1 || yourOwnage == 0)))
 			{
 				owned++;
 			}
@@ -511,9 +511,9 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		int owned = 0;
 		for (var i = 0; i < ArtifactUIObjects.Count; i++)
 		{
-			int myOwnage = ClanOwnsArtifact(i);
-			int theirOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
-			if (theirOwnage == 2 || myOwnage == 2)
+			int clanOwnage = ClanOwnsArtifact(i);
+			int yourOwnage = global::Saver.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Artifact", i.ToString()));
+			if (yourOwnage == 2 || clanOwnage == 2)
 			{
 				owned++;
 			}
@@ -527,7 +527,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 		// single empty part of an empty string, are skipped.
 		System.String[] resources = System.Text.RegularExpressions.Regex.Split(global::Saver.Get("ResourcesOwned"), ",");
 		int j;
-		for (j = 0; j < global::UnityScript.Lang.Extensions.get_length((System.Array) resources); j++)
+		for (j = 0; j < global::UnityScript.Lang.Extensions.get_length(resources); j++)
 		{
 			int resource = 0;
 			if (int.TryParse(resources[j], out resource) && resource == TypeIndex)
@@ -535,7 +535,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 				return true;
 			}
 		}
-		UnityEngine.MonoBehaviour.print((object) TypeDictionary[TypeIndex].PlayerName);
+		UnityEngine.MonoBehaviour.print(TypeDictionary[TypeIndex].PlayerName);
 		// A non-empty player name means someone already discovered the stone, so that discovery is
 		// shown and the stone is then owned.
 		if (TypeDictionary[TypeIndex].PlayerName != string.Empty)
@@ -633,7 +633,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 	{
 		System.String[] Resources = System.Text.RegularExpressions.Regex.Split(global::Saver.Get("ResourcesOwned"), ",");
 		// Splitting an empty string gives one empty part, which is counted as zero resources.
-		return global::UnityScript.Lang.Extensions.get_length((System.Array) Resources) != 1 || Resources[0] != string.Empty ? global::UnityScript.Lang.Extensions.get_length((System.Array) Resources) : 0;
+		return global::UnityScript.Lang.Extensions.get_length(Resources) != 1 || Resources[0] != string.Empty ? global::UnityScript.Lang.Extensions.get_length(Resources) : 0;
 	}
 
 	public virtual void ResourceName(bool Which) //Works with the resource naming popup, to give up to 12 letters of text right now, or not do it at all
@@ -643,9 +643,9 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			Menu.Popup(string.Empty, ConfirmResourceName);
 			PopupNameEntryPlaceholder.text = "...";
 			PopupNameEntry.text = string.Empty;
-			((UnityEngine.Component) PopupNameEntry).gameObject.SetActive(true);
+			PopupNameEntry.gameObject.SetActive(true);
 			PopupNameEntry.characterLimit = 12;
-			((UnityEngine.UI.Selectable) PopupNameEntry).Select();
+			PopupNameEntry.Select();
 			EnteringPopupName = true;
 			StartCoroutine("EnteringResourceName");
 			NamingStoneStone.SetActive(true);
@@ -665,12 +665,12 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			if (PopupNameEntry.text != string.Empty)
 			{
 				PopupText.text = StoneNameParse(PopupNameEntryText.text);
-				((UnityEngine.UI.Selectable) PopupButton1).interactable = PopupNameEntryText.text.Length >= 3;
+				PopupButton1.interactable = PopupNameEntryText.text.Length >= 3;
 			}
 			else
 			{
 				PopupText.text = "...?";
-				((UnityEngine.UI.Selectable) PopupButton1).interactable = false;
+				PopupButton1.interactable = false;
 			}
 			yield return null;
 		}
@@ -694,7 +694,7 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			StartCoroutine(ResourceNameSubmitExecute(PopupNameEntryText.text));
 		}
 		NamingStoneStone.SetActive(false);
-		((UnityEngine.UI.Selectable) PopupButton1).interactable = true;
+		PopupButton1.interactable = true;
 	}
 
 	public virtual void ResourceInitialized(int TypeIndex) //Ran whenever a resource is initialized, like when we use one, or when we own it, or when it is in location. Makes sure names are handled.
@@ -798,17 +798,17 @@ public partial class Game : global::UnityEngine.MonoBehaviour
 			return;
 		}
 		Usable.SetActive(true);
-		for (global::System.Collections.IEnumerator ie = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator((object) Usable.transform); ie.MoveNext(); )
+		for (global::System.Collections.IEnumerator ie = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(Usable.transform); ie.MoveNext(); )
 		{
 			global::UnityEngine.Transform t = (global::UnityEngine.Transform) ie.Current;
-			t.renderer.material.mainTexture = (UnityEngine.Texture) Tex;
-			global::UnityScript.Lang.UnityRuntimeServices.Update(ie, (object) t);
+			t.renderer.material.mainTexture = Tex;
+			global::UnityScript.Lang.UnityRuntimeServices.Update(ie, t);
 			t.transform.position = Location;
-			global::UnityScript.Lang.UnityRuntimeServices.Update(ie, (object) t);
+			global::UnityScript.Lang.UnityRuntimeServices.Update(ie, t);
 			// Each child fragment gets the block texture and start point, then runs its own motion
 			// along Norm.
 			StartCoroutine(HandleChild(t, Norm));
-			global::UnityScript.Lang.UnityRuntimeServices.Update(ie, (object) t);
+			global::UnityScript.Lang.UnityRuntimeServices.Update(ie, t);
 		}
 	}
 }

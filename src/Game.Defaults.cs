@@ -63,7 +63,7 @@ public partial class Game : MonoBehaviour
 		PowerupAutoDelayWait = 0.06f;
 		LastType = -9999;
 		RaidDuration = 30;
-		AllowOilBumpButtonPress = true;
+		AllowOilPumpButtonPress = true;
 		BoostResetCost = 10;
 		ToolPowerSaved = -1;
 		DrillDelay = 0.2f;

@@ -348,8 +348,7 @@ public partial class Game : MonoBehaviour
 					// 1 that is -6 + 11.3 = 5.3, cast to 5.
 					Dist += RenderSettings.fogEndDistance * (i - 1) + Mathf.Pow (Factor, 0.8F) * 11.3F;
 				}
-				int NewDist = (int)Dist;
-				CachedDepths[Level] = NewDist;
+				CachedDepths[Level] = (int)Dist;
 			}
 			return CachedDepths[Level];
 		}
@@ -551,9 +550,7 @@ public partial class Game : MonoBehaviour
 			
 		CurrentThrowback = -99;
 			
-		int Out = Mathf.Clamp (Dat, 0, NumberOfTypes - 1);
-		
-		return Out;
+		return Mathf.Clamp (Dat, 0, NumberOfTypes - 1);
 	}
 
 	/// <summary>
@@ -694,7 +691,7 @@ public partial class Game : MonoBehaviour
 	}
 
 	// A random share (0-1) for the coloring of one block.
-	public float Ti ()
+	public float RandomShare ()
 	{
 		return UnityEngine.Random.value;
 	}
@@ -757,7 +754,7 @@ public partial class Game : MonoBehaviour
 			NewColor = new Color (NewColor.b, NewColor.g, NewColor.r);
 			NewColor = Utils.SatVal (NewColor, Sat, Val);
 		} else if (C == 2) {
-			Tw = +Ti() * Menus.Tune("TuneLowLevelAdjust") + MaterialIndex * Menus.Tune("TuneMaterialInfluence");
+			Tw = +RandomShare() * Menus.Tune("TuneLowLevelAdjust") + MaterialIndex * Menus.Tune("TuneMaterialInfluence");
 			Color Major = Utils.SatVal (TypeDictionary [Vox.TypeIndex].SubColors [0], 0.5f, 0.2f);
 			NewColor = Utils.DimTowards (Utils.SatVal (TypeDictionary [Vox.TypeIndex].SubColors [0], 0.9f - TypeDictionary [Vox.TypeIndex].Variety * 0.05f - 0.02f, 0.35f + TypeDictionary [Vox.TypeIndex].Variety * 0.1f), Utils.SatVal (TypeDictionary [Vox.TypeIndex].SubColors [0], 0.7f + TypeDictionary [Vox.TypeIndex].Variety * 0.1f - 0.02f, 0.8f + TypeDictionary [Vox.TypeIndex].Variety * 0.05f), Tw + Menus.Tune ("TuneSwBias"));
 			float Variance = 1 - Mathf.Pow (Mathf.Abs (Tw * 2 - 1), 3) - 0.75f;
@@ -766,9 +763,9 @@ public partial class Game : MonoBehaviour
 			NewColor = Utils.DimTowards (new Color (NewColor.b, NewColor.g, NewColor.r), Utils.SatVal (new Color (NewColor.b, NewColor.g, NewColor.r), 0.5f, 0.2f), MaterialIndex * 1);
 		} else if (C == 3) {
 			float Center = (Mathf.Sin (Time.time) + 1) / 2;
-			float Main = noise (Vox.X * 0.05f + Vox.Y * 0.2f, (float)Vox.Y, Vox.Z * 0.05f + Vox.Y * 0.2f);
-			float Root = noise (Vox.X * 0.05f + Vox.Y * 0.2f, (float)Vox.Y, Vox.Z * 0.05f + Vox.Y * 0.2f);
-			float Ex = noise ((Vox.X * 0.05f + Vox.Y * 0.2f) * (0.7f + Main * 0.5f), (float)Vox.Y * (0.7f + Main * 0.5f), (Vox.Z * 0.05f + Vox.Y * 0.2f) * (0.7f + Main * 0.5f));
+			float Main = noise (Vox.X * 0.05f + Vox.Y * 0.2f, Vox.Y, Vox.Z * 0.05f + Vox.Y * 0.2f);
+			float Root = noise (Vox.X * 0.05f + Vox.Y * 0.2f, Vox.Y, Vox.Z * 0.05f + Vox.Y * 0.2f);
+			float Ex = noise ((Vox.X * 0.05f + Vox.Y * 0.2f) * (0.7f + Main * 0.5f), Vox.Y * (0.7f + Main * 0.5f), (Vox.Z * 0.05f + Vox.Y * 0.2f) * (0.7f + Main * 0.5f));
 			NewColor = Utils.DimTowards (Utils.HueShift (Utils.SatVal (TypeDictionary [Vox.TypeIndex].SubColors [0], (1 - Root * Menus.Tune ("TuneCompactingArea")), 0.2f), (Main - 0.5f) * Menus.Tune ("TuneCompactingHue")), Utils.SatVal (Utils.HueShift (TypeDictionary [Vox.TypeIndex].SubColors [0], (Main - 0.5f) * Menus.Tune ("TuneCompactingHue")), (Ex) * 0.4f + 0.6f, 0f), Ex);
 		} else {
 			NewColor = Color.blue;
@@ -798,8 +795,8 @@ public partial class Game : MonoBehaviour
 				Block.renderer.material = TypeDictionary [Vox.TypeIndex].Mats [24];
 			} else if (Vox.TypeIndex == -6 && Vox.Y >= -17) {
 				Block.renderer.material = TypeDictionary [Vox.TypeIndex].Mats [25];
-			} else if (Vox.ColoringType == 1 && Ti() < 0.7f && Mathf.Abs (Vox.Y) > DepthForCompletingLevel (DepthLevel (Vox.Y) - 1) + NoiseMod + Menus.Tune ("TuneColor1Reduction")) {
-			} else if (Vox.ColoringType == 1 && Vox.IsIsolated && Ti() < 0.7f) {
+			} else if (Vox.ColoringType == 1 && RandomShare() < 0.7f && Mathf.Abs (Vox.Y) > DepthForCompletingLevel (DepthLevel (Vox.Y) - 1) + NoiseMod + Menus.Tune ("TuneColor1Reduction")) {
+			} else if (Vox.ColoringType == 1 && Vox.IsIsolated && RandomShare() < 0.7f) {
 				//iso crystal
 				Block.renderer.material = TypeDictionary [Vox.TypeIndex].Mats [11];
 			} else {
@@ -829,7 +826,7 @@ public partial class Game : MonoBehaviour
 								}
 								yield return null;
 							}
-							for (int Secondss = 0; Secondss < 5; Secondss++) {
+							for (int Frame = 0; Frame < 5; Frame++) {
 								yield return null;
 							}
 							Block.renderer.material.color = Orig;
@@ -970,7 +967,7 @@ public partial class Game : MonoBehaviour
 			
 			// An active notification dot on the pane button clears the breadcrumbs before any
 			// pane-specific path is built.
-			if ((ActivePaneButton.transform.GetChild(1).gameObject as GameObject).activeSelf) {
+			if (ActivePaneButton.transform.GetChild(1).gameObject.activeSelf) {
 				BreadManager.Clear();
 			} else if (ActivePane == "achievements") {
 				if (Achievements.Rect.Count > 0) {
@@ -1122,8 +1119,7 @@ public partial class Game : MonoBehaviour
 						if (OpeningCheck) 
 							halt ();
 						print ("RAID NOT ity es: " + DateTime.Now.ToString () + "    /BEFORE/   " + ScheduleTime.ToString ());
-						float TotalExtraMilliseconds = (float)(ScheduleTime - DateTime.Now).TotalMilliseconds;
-						float Moment = TotalExtraMilliseconds;
+						float Moment = (float)(ScheduleTime - DateTime.Now).TotalMilliseconds;
 						// Counts down in 2 second steps until within 5 seconds of the scheduled
 						// time.
 						while (Moment > 5000) {
@@ -1134,8 +1130,7 @@ public partial class Game : MonoBehaviour
 						Saver.Set ("TryRaidRightNow", true);
 					}
 				} else {
-					float TotalExtraMilliseconds = (float)(ScheduleTime - DateTime.Now).TotalMilliseconds;
-					float Moment = TotalExtraMilliseconds;
+					float Moment = (float)(ScheduleTime - DateTime.Now).TotalMilliseconds;
 					while (Moment > 5000) {
 						yield return new WaitForSeconds (2);
 						Moment -= 2000;

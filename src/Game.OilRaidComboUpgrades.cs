@@ -205,14 +205,14 @@ public partial class Game : MonoBehaviour
 	}
 	public virtual void OilPumpButtonPressed()
 	{
-		if (AllowOilBumpButtonPress == false)
+		if (AllowOilPumpButtonPress == false)
 		{
 			return;
 		}
 		
 		// Only one player press is taken per frame; OilPumpButtonDelay releases the lock on the
 		// next frame.
-		AllowOilBumpButtonPress = false;
+		AllowOilPumpButtonPress = false;
 		
 		OilProgress += 0.05f;
 		OilPumpUpdate();
@@ -223,7 +223,7 @@ public partial class Game : MonoBehaviour
 	{
 		yield return null;
 		
-		AllowOilBumpButtonPress = true;
+		AllowOilPumpButtonPress = true;
 	}
 	public virtual void OilPumpUpdate()
 	{

@@ -12,8 +12,8 @@ public partial class Game : UnityEngine.MonoBehaviour
         // Type and condition indices are clamped for the texture lookups only. The title text
         // below indexes ToolTypes and ToolNames directly, so ActiveToolType and ActiveTool must
         // already be in range.
-        ToolMaterial.mainTexture = (UnityEngine.Texture)ToolTextures[UnityEngine.Mathf.Clamp(ActiveToolType, 0, ToolTypes.Length - 1)];
-        ToolBlueMat.mainTexture = (UnityEngine.Texture)ToolStrengthTextures[UnityEngine.Mathf.Clamp(ActiveToolCondition, 0, ToolStrengthTextures.Length - 1)];
+        ToolMaterial.mainTexture = ToolTextures[UnityEngine.Mathf.Clamp(ActiveToolType, 0, ToolTypes.Length - 1)];
+        ToolBlueMat.mainTexture = ToolStrengthTextures[UnityEngine.Mathf.Clamp(ActiveToolCondition, 0, ToolStrengthTextures.Length - 1)];
         ToolRedMat.mainTexture = ToolBlueMat.mainTexture;
         // Lines are ordered condition, upgrade, base, statues, artifacts. The first three are the
         // additive parts of ToolPower's sum and the last two are its percentage multipliers, so
@@ -390,16 +390,14 @@ public partial class Game : UnityEngine.MonoBehaviour
         return Saver.GetInt("Tool");
     }
 
-    public virtual int ToolHighestUpgrade(int ToolType)
+    public virtual int ToolHighestUpgrade(int Tool)
     {
-        int upgrade = Saver.GetInt(RuntimeServices.op_Addition("ToolUpgrade", ToolType.ToString()));
-        return upgrade;
+        return Saver.GetInt(RuntimeServices.op_Addition("ToolUpgrade", Tool.ToString()));
     }
 
-    public virtual int ToolHighestCondition(int ToolType, int Upgrade)
+    public virtual int ToolHighestCondition(int Tool, int Upgrade)
     {
-        int condition = Saver.GetInt(RuntimeServices.op_Addition(RuntimeServices.op_Addition("ToolCondition", ToolType.ToString()), Upgrade.ToString()));
-        return condition;
+        return Saver.GetInt(RuntimeServices.op_Addition(RuntimeServices.op_Addition("ToolCondition", Tool.ToString()), Upgrade.ToString()));
     }
 
     /// <summary>

@@ -178,7 +178,7 @@ public partial class Game : MonoBehaviour
     bool RaidActive = false;
     int RaidDuration = 0;
     int OilStolen = 0;
-    bool AllowOilBumpButtonPress = true;
+    bool AllowOilPumpButtonPress = true;
     /// <summary>
     /// Cost to reset boosts, kept as a plain int field.
     /// </summary>
