@@ -48,9 +48,7 @@ public partial class Game : MonoBehaviour
                 JoinCrewNames[i].text = Crews[i].Name;
                 JoinCrewTrophies[i].text = Crews[i].Trophies.ToString();
                 JoinCrewSkulls[i].text = Crews[i].Skulls.ToString();
-                // The member cap in this label is a fixed 20, while the in-clan screen uses
-                // CrewMembersLimit.
-                JoinCrewMembers[i].text = Crews[i].Members.Length.ToString() + "/20";
+                JoinCrewMembers[i].text = Crews[i].Members.Length.ToString() + "/" + CrewMembersLimit;
                 // Icon is used directly as an index into CrewIcons, so a server value outside that
                 // array throws here and stops filling the remaining rows.
                 JoinCrewIcons[i].sprite = CrewIcons[Crews[i].Icon];
@@ -670,8 +668,7 @@ public partial class Game : MonoBehaviour
                     CrewShowMessages(allMessages[0]);
                     for (int i = 0; i < newMessages.Length; i++)
                     {
-                        string Mess = newMessages[i];
-                        string[] items = Regex.Split(Mess, ",");
+                        string[] items = Regex.Split(newMessages[i], ",");
                         if (items.Length == 2)
                         {
                             CrewChatPlayers.Add(Menus.NUnEscapeURL(items[0]));
@@ -834,19 +831,19 @@ public partial class Game : MonoBehaviour
             }
             else
             {
-                string[] motds = Regex.Split(Call.text, "--YOUR--");
+                string[] entries = Regex.Split(Call.text, "--YOUR--");
                 // The rows before the "--YOUR--" marker are split by commas, and your rank after it
                 // is kept as the last entry. When the marker is missing, the whole reply is treated
                 // as a single entry.
-                if (motds.Length == 2)
+                if (entries.Length == 2)
                 {
-                    motds = Regex.Split(motds[0] + "," + motds[1], ",");
+                    entries = Regex.Split(entries[0] + "," + entries[1], ",");
                 }
                 int rank = -99;
                 List<Crew> crews = new List<Crew>();
-                for (int i = 0; i < motds.Length; i++)
+                for (int i = 0; i < entries.Length; i++)
                 {
-                    string[] deets = Regex.Split(motds[i], ";");
+                    string[] deets = Regex.Split(entries[i], ";");
                     // A row of six fields is a crew, and a single field is your rank. Only fields
                     // 2 and 5 are read as trophies and skulls.
                     if (deets.Length == 6)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// [System.Serializable] is declared once, on Game.cs
 public partial class Game:MonoBehaviour
 {
 public virtual void CrewCheckTag(){
@@ -44,54 +43,44 @@ public virtual void CrewCheckBadge(){
 		// non-interactable until both the name and the tag pass their checks.
 		if(CrewNameApproved && CrewTagApproved){
 			CreateCrewPrivacy.interactable=true;
-			float Alpha12=1f;
 			Color TransparentPrivacy=CreateCrewPrivacyTitle.color;
-			Alpha12=TransparentPrivacy.a=Alpha12;
+			TransparentPrivacy.a=1f;
 			CreateCrewPrivacyTitle.color=TransparentPrivacy;
 			CreateCrewIcon.interactable=true;
-			float Alpha5=1f;
 			Color TransparentCrewBadge=CreateCrewIconTitle.color;
-			Alpha5=TransparentCrewBadge.a=Alpha5;
+			TransparentCrewBadge.a=1f;
 			CreateCrewIconTitle.color=TransparentCrewBadge;
-			float Alpha6=1f;
 			Color Transparency=CrewCreateIconTag.color;
-			Alpha6=Transparency.a=Alpha6;
+			Transparency.a=1f;
 			CrewCreateIconTag.color=Transparency;
-			float Alpha7=1f;
 			Color TransparentCreateCrew=CreateCrewIconImage.color;
-			Alpha7=TransparentCreateCrew.a=Alpha7;
+			TransparentCreateCrew.a=1f;
 			CreateCrewIconImage.color=TransparentCreateCrew;
 			CreateCrewMotto.interactable=true;
-			float Alpha3=1f;
 			Color CrewCreateTop3=CreateCrewMottoTitle.color;
 			// Each panel below repeats one pattern: copy the color, change only alpha, assign it
 			// back. Color is a struct, so changing a field on the property result alone would not
 			// reach the UI.
-			Alpha3=CrewCreateTop3.a=Alpha3;
+			CrewCreateTop3.a=1f;
 			CreateCrewMottoTitle.color=CrewCreateTop3;
 		}else{
 			CreateCrewPrivacy.interactable=false;
-			float Alpha12b=0.25f;
 			Color TransparentPrivacy2=CreateCrewPrivacyTitle.color;
-			Alpha12b=TransparentPrivacy2.a=Alpha12b;
+			TransparentPrivacy2.a=0.25f;
 			CreateCrewPrivacyTitle.color=TransparentPrivacy2;
 			CreateCrewIcon.interactable=false;
-			float Alpha5b=0.25f;
 			Color TransparentCrewBadge2=CreateCrewIconTitle.color;
-			Alpha5b=TransparentCrewBadge2.a=Alpha5b;
+			TransparentCrewBadge2.a=0.25f;
 			CreateCrewIconTitle.color=TransparentCrewBadge2;
-			float Alpha6b=0.25f;
 			Color Transparency2=CrewCreateIconTag.color;
-			Alpha6b=Transparency2.a=Alpha6b;
+			Transparency2.a=0.25f;
 			CrewCreateIconTag.color=Transparency2;
-			float Alpha7b=0.25f;
 			Color TransparentCreateCrew2=CreateCrewIconImage.color;
-			Alpha7b=TransparentCreateCrew2.a=Alpha7b;
+			TransparentCreateCrew2.a=0.25f;
 			CreateCrewIconImage.color=TransparentCreateCrew2;
 			CreateCrewMotto.interactable=false;
-			float Alpha3b=0.25f;
 			Color CrewCreateTop3b=CreateCrewMottoTitle.color;
-			Alpha3b=CrewCreateTop3b.a=Alpha3b;
+			CrewCreateTop3b.a=0.25f;
 			CreateCrewMottoTitle.color=CrewCreateTop3b;
 		}
 }
@@ -136,8 +125,6 @@ public virtual System.Collections.IEnumerator CrewMottoSubmitExecute(){
 		if(CrewMottoPrivacy.isOn){
 			Privacy=1;
 		}
-		// CrewID is read here but not used. The form reads it again separately below.
-		var CrewID=Saver.GetInt("CrewID");
 		// The motto is escaped before hashing and sending, so the server checks the hash against
 		// the escaped text and not the raw input.
 		var CrewMotto=Menus.NEscapeURL(CrewMottoSubmitBox.text);
@@ -192,26 +179,25 @@ public virtual void AddCrewKickButtons(){
 		//Kick Crew Members
 		var Template=CrewKickMenu.transform.GetChild(0);
 		for(var KickButton5=0;KickButton5<CrewMembersLimit;KickButton5++){
-			var KickButton4=null as GameObject;
+			var KickButton=null as GameObject;
 			// The template child is reused as the first button, so it becomes a live button and is
 			// not a hidden prototype.
 			if(KickButton5==0){
-				KickButton4=Template.gameObject;
+				KickButton=Template.gameObject;
 			}else{
-				KickButton4=Instantiate(Template.gameObject) as GameObject;
+				KickButton=Instantiate(Template.gameObject) as GameObject;
 				// Copies are reparented next to the template. Scale and z are then reset so the
 				// layout group places them without distortion or depth offset.
-				KickButton4.transform.SetParent(Template.parent);
-				(KickButton4.GetComponent("RectTransform") as Transform).localScale=Vector3.one;
-				var DeadZ4=0;
-				var DeadPos4=(KickButton4.GetComponent("RectTransform") as Transform).localPosition;
-				DeadPos4.z=DeadZ4;
-				(KickButton4.GetComponent("RectTransform") as Transform).localPosition=DeadPos4;
+				KickButton.transform.SetParent(Template.parent);
+				(KickButton.GetComponent("RectTransform") as Transform).localScale=Vector3.one;
+				var Position=(KickButton.GetComponent("RectTransform") as Transform).localPosition;
+				Position.z=0;
+				(KickButton.GetComponent("RectTransform") as Transform).localPosition=Position;
 			}
 			// The name carries the index so each row can be told apart in the hierarchy.
-			KickButton4.name="KickButton"+KickButton5;
-			CrewKickButtons[KickButton5]=KickButton4.GetComponent("Button") as Button;
-			CrewKickButtonTexts[KickButton5]=KickButton4.transform.GetChild(0).gameObject.GetComponent("Text") as Text;
+			KickButton.name="KickButton"+KickButton5;
+			CrewKickButtons[KickButton5]=KickButton.GetComponent("Button") as Button;
+			CrewKickButtonTexts[KickButton5]=KickButton.transform.GetChild(0).gameObject.GetComponent("Text") as Text;
 			if(KickButton5==0){
 				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember);
 			}else if(KickButton5==1){
@@ -355,9 +341,8 @@ public virtual void AddCrewMenus(){
 			CrewBoardsIcons[i]=(Loc.Find("CrewBoardsIcon").GetComponent("Image") as Image);
 			CrewBoardsTags[i]=(Loc.Find("CrewBoardsIcon/CrewBoardsTag").GetComponent("Text") as Text);
 			Loc.transform.localScale=Vector3.one;
-			var Dead=0;
 			var Pos32=Loc.transform.localPosition;
-			Pos32.z=Dead;
+			Pos32.z=0;
 			Loc.transform.localPosition=Pos32;
 		}
 		//Make Rows For Join Crew Menu
@@ -378,9 +363,8 @@ public virtual void AddCrewMenus(){
 				Loc=(Instantiate(CrewJoinRow) as GameObject).transform;
 				Loc.SetParent(CrewJoinRow.transform.parent);
 				Loc.transform.localScale=Vector3.one;
-				var Dead=0;
 				var Pos32=Loc.transform.localPosition;
-				Pos32.z=Dead;
+				Pos32.z=0;
 				Loc.transform.localPosition=Pos32;
 			}
 			JoinCrewRows[i]=Loc.gameObject;
@@ -406,9 +390,8 @@ public virtual void AddCrewMenus(){
 				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(Row);});
 			}
 			Loc.transform.localScale=Vector3.one;
-			var Dead2=0;
 			var Pos34=Loc.transform.localPosition;
-			Pos34.z=Dead2;
+			Pos34.z=0;
 			Loc.transform.localPosition=Pos34;
 		}
 		//Make Members For My Crew Menu
@@ -429,9 +412,8 @@ public virtual void AddCrewMenus(){
 			Loc2.transform.localScale=Vector3.one;
 			// Rotation is also reset here, unlike the other row builders.
 			Loc2.transform.localRotation=Quaternion.identity;
-			var Dead4=0;
 			var Pos38=Loc2.transform.localPosition;
-			Pos38.z=Dead4;
+			Pos38.z=0;
 			Loc2.transform.localPosition=Pos38;
 			Loc2.name="MyCrewMembersRow"+i;
 			MyCrewMemberRows[i]=Loc2.gameObject.GetComponent("Image") as Image;

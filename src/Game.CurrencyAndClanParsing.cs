@@ -307,7 +307,7 @@ public partial class Game : MonoBehaviour
 		int Quantity = (int)Mathf.Clamp(Saver.GetInt("Stone") + Amount,0f,Mathf.Infinity);
 		Saver.Set("Stone",Quantity);
 
-		TapStoneValue.text = ConvertToK1((float)Quantity, 100000).ToString();
+		TapStoneValue.text = ConvertToK1(Quantity, 100000);
 
 		if(Amount > 0) {
 			StopCoroutine("AnimateStone");
@@ -381,7 +381,7 @@ public partial class Game : MonoBehaviour
 
 			ClanArtifactCache = null;
 
-			string binaryArtifactResults = string.Empty;
+			string crewArtifacts = string.Empty;
 			int yourMemberID = 0;
 			int adminMemberID = 0;
 
@@ -409,18 +409,16 @@ public partial class Game : MonoBehaviour
 						String[] MemberArtifacts = Regex.Split(MinerValues[j],"-");
 						if(MemberArtifacts.Length > 0 && MemberArtifacts[0] != "") {
 							if(i != YourCrew.IndexYou) {
-								if(binaryArtifactResults != string.Empty) {
-									binaryArtifactResults += "~";
+								if(crewArtifacts != string.Empty) {
+									crewArtifacts += "~";
 								}
-								binaryArtifactResults += curMiner.Name;
+								crewArtifacts += curMiner.Name;
 								curMiner.Artifacts = new int[MemberArtifacts.Length];
 							}
-							bool firstPrinted = false;
 							for(int k=0; k < MemberArtifacts.Length; k++) {
 								if(i != YourCrew.IndexYou) {
-									binaryArtifactResults += ","; 
-									binaryArtifactResults += MemberArtifacts[k];
-									firstPrinted = true;
+									crewArtifacts += ","; 
+									crewArtifacts += MemberArtifacts[k];
 								}
 								else if(int.Parse(MemberArtifacts[k]) > 100) {
 									StartCoroutine(AddArtifacts(int.Parse(MemberArtifacts[k]) - 100, true, false));
@@ -451,7 +449,7 @@ public partial class Game : MonoBehaviour
 			}
 
 
-			Saver.Set("CrewArtifacts", binaryArtifactResults);
+			Saver.Set("CrewArtifacts", crewArtifacts);
 
 			UnsortedMembers.Sort(CrewSortMembers);
 			YourCrew.Members = new CrewMember[UnsortedMembers.Count];

@@ -42,8 +42,7 @@ public string ConvertToK1(float input, int LimitPoint){
 		// ten, the tenths digit is zero and is dropped. For example, 2,000,000 becomes "2m" while
 		// 2,500,000 becomes "2.5m".
 		if(Mathf.Round(input/100000) == Mathf.Round(input/1000000)*10){
-			float Output2 = Mathf.Round(input * 1.0f/1000000);
-			return Output2.ToString("F0")  + "m";
+			return Mathf.Round(input * 1.0f/1000000).ToString("F0")  + "m";
 		}else{
 			return (input * 1.0f/1000000).ToString("F1") + "m";
 		}
@@ -64,8 +63,7 @@ public string ConvertToK1(float input, int LimitPoint){
 /// </summary>
 public string ConvertToK1WithTenthsAlwaysPresent(float input, int LimitPoint){
 	if(input >= LimitPoint*1000){			
-		float Output2 = input * 1.0f/1000000;
-		return Output2.ToString("F1")  + "m";
+		return (input * 1.0f/1000000).ToString("F1")  + "m";
 	}else if(input >= LimitPoint){			
 		return (input * 1.0f/1000).ToString("F1") + "k";
 	}else{
