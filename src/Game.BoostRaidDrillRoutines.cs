@@ -8,66 +8,66 @@ using UnityEngine.UI;
 public partial class Game : MonoBehaviour {
 	[System.Serializable]
 	internal sealed partial class PowerupTimerGenerator : Boo.Lang.GenericGenerator<object> {
-		internal int qm;
-		internal Game qn;
+		internal int index;
+		internal Game self;
 		public PowerupTimerGenerator(int Index, Game self_) {
-			qm = Index;
-			qn = self_;
+			index = Index;
+			self = self_;
 		}
 		public override IEnumerator<object> GetEnumerator() {
-			return new Enumerator(qm, qn);
+			return new Enumerator(index, self);
 		}
 		[System.Serializable]
 		internal sealed partial class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, IEnumerator {
-			internal float qk;
-			internal float ql;
-			internal int qm;
-			internal Game qn;
+			internal float duration;
+			internal float elapsed;
+			internal int index;
+			internal Game self;
 			public Enumerator(int Index, Game self_) {
-				qm = Index;
-				qn = self_;
+				index = Index;
+				self = self_;
 			}
 			public override bool MoveNext() {
 				switch (_state) {
 				case 0:
-					// Spends one stored boost of type qm before anything else, so the count drops
+					// Spends one stored boost of type index before anything else, so the count drops
 					// even if the timer is later interrupted.
-					Saver.Set("Boosts" + qm, Saver.GetInt("Boosts" + qm) - 1);
-					qn.PowerupsActive[qm] = true;
-					qn.CheckBoosts();
-					qk = 15f;
+					Saver.Set("Boosts" + index, Saver.GetInt("Boosts" + index) - 1);
+					self.PowerupsActive[index] = true;
+					self.CheckBoosts();
+					duration = 15f;
 					// Boost 3 records the current time as its use time, while the others record
 					// the moment their 15-second run will end.
-					if (qm == 3) {
-						Saver.Set("BoostUsed" + qm, System.DateTime.Now.ToString());
+					if (index == 3) {
+						Saver.Set("BoostUsed" + index, System.DateTime.Now.ToString());
 					} else {
-						qn.BoostUsedSource.Play();
-						Saver.Set("BoostUsed" + qm, System.DateTime.Now.AddSeconds(qk).ToString());
+						self.BoostUsedSource.Play();
+						Saver.Set("BoostUsed" + index, System.DateTime.Now.AddSeconds(duration).ToString());
 					}
 					Saver.Save();
-					// For boost 3 the duration is zeroed after saving, so the ql < qk check fails
+					// For boost 3 the duration is zeroed after saving, so the elapsed < duration check fails
 					// at once and the boost switches off on this same first step.
-					if (qm == 3) {
-						qk = 0;
+					if (index == 3) {
+						duration = 0;
 					}
-					ql = 0f;
+					elapsed = 0f;
 					break;
 				case 1:
 					return false;
 				case 2:
-					ql += Time.deltaTime;
+					elapsed += Time.deltaTime;
 					break;
 				}
 				// Fills the button from 0 to 1 over the run. For example, 7.5 s into a 15 s boost
 				// gives fillAmount 0.5.
-				if (ql < qk) {
-					qn.PowerupButtonImages[qm].fillAmount = Mathf.Lerp(0f, 1f, ql / qk);
+				if (elapsed < duration) {
+					self.PowerupButtonImages[index].fillAmount = Mathf.Lerp(0f, 1f, elapsed / duration);
 					return YieldDefault(2);
 				}
 				// Reached only when the duration has run out (or at once for boost 3). The active
 				// flag is cleared before CheckBoosts so the refresh sees the boost as finished.
-				qn.PowerupsActive[qm] = false;
-				qn.CheckBoosts();
+				self.PowerupsActive[index] = false;
+				self.CheckBoosts();
 				YieldDefault(1);
 				return false;
 			}
@@ -601,7 +601,7 @@ public partial class Game : MonoBehaviour {
 			internal GameObject ch;
 			internal GameObject eff;
 			internal Transform eEf;
-			internal IEnumerator sef;
+			internal IEnumerator routine;
 			internal IEnumerator cef;
 			internal int i;
 			internal Vector3 Direction;
@@ -639,13 +639,13 @@ public partial class Game : MonoBehaviour {
 				switch (_state) {
 				case 0:
 					// The drop itself is GatherPickup's: this steps through it frame by frame.
-					sef = self.GatherPickup(OriginalPosition, PickupObject, TypeIndex);
+					routine = self.GatherPickup(OriginalPosition, PickupObject, TypeIndex);
 					break;
 				case 1:
 					return false;
 				}
-				if (sef.MoveNext()) {
-					return Yield(2, sef.Current);
+				if (routine.MoveNext()) {
+					return Yield(2, routine.Current);
 				}
 				YieldDefault(1);
 				return false;

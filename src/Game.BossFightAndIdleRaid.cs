@@ -237,9 +237,9 @@ public partial class Game : MonoBehaviour {
 			BouncyLerp += Time.deltaTime * 4;
 			for (int i = 0; i < NotificationObjects.Length; i++) {
 				if (NotificationObjects [i].gameObject.activeInHierarchy) {
-					float TempVariable = Mathf.Abs (Mathf.Sin (BouncyLerp));
+					float Alpha = Mathf.Abs (Mathf.Sin (BouncyLerp));
 					Color TempColor = NotificationObjects [i].color;
-					TempColor.a = TempVariable;
+					TempColor.a = Alpha;
 					NotificationObjects [i].color = TempColor;
 					// Scale moves between 0.5 and 1.2 as |sin| moves between 0 and 1.
 					NotificationObjects [i].transform.localScale = Vector3.one * (Mathf.Abs (Mathf.Sin (BouncyLerp)) * 0.7f + 0.5f);
@@ -322,12 +322,12 @@ public partial class Game : MonoBehaviour {
 				ClearRaidNotification ();
 				// With a tune of 1 the raid lands between 86400 and 259200 seconds away, which is
 				// one to three days.
-				int RaidAttemptFrequency = (int)(Random.Range (86400, 259200) * Menus.Tune ("TuneAsyncRaidNotification"));
+				int RaidDelaySeconds = (int)(Random.Range (86400, 259200) * Menus.Tune ("TuneAsyncRaidNotification"));
 				Saver.Set ("NextRaidData", www.text);
 				// The raid data and its time are saved together so that a later launch can find
 				// both.
-				Saver.Set ("NextRaidTime", DateTime.Now.AddSeconds (RaidAttemptFrequency).ToString ());
-				print ("Schedule raid for " + DateTime.Now.AddSeconds (RaidAttemptFrequency).ToString ());
+				Saver.Set ("NextRaidTime", DateTime.Now.AddSeconds (RaidDelaySeconds).ToString ());
+				print ("Schedule raid for " + DateTime.Now.AddSeconds (RaidDelaySeconds).ToString ());
 				Saver.Save ();
 			}
 		}

@@ -27,8 +27,8 @@ public partial class Game : MonoBehaviour {
 			GetForm.AddField("CrewID",Saver.GetInt("CrewID").ToString());
 			GetForm.AddField("LastMID",CrewChatLastMessageID.ToString());
 			print(CrewChatLastMessageID);
-			string Engbunit = Menus.Hash( Menus.Hash( Settings.DeviceID + "SALT_A" ) + "SALT_B" + Saver.GetInt("CrewID") );
-			GetForm.AddField("scra",Engbunit);
+			string scra = Menus.Hash( Menus.Hash( Settings.DeviceID + "SALT_A" ) + "SALT_B" + Saver.GetInt("CrewID") );
+			GetForm.AddField("scra",scra);
 			WWW GetThread = new WWW("http://api.example/System/CivMiner/GetMessages.php", GetForm);
 			print("tryit");
 			yield return GetThread;
@@ -39,14 +39,14 @@ public partial class Game : MonoBehaviour {
 				}
 
 				string[] ResponseLines = Regex.Split(GetThread.text, ":");
-				int PeopleMoti;
+				int NewestMessageID;
 
 
 				if( GetThread.text == "XXX") {
 					Menu.Popup("Chat is currently overloaded. Please try again in an hour. Thank you!");
-				} else if( ResponseLines.Length == 4 && ResponseLines[0] == "1" && int.TryParse(ResponseLines[1], out PeopleMoti) ){
+				} else if( ResponseLines.Length == 4 && ResponseLines[0] == "1" && int.TryParse(ResponseLines[1], out NewestMessageID) ){
 
-					CrewChatLastMessageID = PeopleMoti;
+					CrewChatLastMessageID = NewestMessageID;
 					CrewShowMessages(ResponseLines[2]);
 					Saver.Set("Secret",ResponseLines[3]);
 					Saver.Save();
@@ -91,17 +91,17 @@ public partial class Game : MonoBehaviour {
 		PostForm.AddField("Message",Menus.NEscapeURL(CrewChatInput.text));
 		PostForm.AddField("Secret",Saver.Get("Secret"));
 		PostForm.AddField("LastMID",CrewChatLastMessageID.ToString());
-		string Engbunit = Menus.Hash(Menus.Hash(Settings.DeviceID+"SALT_C"+Menus.NEscapeURL(Menus.PlayerName))+"SALT_D"+Menus.Hash(Saver.Get("Secret")+"SALT_E"+Menus.NEscapeURL(CrewChatInput.text)+"SALT_F"+Saver.GetInt("CrewID")));
-		PostForm.AddField("scra",Engbunit);
+		string scra = Menus.Hash(Menus.Hash(Settings.DeviceID+"SALT_C"+Menus.NEscapeURL(Menus.PlayerName))+"SALT_D"+Menus.Hash(Saver.Get("Secret")+"SALT_E"+Menus.NEscapeURL(CrewChatInput.text)+"SALT_F"+Saver.GetInt("CrewID")));
+		PostForm.AddField("scra",scra);
 		WWW MessageThread = new WWW("https://api.example/System/CivMiner/SendMessage.php", PostForm);
 		yield return MessageThread;
 		if( string.IsNullOrEmpty(MessageThread.error) ){
 			string[] ResponseLines = Regex.Split(MessageThread.text, ":");
-			int PeopleMoti;
+			int NewestMessageID;
 
-				if( ResponseLines.Length == 4 && ResponseLines[0] == "1" && int.TryParse(ResponseLines[1], out PeopleMoti) ){
+				if( ResponseLines.Length == 4 && ResponseLines[0] == "1" && int.TryParse(ResponseLines[1], out NewestMessageID) ){
 
-					CrewChatLastMessageID = PeopleMoti;
+					CrewChatLastMessageID = NewestMessageID;
 					CrewShowMessages(ResponseLines[2]);
 					CrewChatInput.text = string.Empty;
 					Saver.Set("Secret",ResponseLines[3]);
@@ -190,7 +190,6 @@ public partial class Game : MonoBehaviour {
 		if( CrewMottoPrivacy.isOn ) {
 			TempPrivacy = 1;
 		}
-		int TempCrewID = Saver.GetInt("CrewID");
 		string TempMottodBox = Menus.NEscapeURL( CrewMottoSubmitBox.text );
 		string ScrambleThing = Menus.Hash(Menus.Hash("SALT_G" + Settings.DeviceID + "SALT_H") + "SALT_I" + Menus.Hash(TempMottodBox + "SALT_J" + TempPrivacy.ToString() ));
 		PostForm.AddField("DeviceID",Settings.DeviceID);

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 public partial class Game : MonoBehaviour
 {
-	IEnumerator CrewAdvanceGenerator(int i,int i2)
+	IEnumerator CrewAdvanceGenerator(int SkullsEarned,int TrophiesEarned)
 	{
 	string ArtString = "";
 		for (int i3 = 0; i3 < ArtifactPrefabs.Count; i3++)
@@ -27,13 +27,13 @@ public partial class Game : MonoBehaviour
 				}
 			}
 		}
-		string scra = Menus.Hash(Menus.Hash("SALT_1"+Settings.DeviceID+"SALT_2"+ArtString)+"SALT_3"+ Menus.Hash(Menus.NEscapeURL(Menus.PlayerName)+"SALT_4"+(3*(i+i2+7+DepthLevel()))+ Saver.Get("Secret"))  );
+		string scra = Menus.Hash(Menus.Hash("SALT_1"+Settings.DeviceID+"SALT_2"+ArtString)+"SALT_3"+ Menus.Hash(Menus.NEscapeURL(Menus.PlayerName)+"SALT_4"+(3*(SkullsEarned+TrophiesEarned+7+DepthLevel()))+ Saver.Get("Secret"))  );
 		var form = new WWWForm();
 		form.AddField("DeviceID",Settings.DeviceID);
 		form.AddField("ArtString",ArtString);
 		form.AddField("PlayerName",Menus.NEscapeURL(Menus.PlayerName));
-		form.AddField("Progress",i.ToString());
-		form.AddField("Progress2",i2.ToString());
+		form.AddField("Progress",SkullsEarned.ToString());
+		form.AddField("Progress2",TrophiesEarned.ToString());
 		form.AddField("Secret",Saver.Get("Secret"));
 		form.AddField("CivName",Menus.NEscapeURL(CivName));
 		form.AddField("ReachedLevel",DepthLevel().ToString());
@@ -50,17 +50,17 @@ public partial class Game : MonoBehaviour
 				Saver.Save();
 				if (strs[0] == "-1") // Theft
 				{
-					CrewAdvanceFailed(i, i2);
+					CrewAdvanceFailed(SkullsEarned, TrophiesEarned);
 				}
 			}
 			else // Weird
 			{
-				CrewAdvanceFailed(i, i2);
+				CrewAdvanceFailed(SkullsEarned, TrophiesEarned);
 			}
 		}
 		else // Disconnect
 		{
-			CrewAdvanceFailed(i, i2);
+			CrewAdvanceFailed(SkullsEarned, TrophiesEarned);
 		}
 	}
 	IEnumerator CrewUnfilledAlt()
@@ -204,7 +204,7 @@ public partial class Game : MonoBehaviour
 			yield return null;
 		}
 	}
-	IEnumerator NewCrewChat(int Index)
+	IEnumerator JoinCrewAlt(int Index)
 	{
 		CrewOutMenu.SetActive(false);
 		CrewLoadingWheel.SetActive(true);
@@ -291,7 +291,7 @@ public partial class Game : MonoBehaviour
 			CrewConnectionError();
 		}
 	}
-	IEnumerator PurchaseManchester()
+	IEnumerator LinkCrew()
 	{
 		var form = new WWWForm();
 		form.AddField("DeviceID",Settings.DeviceID);

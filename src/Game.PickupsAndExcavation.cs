@@ -82,10 +82,10 @@ public partial class Game : MonoBehaviour
 		var margin = 0.2f;//this is the space from the edges of the block where the pickup still lands.
 		var safeWidth = new Vector2(Pos.x - BlockSize/2 + margin, Pos.x + BlockSize/2 - margin);
 		var safeHeight = new Vector2(Pos.z - BlockSize/2 + margin, Pos.z + BlockSize/2 - margin);
-		var stretchy = new Vector3(Random.Range(-1.0f, 1.0f), Random.Range(-1.0f, 1.0f), 0).normalized;
+		var spinAxis = new Vector3(Random.Range(-1.0f, 1.0f), Random.Range(-1.0f, 1.0f), 0).normalized;
 		if(Type == -6)
 		{
-			stretchy = Vector3.forward;
+			spinAxis = Vector3.forward;
 		}
 		else if(Type == -4)
 		{
@@ -170,7 +170,7 @@ public partial class Game : MonoBehaviour
 				randomization = Vector3.zero;
 			}
 			//Keep spinning.
-			child.transform.Rotate(stretchy*Time.deltaTime*60);
+			child.transform.Rotate(spinAxis*Time.deltaTime*60);
 			yield return null;
 		}
 	}
@@ -189,9 +189,9 @@ public partial class Game : MonoBehaviour
 	IEnumerator Caught(GameObject OBJ)
 	{
 		//Type is contained in the name.
-		var coordinates = Regex.Split(OBJ.name, ",");
-		var Type = int.Parse(coordinates[0]);
-		Vector2 dd;
+		var nameParts = Regex.Split(OBJ.name, ",");
+		var Type = int.Parse(nameParts[0]);
+		Vector2 screenTarget;
 
 		if(Type == -2)
 		{
@@ -218,7 +218,7 @@ public partial class Game : MonoBehaviour
 				}
 			}
 
-			dd = new Vector2(camera.pixelWidth, 0);
+			screenTarget = new Vector2(camera.pixelWidth, 0);
 			AudioBing.Play();
 			AddGold(1);
 		}
@@ -238,32 +238,32 @@ public partial class Game : MonoBehaviour
 				ShowPopulationNotification();
 			}
 
-			dd = new Vector2(camera.pixelWidth * 0.2f, camera.pixelHeight);
+			screenTarget = new Vector2(camera.pixelWidth * 0.2f, camera.pixelHeight);
 		}
 		else if(Type == -8)
 		{
 			if(!Saver.GetBoolean("PickedUpBoost"))
 			{
 				Saver.Set("PickedUpBoost", true);
-				if(Settings.Language == "English"){ BoostFound = int.Parse(coordinates[1]); Menu.Popup("You found a boost! Boosts give you special digging abilities.", FoundABoost, 1.0f); }
+				if(Settings.Language == "English"){ BoostFound = int.Parse(nameParts[1]); Menu.Popup("You found a boost! Boosts give you special digging abilities.", FoundABoost, 1.0f); }
 				else{ Menu.Popup(Loc.L("Tut6"), 1.0f); }
 				TapPowerupsMenu.SetActive(true);
 			}
 			else
 			{
-				BoostInstruction(int.Parse(coordinates[1]));
+				BoostInstruction(int.Parse(nameParts[1]));
 			}
 			AudioDing.Play();
 
-			dd = new Vector2(camera.pixelWidth * 0.5f, 0);
-			AddBoosts(int.Parse(coordinates[1]));
+			screenTarget = new Vector2(camera.pixelWidth * 0.5f, 0);
+			AddBoosts(int.Parse(nameParts[1]));
 		}
 		else if(Type == -4)
 		{
-			if(coordinates[2] == "0")
+			if(nameParts[2] == "0")
 			{
 				//0 is unshiny.
-				StartCoroutine(AddArtifacts(int.Parse(coordinates[1]), false, true));
+				StartCoroutine(AddArtifacts(int.Parse(nameParts[1]), false, true));
 				if(!Saver.GetBoolean("PickedUpArtifact"))
 				{
 					Saver.Set("PickedUpArtifact", true);
@@ -275,13 +275,13 @@ public partial class Game : MonoBehaviour
 				}
 				else
 				{
-					ShowArtifactSolo(int.Parse(coordinates[1]), 1.5f);
+					ShowArtifactSolo(int.Parse(nameParts[1]), 1.5f);
 				}
 			}
 			else
 			{
 				//1 is shiny.
-				StartCoroutine(AddArtifacts(int.Parse(coordinates[1]), true, true));
+				StartCoroutine(AddArtifacts(int.Parse(nameParts[1]), true, true));
 				if(!Saver.GetBoolean("PickedUpArtifactShiny"))
 				{
 					Saver.Set("PickedUpArtifactShiny", true);
@@ -291,10 +291,10 @@ public partial class Game : MonoBehaviour
 				}
 				else
 				{
-					ShowArtifactSolo(int.Parse(coordinates[1]), 1.5f);
+					ShowArtifactSolo(int.Parse(nameParts[1]), 1.5f);
 				}
 			}
-			dd = new Vector2(camera.pixelWidth * 0.3f, 0);
+			screenTarget = new Vector2(camera.pixelWidth * 0.3f, 0);
 			AudioDing.Play();
 		}
 		else if(Type == -5)
@@ -307,12 +307,12 @@ public partial class Game : MonoBehaviour
 				else { Menu.Popup(Loc.L("Tut12"), 1.5f); }
 			}
 			AudioGong.Play();
-			dd = new Vector2(camera.pixelWidth * 0.8f, camera.pixelHeight);
+			screenTarget = new Vector2(camera.pixelWidth * 0.8f, camera.pixelHeight);
 			AddFossil(1);
 		}
 		else if(Type == -6)
 		{
-			dd = new Vector2(camera.pixelWidth * 0.9f, camera.pixelHeight);
+			screenTarget = new Vector2(camera.pixelWidth * 0.9f, camera.pixelHeight);
 			if(Saver.GetInt("CrewID") != 0)
 			{
 				if(!Saver.GetBoolean("PickedUpOil"))
@@ -340,7 +340,7 @@ public partial class Game : MonoBehaviour
 		}
 		else if(Type == -7)
 		{
-			dd = new Vector2(camera.pixelWidth * 0.9f, camera.pixelHeight);
+			screenTarget = new Vector2(camera.pixelWidth * 0.9f, camera.pixelHeight);
 			if(Settings.Language == "English") { Menu.Popup("You found a film reel! View it to receive a special prize?", VideoPopup, 1.5f); }
 			else { Menu.Popup(Loc.L("VideoPopupMessage"), VideoPopup, 1.0f); }
 			StopCoroutine("RotateFilmReel");
@@ -354,7 +354,7 @@ public partial class Game : MonoBehaviour
 		else
 		{
 			//It's a block.
-			dd = new Vector2(camera.pixelWidth * 0.1f, camera.pixelHeight);
+			screenTarget = new Vector2(camera.pixelWidth * 0.1f, camera.pixelHeight);
 
 			AddStone((int)Mathf.Ceil(TypeDictionary[Type].Toughness/Menus.Tune("TuneToughnessScalar"))); //The amount of stone is proportionate to the toughness, obviously
 			if(Type == 2 && !Saver.GetBoolean("FoundSecondResourcePickupPopup"))
@@ -386,7 +386,7 @@ public partial class Game : MonoBehaviour
 		while(counter > 0.1f)
 		{
 			//every frame we are still counting the destination need to be recalculated
-			var destination = camera.ScreenToWorldPoint(new Vector3(dd.x, dd.y, camera.nearClipPlane));
+			var destination = camera.ScreenToWorldPoint(new Vector3(screenTarget.x, screenTarget.y, camera.nearClipPlane));
 			counter = Vector3.Distance(OBJ.transform.position, destination);
 			OBJ.transform.position = Vector3.Lerp(OBJ.transform.position, destination, Time.deltaTime*15);
 			OBJ.transform.localScale = Vector3.Lerp(initalScale, Vector3.one*0.1f, 1-(counter/Vector3.Distance(o, destination)));
@@ -420,31 +420,31 @@ public partial class Game : MonoBehaviour
 		if(!Report) { yield break; }
 
 		//Shinies are sent with 100 added to their index.
-		var particleArtifacts = "";
+		var artString = "";
 		for(var i = 0; i < ArtifactPrefabs.Count; i++)
 		{
 			var count = Saver.GetInt("Artifact"+i);
 			if(count != 0)
 			{
 				//if at least one item is truthy, add a dash.
-				if(particleArtifacts != string.Empty) { particleArtifacts = particleArtifacts+"-"; }
+				if(artString != string.Empty) { artString = artString+"-"; }
 				if(count == 1)
 				{
-					particleArtifacts = particleArtifacts + i.ToString();
+					artString = artString + i.ToString();
 				}
 				else
 				{
-					particleArtifacts = particleArtifacts + (i+100).ToString();
+					artString = artString + (i+100).ToString();
 				}
 			}
 		}
-		var foundArtifacts = Regex.Split(particleArtifacts, "-");
+		var foundArtifacts = Regex.Split(artString, "-");
 		Menus.HighScore("boardArtifacts", foundArtifacts.Length);
 		var wwwForm = new WWWForm();
 		wwwForm.AddField("DeviceID", Settings.DeviceID);
-		wwwForm.AddField("ArtString", particleArtifacts);
+		wwwForm.AddField("ArtString", artString);
 		wwwForm.AddField("Secret", Saver.Get("Secret"));
-		wwwForm.AddField("scra", Menus.Hash(Menus.Hash("SALT_1"+Settings.DeviceID+"SALT_2")+"SALT_3"+Menus.Hash(particleArtifacts+"SALT_4"+Saver.Get("Secret"))));
+		wwwForm.AddField("scra", Menus.Hash(Menus.Hash("SALT_1"+Settings.DeviceID+"SALT_2")+"SALT_3"+Menus.Hash(artString+"SALT_4"+Saver.Get("Secret"))));
 		var www = new WWW("https://studio.example/System/CivMiner/AddArtifacts.php", wwwForm);
 		print("addArt");
 		yield return www;

@@ -545,10 +545,10 @@ public partial class Game : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed partial class TimedRoutine : GenericGenerator<WaitForSeconds>
+    internal sealed partial class BossSequenceRoutine : GenericGenerator<WaitForSeconds>
     {
         internal Game self;
-        public TimedRoutine(Game self_)
+        public BossSequenceRoutine(Game self_)
         {
             self = self_;
         }

@@ -246,7 +246,7 @@ public partial class Game : MonoBehaviour
                 }
                 raidCooldown = (int)Menus.Tune("TuneTimeBetweenRaids");
                 secondsSinceRaid = (int)System.DateTime.Now.Subtract(Saver.GetDate("LastRaidTime")).TotalSeconds;
-                minutesLeft = (int)Mathf.Floor((float)((raidCooldown - secondsSinceRaid) / 60));
+                minutesLeft = (int)Mathf.Floor((raidCooldown - secondsSinceRaid) / 60);
                 secondsLeft = (raidCooldown - secondsSinceRaid) % 60;
                 secondsText = secondsLeft.ToString();
                 if (secondsLeft < 10)
@@ -865,12 +865,12 @@ public partial class Game : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed partial class IndexedRoutine : GenericGenerator<object>
+    internal sealed partial class PowerupUseRoutine : GenericGenerator<object>
     {
         internal int index;
         internal Game game;
 
-        public IndexedRoutine(int Index, Game self_)
+        public PowerupUseRoutine(int Index, Game self_)
         {
             index = Index;
             game = self_;
@@ -878,19 +878,19 @@ public partial class Game : MonoBehaviour
 
         public override IEnumerator<object> GetEnumerator()
         {
-            return new IndexedRoutineEnumerator(index, game);
+            return new PowerupUseEnumerator(index, game);
         }
 
         [Serializable]
-        internal sealed partial class IndexedRoutineEnumerator : GenericGeneratorEnumerator<object>, IEnumerator
+        internal sealed partial class PowerupUseEnumerator : GenericGeneratorEnumerator<object>, IEnumerator
         {
-            internal float firstValue;
-            internal float secondValue;
+            internal float duration;
+            internal float activePercent;
             internal int index;
             internal Game game;
             internal IEnumerator routine;
 
-            public IndexedRoutineEnumerator(int Index, Game self_)
+            public PowerupUseEnumerator(int Index, Game self_)
             {
                 index = Index;
                 game = self_;
