@@ -178,11 +178,11 @@ public virtual void AddCrewKickButtons(){
 		CrewKickButtonTexts=new Text[CrewMembersLimit];
 		//Kick Crew Members
 		var Template=CrewKickMenu.transform.GetChild(0);
-		for(var KickButton5=0;KickButton5<CrewMembersLimit;KickButton5++){
+		for(var i=0;i<CrewMembersLimit;i++){
 			var KickButton=null as GameObject;
 			// The template child is reused as the first button, so it becomes a live button and is
 			// not a hidden prototype.
-			if(KickButton5==0){
+			if(i==0){
 				KickButton=Template.gameObject;
 			}else{
 				KickButton=Instantiate(Template.gameObject) as GameObject;
@@ -195,49 +195,49 @@ public virtual void AddCrewKickButtons(){
 				(KickButton.GetComponent("RectTransform") as Transform).localPosition=Position;
 			}
 			// The name carries the index so each row can be told apart in the hierarchy.
-			KickButton.name="KickButton"+KickButton5;
-			CrewKickButtons[KickButton5]=KickButton.GetComponent("Button") as Button;
-			CrewKickButtonTexts[KickButton5]=KickButton.transform.GetChild(0).gameObject.GetComponent("Text") as Text;
-			if(KickButton5==0){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember);
-			}else if(KickButton5==1){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember2);
-			}else if(KickButton5==2){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember3);
-			}else if(KickButton5==3){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember4);
-			}else if(KickButton5==4){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember5);
-			}else if(KickButton5==5){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember6);
-			}else if(KickButton5==6){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember7);
-			}else if(KickButton5==7){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember8);
-			}else if(KickButton5==8){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember9);
-			}else if(KickButton5==9){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember10);
-			}else if(KickButton5==10){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember11);
-			}else if(KickButton5==11){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember12);
-			}else if(KickButton5==12){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember13);
-			}else if(KickButton5==13){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember14);
-			}else if(KickButton5==14){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember15);
-			}else if(KickButton5==15){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember16);
-			}else if(KickButton5==16){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember17);
-			}else if(KickButton5==17){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember18);
-			}else if(KickButton5==18){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember19);
-			}else if(KickButton5==19){
-				CrewKickButtons[KickButton5].onClick.AddListener(ExecuteKickMember20);
+			KickButton.name="KickButton"+i;
+			CrewKickButtons[i]=KickButton.GetComponent("Button") as Button;
+			CrewKickButtonTexts[i]=KickButton.transform.GetChild(0).gameObject.GetComponent("Text") as Text;
+			if(i==0){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember);
+			}else if(i==1){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember2);
+			}else if(i==2){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember3);
+			}else if(i==3){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember4);
+			}else if(i==4){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember5);
+			}else if(i==5){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember6);
+			}else if(i==6){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember7);
+			}else if(i==7){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember8);
+			}else if(i==8){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember9);
+			}else if(i==9){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember10);
+			}else if(i==10){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember11);
+			}else if(i==11){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember12);
+			}else if(i==12){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember13);
+			}else if(i==13){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember14);
+			}else if(i==14){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember15);
+			}else if(i==15){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember16);
+			}else if(i==16){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember17);
+			}else if(i==17){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember18);
+			}else if(i==18){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember19);
+			}else if(i==19){
+				CrewKickButtons[i].onClick.AddListener(ExecuteKickMember20);
 			}
 		}
 }
@@ -332,18 +332,18 @@ public virtual void AddCrewMenus(){
 		CrewBoardsIcons=new Image[13];
 		CrewBoardsTags=new Text[13];
 		for(var i=0;i<13;i++){
-			var Loc=CrewBoardsMenu.transform.Find("Panel/BoardRow"+i);
-			CrewBoardsRows[i]=Loc.gameObject;
-			CrewBoardsNumbers[i]=(Loc.Find("Number").GetComponent("Text") as Text);
-			CrewBoardsNames[i]=(Loc.Find("NameBox/CrewBoardsName").GetComponent("Text") as Text);
-			CrewBoardsValues[i]=(Loc.Find("ValueBox/CrewBoardsValue").GetComponent("Text") as Text);
-			CrewBoardsValueBoxes[i]=(Loc.Find("ValueBox").GetComponent("Image") as Image);
-			CrewBoardsIcons[i]=(Loc.Find("CrewBoardsIcon").GetComponent("Image") as Image);
-			CrewBoardsTags[i]=(Loc.Find("CrewBoardsIcon/CrewBoardsTag").GetComponent("Text") as Text);
-			Loc.transform.localScale=Vector3.one;
-			var Pos32=Loc.transform.localPosition;
-			Pos32.z=0;
-			Loc.transform.localPosition=Pos32;
+			var BoardRow=CrewBoardsMenu.transform.Find("Panel/BoardRow"+i);
+			CrewBoardsRows[i]=BoardRow.gameObject;
+			CrewBoardsNumbers[i]=(BoardRow.Find("Number").GetComponent("Text") as Text);
+			CrewBoardsNames[i]=(BoardRow.Find("NameBox/CrewBoardsName").GetComponent("Text") as Text);
+			CrewBoardsValues[i]=(BoardRow.Find("ValueBox/CrewBoardsValue").GetComponent("Text") as Text);
+			CrewBoardsValueBoxes[i]=(BoardRow.Find("ValueBox").GetComponent("Image") as Image);
+			CrewBoardsIcons[i]=(BoardRow.Find("CrewBoardsIcon").GetComponent("Image") as Image);
+			CrewBoardsTags[i]=(BoardRow.Find("CrewBoardsIcon/CrewBoardsTag").GetComponent("Text") as Text);
+			BoardRow.transform.localScale=Vector3.one;
+			var Position=BoardRow.transform.localPosition;
+			Position.z=0;
+			BoardRow.transform.localPosition=Position;
 		}
 		//Make Rows For Join Crew Menu
 		JoinCrewRows=new GameObject[8];
@@ -356,43 +356,43 @@ public virtual void AddCrewMenus(){
 		JoinCrewSkulls=new Text[JoinCrewRows.Length];
 		JoinCrewTags=new Text[JoinCrewRows.Length];
 		for(var i=0;i<JoinCrewRows.Length;i++){
-			var Loc=null as Transform;
+			var JoinRow=null as Transform;
 			if(i==0){
-				Loc=CrewJoinRow.transform;
+				JoinRow=CrewJoinRow.transform;
 			}else{
-				Loc=(Instantiate(CrewJoinRow) as GameObject).transform;
-				Loc.SetParent(CrewJoinRow.transform.parent);
-				Loc.transform.localScale=Vector3.one;
-				var Pos32=Loc.transform.localPosition;
-				Pos32.z=0;
-				Loc.transform.localPosition=Pos32;
+				JoinRow=(Instantiate(CrewJoinRow) as GameObject).transform;
+				JoinRow.SetParent(CrewJoinRow.transform.parent);
+				JoinRow.transform.localScale=Vector3.one;
+				var CopyPosition=JoinRow.transform.localPosition;
+				CopyPosition.z=0;
+				JoinRow.transform.localPosition=CopyPosition;
 			}
-			JoinCrewRows[i]=Loc.gameObject;
-			JoinCrewTops[i]=(Loc.Find("PurchaseCenter/MessageMask/PurchaseCenterTop").GetComponent("Text") as Text);
-			JoinCrewTops2[i]=(Loc.Find("PurchaseCenter/MessageMask/PurchaseCenterTop2").GetComponent("Text") as Text);
-			JoinCrewNames[i]=(Loc.Find("PurchaseCenter/PurchaseCenterValue").GetComponent("Text") as Text);
-			JoinCrewIcons[i]=(Loc.Find("PurchaseCenter/PurchaseCenterImage").GetComponent("Image") as Image);
-			JoinCrewMembers[i]=(Loc.Find("PurchaseCenter/Stats/MembersBox/Members").GetComponent("Text") as Text);
-			JoinCrewTrophies[i]=(Loc.Find("PurchaseCenter/Stats/TrophiesBox/Trophies").GetComponent("Text") as Text);
-			JoinCrewSkulls[i]=(Loc.Find("PurchaseCenter/Stats/SkullsBox/Skulls").GetComponent("Text") as Text);
-			JoinCrewTags[i]=(Loc.Find("PurchaseCenter/PurchaseCenterImage/CrewTag").GetComponent("Text") as Text);
+			JoinCrewRows[i]=JoinRow.gameObject;
+			JoinCrewTops[i]=(JoinRow.Find("PurchaseCenter/MessageMask/PurchaseCenterTop").GetComponent("Text") as Text);
+			JoinCrewTops2[i]=(JoinRow.Find("PurchaseCenter/MessageMask/PurchaseCenterTop2").GetComponent("Text") as Text);
+			JoinCrewNames[i]=(JoinRow.Find("PurchaseCenter/PurchaseCenterValue").GetComponent("Text") as Text);
+			JoinCrewIcons[i]=(JoinRow.Find("PurchaseCenter/PurchaseCenterImage").GetComponent("Image") as Image);
+			JoinCrewMembers[i]=(JoinRow.Find("PurchaseCenter/Stats/MembersBox/Members").GetComponent("Text") as Text);
+			JoinCrewTrophies[i]=(JoinRow.Find("PurchaseCenter/Stats/TrophiesBox/Trophies").GetComponent("Text") as Text);
+			JoinCrewSkulls[i]=(JoinRow.Find("PurchaseCenter/Stats/SkullsBox/Skulls").GetComponent("Text") as Text);
+			JoinCrewTags[i]=(JoinRow.Find("PurchaseCenter/PurchaseCenterImage/CrewTag").GetComponent("Text") as Text);
 			// Rows 4 to 7 pass their own index, copied so each delegate keeps its row.
 			if(i==0){
-				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(0);});
+				(JoinRow.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(0);});
 			}else if(i==1){
-				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(1);});
+				(JoinRow.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(1);});
 			}else if(i==2){
-				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(2);});
+				(JoinRow.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(2);});
 			}else if(i==3){
-				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(3);});
+				(JoinRow.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(3);});
 			}else{
 				var Row=i;
-				(Loc.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(Row);});
+				(JoinRow.Find("PurchaseButtonPositive").GetComponent("Button") as Button).onClick.AddListener(delegate{JoinCrewButton(Row);});
 			}
-			Loc.transform.localScale=Vector3.one;
-			var Pos34=Loc.transform.localPosition;
-			Pos34.z=0;
-			Loc.transform.localPosition=Pos34;
+			JoinRow.transform.localScale=Vector3.one;
+			var Position=JoinRow.transform.localPosition;
+			Position.z=0;
+			JoinRow.transform.localPosition=Position;
 		}
 		//Make Members For My Crew Menu
 		MyCrewMemberRows=new Image[CrewMembersLimit];
@@ -400,26 +400,26 @@ public virtual void AddCrewMenus(){
 		MyCrewMembersSkulls=new Text[CrewMembersLimit];
 		MyCrewMembersTrophies=new Text[CrewMembersLimit];
 		for(var i=0;i<CrewMembersLimit;i++){
-			var Loc2=null as Transform;
+			var MemberRow=null as Transform;
 			// The first member row is the scene template itself. The rest are clones placed under
 			// the same parent.
 			if(i==0){
-				Loc2=MyCrewMembersRow.transform;
+				MemberRow=MyCrewMembersRow.transform;
 			}else{
-				Loc2=(Instantiate(MyCrewMembersRow) as GameObject).transform;
-				Loc2.SetParent(MyCrewMembersRow.transform.parent);
+				MemberRow=(Instantiate(MyCrewMembersRow) as GameObject).transform;
+				MemberRow.SetParent(MyCrewMembersRow.transform.parent);
 			}
-			Loc2.transform.localScale=Vector3.one;
+			MemberRow.transform.localScale=Vector3.one;
 			// Rotation is also reset here, unlike the other row builders.
-			Loc2.transform.localRotation=Quaternion.identity;
-			var Pos38=Loc2.transform.localPosition;
-			Pos38.z=0;
-			Loc2.transform.localPosition=Pos38;
-			Loc2.name="MyCrewMembersRow"+i;
-			MyCrewMemberRows[i]=Loc2.gameObject.GetComponent("Image") as Image;
-			MyCrewMembersNames[i]=(Loc2.Find("Name").GetComponent("Text") as Text);
-			MyCrewMembersSkulls[i]=(Loc2.Find("Skulls").GetComponent("Text") as Text);
-			MyCrewMembersTrophies[i]=(Loc2.Find("Trophies").GetComponent("Text") as Text);
+			MemberRow.transform.localRotation=Quaternion.identity;
+			var Position=MemberRow.transform.localPosition;
+			Position.z=0;
+			MemberRow.transform.localPosition=Position;
+			MemberRow.name="MyCrewMembersRow"+i;
+			MyCrewMemberRows[i]=MemberRow.gameObject.GetComponent("Image") as Image;
+			MyCrewMembersNames[i]=(MemberRow.Find("Name").GetComponent("Text") as Text);
+			MyCrewMembersSkulls[i]=(MemberRow.Find("Skulls").GetComponent("Text") as Text);
+			MyCrewMembersTrophies[i]=(MemberRow.Find("Trophies").GetComponent("Text") as Text);
 		}
 }
 
