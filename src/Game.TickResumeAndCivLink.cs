@@ -1,4 +1,3 @@
-using CompilerGenerated;
 using Boo.Lang;
 using Boo.Lang.Runtime;
 using System;
@@ -16,7 +15,7 @@ public partial class Game : MonoBehaviour
     [Serializable]
     internal class IndexedCallbackClosure
     {
-        internal f callback;
+        internal System.Action<int> callback;
         internal int index;
 
         public IndexedCallbackClosure()
@@ -639,7 +638,7 @@ public partial class Game : MonoBehaviour
                                 {
                                     if (game.ActivePane == "tap")
                                     {
-                                        Menu.Popup("This friend code does not exist. You can link your civ later from the Journal menu.", new ao(game.CivLinkExit));
+                                        Menu.Popup("This friend code does not exist. You can link your civ later from the Journal menu.", new SinglePopupCallback(game.CivLinkExit));
                                     }
                                     else
                                     {
@@ -653,7 +652,7 @@ public partial class Game : MonoBehaviour
                             }
                             else if (game.ActivePane == "tap")
                             {
-                                Menu.Popup(Loc.L("Error") + ". " + Loc.L("TryLater"), new ao(game.CivLinkExit));
+                                Menu.Popup(Loc.L("Error") + ". " + Loc.L("TryLater"), new SinglePopupCallback(game.CivLinkExit));
                             }
                             else
                             {
@@ -662,7 +661,7 @@ public partial class Game : MonoBehaviour
                         }
                         else if (game.ActivePane == "tap")
                         {
-                            Menu.Popup(Loc.L("Error") + ". " + Loc.L("TryLater"), new ao(game.CivLinkExit));
+                            Menu.Popup(Loc.L("Error") + ". " + Loc.L("TryLater"), new SinglePopupCallback(game.CivLinkExit));
                         }
                         else
                         {

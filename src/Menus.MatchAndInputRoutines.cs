@@ -21,9 +21,9 @@ using UnityScript.Lang;
 
 public partial class Menus : MonoBehaviour
 {
-	internal sealed partial class jy : Boo.Lang.GenericGenerator<object>
+	internal sealed partial class RematchRequestRoutine : Boo.Lang.GenericGenerator<object>
 	{
-		internal sealed partial class jz : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed partial class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 			/// <summary>
 			/// Drives the rematch wait. Step 2 waits a random delay, step 3 waits for the server
@@ -41,26 +41,26 @@ public partial class Menus : MonoBehaviour
 					// opponent; otherwise the queued entries are used first.
 					if (Menus.IsSim == true && Menus.RematchData.length == 0)
 					{
-						awi = new WWWForm();
-						awi.AddField("SystemName", App.MultiplayerName);
-						awi.AddField("DeviceID", Settings.DeviceID);
-						awi.AddField("GameMode", Menus.NextMode.ToString());
-						awi.AddField("OpponentDatabaseID", Menus.OpponentDatabaseID);
-						awi.AddField("Advantage", Menus.Advantage);
-						awi.AddField("Level", awp.Level().ToString());
-						awi.AddField("Wins", Saver.GetInt("totalWins"));
-						awi.AddField("Losses", Saver.GetInt("totalLosses"));
-						awj = new WWW("http://multiplayer.example/System/" + App.SystemName + "/GameRetrieve.php", awi);
+						form = new WWWForm();
+						form.AddField("SystemName", App.MultiplayerName);
+						form.AddField("DeviceID", Settings.DeviceID);
+						form.AddField("GameMode", Menus.NextMode.ToString());
+						form.AddField("OpponentDatabaseID", Menus.OpponentDatabaseID);
+						form.AddField("Advantage", Menus.Advantage);
+						form.AddField("Level", menus.Level().ToString());
+						form.AddField("Wins", Saver.GetInt("totalWins"));
+						form.AddField("Losses", Saver.GetInt("totalLosses"));
+						request = new WWW("http://multiplayer.example/System/" + App.SystemName + "/GameRetrieve.php", form);
 					}
-					awk = default(float);
+					elapsed = default(float);
 					// Delay before the simulated opponent answers, 0.5 to 10 seconds.
-					awl = UnityEngine.Random.Range(0.5f, 10f);
+					answerDelay = UnityEngine.Random.Range(0.5f, 10f);
 					// How long to wait for a rematch reply before a simulated opponent denies it,
 					// 6 to 25 seconds.
-					awm = UnityEngine.Random.Range(6f, 25f);
+					denyTimeout = UnityEngine.Random.Range(6f, 25f);
 					// Values under 0.2 make the simulated opponent deny at once, so about one
 					// rematch in five is refused.
-					awn = UnityEngine.Random.Range((float)0, 1f);
+					denyRoll = UnityEngine.Random.Range((float)0, 1f);
 					// Real opponents answer through their own messages, so this routine ends here
 					// for them.
 					if (Menus.IsSim != true)
@@ -72,23 +72,23 @@ public partial class Menus : MonoBehaviour
 				}
 				if (step == 2)
 				{
-					if (awk < awl)
+					if (elapsed < answerDelay)
 					{
-						awk += UnityEngine.Time.deltaTime;
+						elapsed += UnityEngine.Time.deltaTime;
 						return YieldDefault(2);
 					}
-					if (awn < 0.2f)
+					if (denyRoll < 0.2f)
 					{
-						awp.SendMessage("RematchDeniedByOpponent", SendMessageOptions.DontRequireReceiver);
+						menus.SendMessage("RematchDeniedByOpponent", SendMessageOptions.DontRequireReceiver);
 						return false;
 					}
 					// A queued entry skips the network wait. The request is still created when the
 					// queue is empty, so step 3 always has one to wait on.
 					if (Menus.RematchData.length > 0)
 					{
-						awo = Menus.RematchData.shift().ToString();
-						awp.StartCoroutine_Auto(awp.RematchRequestedByOpponent(awo));
-						awk = 0;
+						opponentData = Menus.RematchData.shift().ToString();
+						menus.StartCoroutine_Auto(menus.RematchRequestedByOpponent(opponentData));
+						elapsed = 0;
 						step = 4;
 					}
 					else
@@ -98,17 +98,17 @@ public partial class Menus : MonoBehaviour
 				}
 				if (step == 3)
 				{
-					if (!awj.isDone)
+					if (!request.isDone)
 					{
 						return YieldDefault(3);
 					}
-					if (string.IsNullOrEmpty(awj.error))
+					if (string.IsNullOrEmpty(request.error))
 					{
 						// An empty reply means the server has no opponent to offer, so it counts
 						// as a denial.
-						if (awj.text == string.Empty)
+						if (request.text == string.Empty)
 						{
-							awp.SendMessage("RematchDeniedByOpponent", SendMessageOptions.DontRequireReceiver);
+							menus.SendMessage("RematchDeniedByOpponent", SendMessageOptions.DontRequireReceiver);
 						}
 						else
 						{
@@ -116,29 +116,29 @@ public partial class Menus : MonoBehaviour
 							// The reply holds several opponent records separated by eight commas.
 							// The first one is used now and the rest stay queued for later
 							// rematches.
-							Menus.RematchData = (UnityScript.Lang.Array)Regex.Split(awj.text, ",,,,,,,,");
-							awo = Menus.RematchData.shift().ToString();
-							awp.StartCoroutine_Auto(awp.RematchRequestedByOpponent(awo));
+							Menus.RematchData = (UnityScript.Lang.Array)Regex.Split(request.text, ",,,,,,,,");
+							opponentData = Menus.RematchData.shift().ToString();
+							menus.StartCoroutine_Auto(menus.RematchRequestedByOpponent(opponentData));
 						}
 					}
 					else
 					{
-						awp.SendMessage("RematchDeniedByOpponent", SendMessageOptions.DontRequireReceiver);
+						menus.SendMessage("RematchDeniedByOpponent", SendMessageOptions.DontRequireReceiver);
 					}
 					// The timeout clock restarts for step 4 whether the server answered or failed.
-					awk = 0;
+					elapsed = 0;
 					step = 4;
 				}
 				if (step == 4)
 				{
-					if (awk < awm)
+					if (elapsed < denyTimeout)
 					{
-						awk += UnityEngine.Time.deltaTime;
+						elapsed += UnityEngine.Time.deltaTime;
 						return YieldDefault(4);
 					}
 					if (Menus.IsSim == true)
 					{
-						awp.SendMessage("RematchDeniedByOpponent", SendMessageOptions.DontRequireReceiver);
+						menus.SendMessage("RematchDeniedByOpponent", SendMessageOptions.DontRequireReceiver);
 					}
 					YieldDefault(1);
 				}
@@ -149,13 +149,13 @@ public partial class Menus : MonoBehaviour
 	}
 
 	[Serializable]
-	internal sealed class ka : Boo.Lang.GenericGenerator<object>
+	internal sealed class RematchRequestedByOpponentRoutine : Boo.Lang.GenericGenerator<object>
 	{
 		internal string message;
 
 		internal Menus self;
 
-		public ka(string Message, Menus self_)
+		public RematchRequestedByOpponentRoutine(string Message, Menus self_)
 		{
 			message = Message;
 			self = self_;
@@ -163,18 +163,18 @@ public partial class Menus : MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new kb(message, self);
+			return new Enumerator(message, self);
 		}
 
 		[Serializable]
-		internal sealed class kb : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 
 			internal string message;
 
 			internal Menus self;
 
-			public kb(string Message, Menus self_)
+			public Enumerator(string Message, Menus self_)
 			{
 				message = Message;
 				self = self_;
@@ -223,27 +223,27 @@ public partial class Menus : MonoBehaviour
 	}
 
 	[Serializable]
-	internal sealed class kc : Boo.Lang.GenericGenerator<object>
+	internal sealed class DisableRematchButtonRoutine : Boo.Lang.GenericGenerator<object>
 	{
 		internal Menus self;
 
-		public kc(Menus self_)
+		public DisableRematchButtonRoutine(Menus self_)
 		{
 			self = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new kd(self);
+			return new Enumerator(self);
 		}
 
 		[Serializable]
-		internal sealed class kd : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 
 			internal Menus self;
 
-			public kd(Menus self_)
+			public Enumerator(Menus self_)
 			{
 				self = self_;
 			}
@@ -283,27 +283,27 @@ public partial class Menus : MonoBehaviour
 	}
 
 	[Serializable]
-	internal sealed class kg : Boo.Lang.GenericGenerator<UnityEngine.WaitForSeconds>
+	internal sealed class GameCenterFoundMatchRoutine : Boo.Lang.GenericGenerator<UnityEngine.WaitForSeconds>
 	{
 		internal Menus self;
 
-		public kg(Menus self_)
+		public GameCenterFoundMatchRoutine(Menus self_)
 		{
 			self = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.WaitForSeconds> GetEnumerator()
 		{
-			return new kh(self);
+			return new Enumerator(self);
 		}
 
 		[Serializable]
-		internal sealed class kh : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WaitForSeconds>, System.Collections.IEnumerator
+		internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WaitForSeconds>, System.Collections.IEnumerator
 		{
 
 			internal Menus self;
 
-			public kh(Menus self_)
+			public Enumerator(Menus self_)
 			{
 				self = self_;
 			}
@@ -338,27 +338,27 @@ public partial class Menus : MonoBehaviour
 	}
 
 	[Serializable]
-	internal sealed class kk : Boo.Lang.GenericGenerator<object>
+	internal sealed class GameServicesWaitRoutine : Boo.Lang.GenericGenerator<object>
 	{
 		internal Menus self;
 
-		public kk(Menus self_)
+		public GameServicesWaitRoutine(Menus self_)
 		{
 			self = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new kl(self);
+			return new Enumerator(self);
 		}
 
 		[Serializable]
-		internal sealed class kl : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 
 			internal Menus self;
 
-			public kl(Menus self_)
+			public Enumerator(Menus self_)
 			{
 				self = self_;
 			}
@@ -407,13 +407,13 @@ public partial class Menus : MonoBehaviour
 	}
 
 	[Serializable]
-	internal sealed class km : Boo.Lang.GenericGenerator<object>
+	internal sealed class GoogleGameServicesWasPressedRoutine : Boo.Lang.GenericGenerator<object>
 	{
 		internal string name;
 
 		internal Menus self;
 
-		public km(string Name, Menus self_)
+		public GoogleGameServicesWasPressedRoutine(string Name, Menus self_)
 		{
 			name = Name;
 			self = self_;
@@ -421,18 +421,18 @@ public partial class Menus : MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new kn(name, self);
+			return new Enumerator(name, self);
 		}
 
 		[Serializable]
-		internal sealed class kn : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 
 			internal string name;
 
 			internal Menus self;
 
-			public kn(string Name, Menus self_)
+			public Enumerator(string Name, Menus self_)
 			{
 				name = Name;
 				self = self_;
@@ -497,15 +497,15 @@ public partial class Menus : MonoBehaviour
 	}
 
 	[Serializable]
-	internal sealed class ko : Boo.Lang.GenericGenerator<object>
+	internal sealed class CallScriptRoutine : Boo.Lang.GenericGenerator<object>
 	{
 		internal string script;
 
-		internal CompilerGenerated.jl returnFunction;
+		internal System.Action<string[]> returnFunction;
 
-		internal CompilerGenerated.ao failFunction;
+		internal System.Action failFunction;
 
-		public ko(string script, CompilerGenerated.jl returnFunction, CompilerGenerated.ao failFunction)
+		public CallScriptRoutine(string script, System.Action<string[]> returnFunction, System.Action failFunction)
 		{
 			this.script = script;
 			this.returnFunction = returnFunction;
@@ -514,11 +514,11 @@ public partial class Menus : MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new kp(script, returnFunction, failFunction);
+			return new Enumerator(script, returnFunction, failFunction);
 		}
 
 		[Serializable]
-		internal sealed class kp : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 
 			internal float startTime;
@@ -529,11 +529,11 @@ public partial class Menus : MonoBehaviour
 
 			internal string script;
 
-			internal CompilerGenerated.jl returnFunction;
+			internal System.Action<string[]> returnFunction;
 
-			internal CompilerGenerated.ao failFunction;
+			internal System.Action failFunction;
 
-			public kp(string script, CompilerGenerated.jl returnFunction, CompilerGenerated.ao failFunction)
+			public Enumerator(string script, System.Action<string[]> returnFunction, System.Action failFunction)
 			{
 				this.script = script;
 				this.returnFunction = returnFunction;
@@ -587,19 +587,19 @@ public partial class Menus : MonoBehaviour
 	}
 
 	[Serializable]
-	internal sealed class kq : Boo.Lang.GenericGenerator<object>
+	internal sealed class KeyboardEntryRoutine : Boo.Lang.GenericGenerator<object>
 	{
 		internal UnityEngine.GUIText targetText;
 
 		internal int maxLength;
 
-		internal CompilerGenerated.gy checkFunction;
+		internal TokeniserCallback checkFunction;
 
-		internal CompilerGenerated.ao updateFunction;
+		internal System.Action updateFunction;
 
 		internal Menus self;
 
-		public kq(UnityEngine.GUIText TheTargetText, int TheMaxLength, CompilerGenerated.gy TheCheckFunction, CompilerGenerated.ao TheUpdateFunction, Menus self_)
+		public KeyboardEntryRoutine(UnityEngine.GUIText TheTargetText, int TheMaxLength, TokeniserCallback TheCheckFunction, System.Action TheUpdateFunction, Menus self_)
 		{
 			targetText = TheTargetText;
 			maxLength = TheMaxLength;
@@ -610,11 +610,11 @@ public partial class Menus : MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new kr(targetText, maxLength, checkFunction, updateFunction, self);
+			return new Enumerator(targetText, maxLength, checkFunction, updateFunction, self);
 		}
 
 		[Serializable]
-		internal sealed class kr : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 
 			internal string targetCompareText;
@@ -623,13 +623,13 @@ public partial class Menus : MonoBehaviour
 
 			internal int maxLength;
 
-			internal CompilerGenerated.gy checkFunction;
+			internal TokeniserCallback checkFunction;
 
-			internal CompilerGenerated.ao updateFunction;
+			internal System.Action updateFunction;
 
 			internal Menus self;
 
-			public kr(UnityEngine.GUIText TheTargetText, int TheMaxLength, CompilerGenerated.gy TheCheckFunction, CompilerGenerated.ao TheUpdateFunction, Menus self_)
+			public Enumerator(UnityEngine.GUIText TheTargetText, int TheMaxLength, TokeniserCallback TheCheckFunction, System.Action TheUpdateFunction, Menus self_)
 			{
 				targetText = TheTargetText;
 				maxLength = TheMaxLength;

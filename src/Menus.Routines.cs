@@ -7,13 +7,13 @@ using UnityEngine;
 public partial class Menus : MonoBehaviour
 {
 
-internal sealed partial class hl : Boo.Lang.GenericGenerator<object>
+internal sealed partial class ButtonPressRoutine : Boo.Lang.GenericGenerator<object>
 {
     internal GameObject button;
 
     internal Menus menus;
 
-    public hl(GameObject TheButt, Menus self_)
+    public ButtonPressRoutine(GameObject TheButt, Menus self_)
     {
         button = TheButt;
         menus = self_;
@@ -21,11 +21,11 @@ internal sealed partial class hl : Boo.Lang.GenericGenerator<object>
 
     public override IEnumerator<object> GetEnumerator()
     {
-        return new Menus.hl.hm(button, menus);
+        return new Menus.ButtonPressRoutine.Enumerator(button, menus);
     }
 
     [System.Serializable]
-    internal sealed class hm : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+    internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
     {
         internal int index;
 
@@ -33,7 +33,7 @@ internal sealed partial class hl : Boo.Lang.GenericGenerator<object>
 
         internal Menus menus;
 
-        public hm(GameObject TheButt, Menus self_)
+        public Enumerator(GameObject TheButt, Menus self_)
         {
             button = TheButt;
             menus = self_;
@@ -100,18 +100,18 @@ internal sealed partial class hl : Boo.Lang.GenericGenerator<object>
 }
 
 [System.Serializable]
-internal sealed class hp : Boo.Lang.GenericGenerator<object>
+internal sealed class ControllerNavigationRoutine : Boo.Lang.GenericGenerator<object>
 {
     internal Menus menus;
 
-    public hp(Menus self_)
+    public ControllerNavigationRoutine(Menus self_)
     {
         menus = self_;
     }
 
     public override IEnumerator<object> GetEnumerator()
     {
-        return new Menus.hp.Enumerator(menus);
+        return new Menus.ControllerNavigationRoutine.Enumerator(menus);
     }
 
     [System.Serializable]
@@ -418,16 +418,16 @@ internal sealed partial class hr : Boo.Lang.GenericGenerator<object>
 
         internal int aru;
 
-        internal Menus arv;
+        internal Menus menus;
 
         public hs(Menus self_)
         {
-            arv = self_;
+            menus = self_;
         }
 
         public override bool MoveNext()
         {
-            // Only the legacy VR rig reaches this routine; it has no steps here.
+            // It has no steps.
             return false;
         }
     }
@@ -435,18 +435,18 @@ internal sealed partial class hr : Boo.Lang.GenericGenerator<object>
 }
 
 [System.Serializable]
-internal sealed class jb : Boo.Lang.GenericGenerator<WaitForSeconds>
+internal sealed class InitializeVideoAdsRoutine : Boo.Lang.GenericGenerator<WaitForSeconds>
 {
     internal Menus menus;
 
-    public jb(Menus self_)
+    public InitializeVideoAdsRoutine(Menus self_)
     {
         menus = self_;
     }
 
     public override IEnumerator<WaitForSeconds> GetEnumerator()
     {
-        return new Menus.jb.Enumerator(menus);
+        return new Menus.InitializeVideoAdsRoutine.Enumerator(menus);
     }
 
     [System.Serializable]
@@ -491,18 +491,18 @@ internal sealed class jb : Boo.Lang.GenericGenerator<WaitForSeconds>
 }
 
 [System.Serializable]
-internal sealed class jj : Boo.Lang.GenericGenerator<WaitForSeconds>
+internal sealed class LeaderboardsCallRoutine : Boo.Lang.GenericGenerator<WaitForSeconds>
 {
     internal Menus menus;
 
-    public jj(Menus self_)
+    public LeaderboardsCallRoutine(Menus self_)
     {
         menus = self_;
     }
 
     public override IEnumerator<WaitForSeconds> GetEnumerator()
     {
-        return new Menus.jj.Enumerator(menus);
+        return new Menus.LeaderboardsCallRoutine.Enumerator(menus);
     }
 
     [System.Serializable]
@@ -543,18 +543,18 @@ internal sealed class jj : Boo.Lang.GenericGenerator<WaitForSeconds>
 }
 
 [System.Serializable]
-internal sealed class jm : Boo.Lang.GenericGenerator<WaitForSeconds>
+internal sealed class ClaimPrizeRoutine : Boo.Lang.GenericGenerator<WaitForSeconds>
 {
     internal Menus menus;
 
-    public jm(Menus self_)
+    public ClaimPrizeRoutine(Menus self_)
     {
         menus = self_;
     }
 
     public override IEnumerator<WaitForSeconds> GetEnumerator()
     {
-        return new Menus.jm.Enumerator(menus);
+        return new Menus.ClaimPrizeRoutine.Enumerator(menus);
     }
 
     [System.Serializable]
@@ -609,13 +609,13 @@ internal sealed class jm : Boo.Lang.GenericGenerator<WaitForSeconds>
 }
 
 [System.Serializable]
-internal sealed class jo : Boo.Lang.GenericGenerator<WWW>
+internal sealed class SyncTimeRoutine : Boo.Lang.GenericGenerator<WWW>
 {
     internal bool paused;
 
     internal Menus menus;
 
-    public jo(bool Paused, Menus self_)
+    public SyncTimeRoutine(bool Paused, Menus self_)
     {
         paused = Paused;
         menus = self_;
@@ -623,7 +623,7 @@ internal sealed class jo : Boo.Lang.GenericGenerator<WWW>
 
     public override IEnumerator<WWW> GetEnumerator()
     {
-        return new Menus.jo.Enumerator(paused, menus);
+        return new Menus.SyncTimeRoutine.Enumerator(paused, menus);
     }
 
     [System.Serializable]
@@ -705,13 +705,13 @@ internal sealed class jo : Boo.Lang.GenericGenerator<WWW>
 }
 
 [System.Serializable]
-internal sealed class js : Boo.Lang.GenericGenerator<object>
+internal sealed class FindMatchRoutine : Boo.Lang.GenericGenerator<object>
 {
     internal int mode;
 
     internal Menus menus;
 
-    public js(int Mode, Menus self_)
+    public FindMatchRoutine(int Mode, Menus self_)
     {
         mode = Mode;
         menus = self_;
@@ -719,7 +719,7 @@ internal sealed class js : Boo.Lang.GenericGenerator<object>
 
     public override IEnumerator<object> GetEnumerator()
     {
-        return new Menus.js.Enumerator(mode, menus);
+        return new Menus.FindMatchRoutine.Enumerator(mode, menus);
     }
 
     [System.Serializable]
@@ -811,18 +811,18 @@ internal sealed class js : Boo.Lang.GenericGenerator<object>
 }
 
 [System.Serializable]
-internal sealed class ju : Boo.Lang.GenericGenerator<WWW>
+internal sealed class ReportMatchRoutine : Boo.Lang.GenericGenerator<WWW>
 {
     internal Menus menus;
 
-    public ju(Menus self_)
+    public ReportMatchRoutine(Menus self_)
     {
         menus = self_;
     }
 
     public override IEnumerator<WWW> GetEnumerator()
     {
-        return new Menus.ju.Enumerator(menus);
+        return new Menus.ReportMatchRoutine.Enumerator(menus);
     }
 
     [System.Serializable]
@@ -875,42 +875,42 @@ internal sealed class ju : Boo.Lang.GenericGenerator<WWW>
 }
 
 [System.Serializable]
-internal sealed partial class jy : Boo.Lang.GenericGenerator<object>
+internal sealed partial class RematchRequestRoutine : Boo.Lang.GenericGenerator<object>
 {
-    internal Menus awh;
+    internal Menus menus;
 
-    public jy(Menus self_)
+    public RematchRequestRoutine(Menus self_)
     {
-        awh = self_;
+        menus = self_;
     }
 
     public override IEnumerator<object> GetEnumerator()
     {
-        return new Menus.jy.jz(awh);
+        return new Menus.RematchRequestRoutine.Enumerator(menus);
     }
 
     [System.Serializable]
-    internal sealed partial class jz : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+    internal sealed partial class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
     {
-        internal WWWForm awi;
+        internal WWWForm form;
 
-        internal WWW awj;
+        internal WWW request;
 
-        internal float awk;
+        internal float elapsed;
 
-        internal float awl;
+        internal float answerDelay;
 
-        internal float awm;
+        internal float denyTimeout;
 
-        internal float awn;
+        internal float denyRoll;
 
-        internal string awo;
+        internal string opponentData;
 
-        internal Menus awp;
+        internal Menus menus;
 
-        public jz(Menus self_)
+        public Enumerator(Menus self_)
         {
-            awp = self_;
+            menus = self_;
         }
     }
 

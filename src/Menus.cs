@@ -153,7 +153,7 @@ public partial class Menus : MonoBehaviour
 	internal bool TriggerRightReleased;
 	internal bool KeyboardRestrictTouch;
 	internal GUIText TargetText;
-	internal CompilerGenerated.gy CheckFunction;
+	internal TokeniserCallback CheckFunction;
 	internal int MaxLength;
 
 	// Legacy GUI and VR
@@ -1095,7 +1095,7 @@ public partial class Menus : MonoBehaviour
 	// Server calls
 	public virtual IEnumerator CallScript(string Script, System.Action<string[]> ReturnFunction, System.Action FailFunction = null)
 	{
-		return new ko(Script, ReturnFunction == null ? null : new CompilerGenerated.jl(ReturnFunction), FailFunction == null ? null : new CompilerGenerated.ao(FailFunction)).GetEnumerator();
+		return new CallScriptRoutine(Script, ReturnFunction, FailFunction).GetEnumerator();
 	}
 
 	public static string Hash(string Text)
@@ -1127,7 +1127,7 @@ public partial class Menus : MonoBehaviour
 	// Text entry
 	public virtual void KeyboardEntry(GUIText TheTargetText, int TheMaxLength, TokeniserCallback TheCheckFunction)
 	{
-		StartCoroutine(new kq(TheTargetText, TheMaxLength, new CompilerGenerated.gy(TheCheckFunction), null, this).GetEnumerator());
+		StartCoroutine(new KeyboardEntryRoutine(TheTargetText, TheMaxLength, TheCheckFunction, null, this).GetEnumerator());
 	}
 
 	public virtual string KeyboardName(string Text)
@@ -1241,7 +1241,7 @@ public partial class Menus : MonoBehaviour
 		if (Name == "GameOverRematch")
 		{
 			WaitingForRematch = true;
-			StartCoroutine(new kc(this).GetEnumerator());
+			StartCoroutine(new DisableRematchButtonRoutine(this).GetEnumerator());
 		}
 		else if (Name == "GameOverQuit")
 		{
@@ -1251,7 +1251,7 @@ public partial class Menus : MonoBehaviour
 
 	public virtual IEnumerator RematchRequestedByOpponent(string Message)
 	{
-		return new ka(Message, this).GetEnumerator();
+		return new RematchRequestedByOpponentRoutine(Message, this).GetEnumerator();
 	}
 
 	public virtual void RematchStart(string Message)
@@ -1261,7 +1261,7 @@ public partial class Menus : MonoBehaviour
 
 	public virtual IEnumerator GoogleGameServicesWasPressed(string Name)
 	{
-		return new km(Name, this).GetEnumerator();
+		return new GoogleGameServicesWasPressedRoutine(Name, this).GetEnumerator();
 	}
 
 	public virtual IEnumerator LoadGame(int Level)
