@@ -104,8 +104,7 @@ public partial class Menus : MonoBehaviour
                         // is left as translated.
                         if (parts [1].ToString ().Length > 1) {
 
-                            char c = parts [1].ToString () [1];
-                            if (c.ToString () == parts [1].ToString () [1].ToString ().ToUpper ()) {
+                            if (parts [1].ToString () [1].ToString () == parts [1].ToString () [1].ToString ().ToUpper ()) {
                                 UIText.text = UIText.text.ToUpper ();
                             }
                         }
@@ -239,24 +238,24 @@ public partial class Menus : MonoBehaviour
         OriginalTextIndex = 0;
 
 
-        for (int	i = 0; i < ne.Length; i++)
+        for (int	i = 0; i < MenuObjects.Length; i++)
         {
             // The full names with their layout tokens are restored first, because the traversal
             // reads those tokens.
-            ne[i].name = (OriginalMenuNames[i]);
+            MenuObjects[i].name = (OriginalMenuNames[i]);
         }
 
         TraverseMenuHierarchy(GUI.transform);
 
 
 
-        for (int i = 0; i < ne.Length; i++)
+        for (int i = 0; i < MenuObjects.Length; i++)
         {
 
-            string[] parts = (ne[i].name).Split(' ');
+            string[] parts = (MenuObjects[i].name).Split(' ');
             // After layout the names are cut back to the first token, so lookups such as Sho and
             // Hid can match plain menu names.
-            ne[i].name = parts[0].ToString();
+            MenuObjects[i].name = parts[0].ToString();
         }
     }
 
@@ -351,10 +350,10 @@ public partial class Menus : MonoBehaviour
 
     public virtual void RestartMenus()
     {
-        for (var i = 0; i < ne.Length; i++)
+        for (var i = 0; i < MenuObjects.Length; i++)
         {
-            // OriginalState must be index-aligned with ne.
-            ne[i].SetActive(OriginalState[i]);
+            // OriginalState must be index-aligned with MenuObjects.
+            MenuObjects[i].SetActive(OriginalState[i]);
         }
     }
 
@@ -591,14 +590,14 @@ public partial class Menus : MonoBehaviour
             return;
         }
 
-        var IsSlider = false;
+        var IsScroll = false;
         if (parts.Length > 1)
         {
             for (var i = 1; i < parts.Length; i++)
             {
                 if (parts[i].ToString().StartsWith("S"))
                 {
-                    IsSlider = true;
+                    IsScroll = true;
                 }
             }
         }
@@ -619,8 +618,7 @@ public partial class Menus : MonoBehaviour
                     ImageName = (parts[i].ToString().Substring(1, parts[i].ToString().Length - 2));
                 }
 
-                var SizeParts = parts[i].ToString().Split(',');
-                if (int.TryParse(SizeParts[0], out X))
+                if (int.TryParse(parts[i].ToString().Split(',')[0], out X))
                 {
                     PositionParts = parts[i].ToString().Split(',');
                     SearchingNumber = false;
@@ -644,7 +642,7 @@ public partial class Menus : MonoBehaviour
         }
 
 
-        if (IsSlider == false)
+        if (IsScroll == false)
         {
             if (Settings.Language != "English")
             {
@@ -703,13 +701,13 @@ public partial class Menus : MonoBehaviour
 
         // The reference layout is 480x320 landscape, swapped to 320x480 for portrait. In VR a
         // virtual screen of 480x320 times Scale is used.
-        var	portraitRefWidth = 480;
-        var	portraitRefHeight = 320;
+        var	refWidth = 480;
+        var	refHeight = 320;
 
         if (App.IsPortrait)
         {
-            portraitRefWidth = 320;
-            portraitRefHeight = 480;
+            refWidth = 320;
+            refHeight = 480;
         }
 
         var realwidth = Screen.width;
@@ -726,13 +724,13 @@ public partial class Menus : MonoBehaviour
         switch (Hor)
         {
             case -1:
-                Inset.x = -realwidth / 2 - (-portraitRefWidth - Inset.x) * Scalar / 2;
+                Inset.x = -realwidth / 2 - (-refWidth - Inset.x) * Scalar / 2;
                 break;
             case 0:
                 Inset.x = (Inset.x + HalfX / 2) * Scalar / 2 - Inset.width / 4;
                 break;
             case 1:
-                Inset.x = realwidth / 2 - (portraitRefWidth - Inset.x - HalfX) * Scalar / 2 - Inset.width / 2;
+                Inset.x = realwidth / 2 - (refWidth - Inset.x - HalfX) * Scalar / 2 - Inset.width / 2;
                 break;
 
         }
@@ -740,13 +738,13 @@ public partial class Menus : MonoBehaviour
         switch (Ver)
         {
             case -1:
-                Inset.y = -realheight / 2 - (-portraitRefHeight - Inset.y) * Scalar / 2;
+                Inset.y = -realheight / 2 - (-refHeight - Inset.y) * Scalar / 2;
                 break;
             case 0:
                 Inset.y = (Inset.y + HalfY / 2) * Scalar / 2 - Inset.height / 4;
                 break;
             case 1:
-                Inset.y = realheight / 2 - (portraitRefHeight - Inset.y - HalfY) * Scalar / 2 - Inset.height / 2;
+                Inset.y = realheight / 2 - (refHeight - Inset.y - HalfY) * Scalar / 2 - Inset.height / 2;
                 break;
         }
 

@@ -101,7 +101,6 @@ public partial class Menus : MonoBehaviour{
 		if (!(AudioListener)gameObject.GetComponent(typeof(AudioListener))){
 			yield break;
 		}
-		AudioListener TheListener = (AudioListener)gameObject.GetComponent(typeof(AudioListener));
 		if (!CurrentlyUnmuting){
 			TargetVolume = AudioListener.volume;
 		}
@@ -117,7 +116,6 @@ public partial class Menus : MonoBehaviour{
 		if (!(AudioListener)gameObject.GetComponent(typeof(AudioListener))){
 			yield break;
 		}
-		AudioListener TheListener = (AudioListener)gameObject.GetComponent(typeof(AudioListener));
 		CurrentlyUnmuting = true;
 		if (TargetVolume == -1){
 			yield break;
@@ -314,7 +312,7 @@ public partial class Menus : MonoBehaviour{
 		string RightNames = "";
 		string RightScores = "";
 		string RightNumbers = "";
-		int A = int.Parse(Message[2]);
+		int Rank = int.Parse(Message[2]);
 		int i1;
 		i1 = 0;
 		for (; i1 < TopScores.Length; i1 ++){
@@ -325,13 +323,13 @@ public partial class Menus : MonoBehaviour{
 			if (i1 == 6 && TheScores[0].ToString() == WWW.EscapeURL(PlayerName)){
 				RightNames += "<b><color=#47e7ff>" + TheScores[0].ToString() + "</color></b>\n";
 				RightScores += "<b><color=#47e7ff>" + TheScores[1].ToString() + "</color></b>\n";
-				RightNumbers += "<b><color=#47e7ff>" + (A+1).ToString() + ".</color></b>\n";
+				RightNumbers += "<b><color=#47e7ff>" + (Rank+1).ToString() + ".</color></b>\n";
 			}else{
 				RightNames += TheScores[0].ToString() + "\n";
 				RightScores += TheScores[1].ToString() + "\n";
-				RightNumbers += (A + 1).ToString() + ".\n";
+				RightNumbers += (Rank + 1).ToString() + ".\n";
 			}
-			A ++;
+			Rank ++;
 		}
 		BoardsRightName.text = WWW.UnEscapeURL(RightNames);
 		BoardsRightScore.text = RightScores;
@@ -357,12 +355,10 @@ public partial class Menus : MonoBehaviour{
 		ReportScore(ID, Score, true);
 	}
 	public static void ReportScore (string ID, int Score, bool HighScoreMode){
-		bool compareVal;
-		compareVal = true;
 		for (int i = 0; i < App.Leaderboards.Length;i ++){
 			if (ID == App.Leaderboards[i].ID){
 				int CompareScore = Saver.GetInt(ID);
-				if (HighScoreMode == compareVal){
+				if (HighScoreMode){
 					if (CompareScore >= Score){
 						break;
 					}
@@ -371,20 +367,18 @@ public partial class Menus : MonoBehaviour{
 					}
 				}
 				else{
-					int num = CompareScore + Score;
-					App.Leaderboards[i].Score = num;
+					App.Leaderboards[i].Score = CompareScore + Score;
 				}
 				Saver.Set(ID, App.Leaderboards[i].Score);
 				Menu.PostScore(WWW.EscapeURL(PlayerName), i + 1, App.Leaderboards[i].Score, null);
 				if (AndroidStorefront() == AndroidStorefronts.Amazon){
 					if(GameCenterAuthenticated()){
-						long aidi = (long)App.Leaderboards[i].Score;
 						AGSLeaderboardsClient.SubmitScore(App.Leaderboards[i].ID, App.Leaderboards[i].Score, 0);
 					}
 				}
 				else if (AndroidStorefront() == AndroidStorefronts.Google){
 					if (GameCenterAuthenticated() && App.Leaderboards[i].GameServicesID != ""){
-						Social.ReportScore((long)App.Leaderboards[i].Score, App.Leaderboards[i].GameServicesID, delegate(bool WasSuccessful) {});
+						Social.ReportScore(App.Leaderboards[i].Score, App.Leaderboards[i].GameServicesID, delegate(bool WasSuccessful) {});
 					}
 				}
 				break;
@@ -396,15 +390,14 @@ public partial class Menus : MonoBehaviour{
 			return;
 		}
 		WWWForm TempForm = new WWWForm();
-		string sid = Settings.DeviceID;
-		TempForm.AddField("uID", sid);
+		TempForm.AddField("uID", Settings.DeviceID);
 		TempForm.AddField("tag", name);
 		TempForm.AddField("game", App.SystemName);
 		TempForm.AddField("cat", catNum.ToString());
 		TempForm.AddField("score", score.ToString());
 		int vc = ((name.Length + 32) * 3) + ((App.SystemName.Length + 7) * (App.SystemName.Length + 2) * (catNum + 4) + (catNum + 9) * (score + 31));
 		TempForm.AddField("vcode", vc.ToString());
-		WWW setter = new WWW("http://scores.example/System/Soards.php", TempForm);
+		new WWW("http://scores.example/System/Soards.php", TempForm);
 	}
 	public virtual  void GetScores (int catNum, System.Action<string[]> returnFunction, System.Action failFunction ){
 		string SavedName = GameName;
@@ -444,11 +437,9 @@ public partial class Menus : MonoBehaviour{
 		}
 	}
 	public static  void InitializeAchievements (){
-		bool compareVal;
-		compareVal = true;
 		for (int i = 0; i < App.Achievements.Length;i ++){
 			App.Achievements[i].Progress = Saver.GetFloat(App.Achievements[i].ID);
-			if (Saver.GetBoolean(App.Achievements[i].ID + "LocalReported") == compareVal){
+			if (Saver.GetBoolean(App.Achievements[i].ID + "LocalReported")){
 				App.Achievements[i].LocalReported = true;
 			}
 			App.Achievements[i].Name = Loc.L(App.Achievements[i].Name);

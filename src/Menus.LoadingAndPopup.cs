@@ -591,10 +591,10 @@ public partial class Menus : MonoBehaviour
             PopupUIText = (UnityEngine.UI.Text)PopupMenu.transform.Find("PopupImage/PopupText").gameObject.GetComponent(typeof(UnityEngine.UI.Text));
             // The head text element is optional. When it is absent, PopupUIHeadText stays null and
             // the head is merged into the body text.
-            var StupidHeadText = PopupMenu.transform.Find("PopupImage/PopupHeadText");
-            if (StupidHeadText != null)
+            var HeadText = PopupMenu.transform.Find("PopupImage/PopupHeadText");
+            if (HeadText != null)
             {
-                PopupUIHeadText = (UnityEngine.UI.Text)StupidHeadText.gameObject.GetComponent(typeof(UnityEngine.UI.Text));
+                PopupUIHeadText = (UnityEngine.UI.Text)HeadText.gameObject.GetComponent(typeof(UnityEngine.UI.Text));
             }
         }
         else

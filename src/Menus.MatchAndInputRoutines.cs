@@ -60,7 +60,7 @@ public partial class Menus : MonoBehaviour
 					denyTimeout = UnityEngine.Random.Range(6f, 25f);
 					// Values under 0.2 make the simulated opponent deny at once, so about one
 					// rematch in five is refused.
-					denyRoll = UnityEngine.Random.Range((float)0, 1f);
+					denyRoll = UnityEngine.Random.Range(0f, 1f);
 					// Real opponents answer through their own messages, so this routine ends here
 					// for them.
 					if (Menus.IsSim != true)
@@ -260,7 +260,7 @@ public partial class Menus : MonoBehaviour
 				case 2:
 					if (Menus.NewUI != null)
 					{
-						((UnityEngine.UI.Selectable)self.GameOverRematch).interactable = false;
+						self.GameOverRematch.interactable = false;
 					}
 					else
 					{
@@ -321,7 +321,7 @@ public partial class Menus : MonoBehaviour
 					{
 						Menus.GameCenterSend("Camera", "StartMatch", self.GameCenterGenerateSyncData(), true);
 						Menus.GameCenterFoundMatchRecently = true;
-						return Yield(2, new UnityEngine.WaitForSeconds((float)4));
+						return Yield(2, new UnityEngine.WaitForSeconds(4));
 					}
 					break;
 				case 2:
@@ -521,7 +521,7 @@ public partial class Menus : MonoBehaviour
 		internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 
-			internal float startTime;
+			internal float elapsed;
 
 			internal WWW post;
 
@@ -550,7 +550,7 @@ public partial class Menus : MonoBehaviour
 				switch (_state)
 				{
 				case 0:
-					startTime = default(float);
+					elapsed = default(float);
 					post = new WWW("http://multiplayer.example/System/" + script);
 					break;
 				case 2:
@@ -558,10 +558,10 @@ public partial class Menus : MonoBehaviour
 				default:
 					return false;
 				}
-				// startTime adds up frame time, so the timeout follows frames rendered.
-				if (post.isDone == false && startTime < 16)
+				// elapsed adds up frame time, so the timeout follows frames rendered.
+				if (post.isDone == false && elapsed < 16)
 				{
-					startTime += UnityEngine.Time.deltaTime;
+					elapsed += UnityEngine.Time.deltaTime;
 					return YieldDefault(2);
 				}
 				if (post.isDone == true && string.IsNullOrEmpty(post.error))

@@ -831,8 +831,7 @@ public partial class Menus:MonoBehaviour
 	
 	public virtual	System.String	ProcessMoreImage(	GUITexture	TheObject)
 	{
-		string[]	DorA = TheObject.name.Split(" "[0]);
-		System.String	TheString = DorA[0];
+		System.String	TheString = TheObject.name.Split(" "[0])[0];
 		
 		// The app index is the last character of the first word of the name, so this scheme covers
 		// only indexes 0 to 9.

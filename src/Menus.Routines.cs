@@ -467,14 +467,14 @@ internal sealed class InitializeVideoAdsRoutine : Boo.Lang.GenericGenerator<Wait
                     return false;
                 case 2:
                     HZIncentivizedAd.Fetch();
-                    return Yield(3, new WaitForSeconds((float)40));
+                    return Yield(3, new WaitForSeconds(40));
                 case 3:
                     if (!HZIncentivizedAd.IsAvailable())
                     {
                         HZIncentivizedAd.Fetch();
                     }
 
-                    return Yield(3, new WaitForSeconds((float)40));
+                    return Yield(3, new WaitForSeconds(40));
             }
 
             menus.StartCoroutine_Auto(menus.InitializeMenuAds());
@@ -484,7 +484,7 @@ internal sealed class InitializeVideoAdsRoutine : Boo.Lang.GenericGenerator<Wait
                 return false;
             }
 
-            return Yield(2, new WaitForSeconds((float)menus.VideoAdCacheDelay));
+            return Yield(2, new WaitForSeconds(menus.VideoAdCacheDelay));
         }
     }
 

@@ -7,58 +7,57 @@ public partial class Menus : MonoBehaviour {
 		float TheScale = Settings.Scale;
 		// Element names read "Name a,b,...": an integer token sets MoveX and then MoveY, and any
 		// other token is matched against Colors by name.
-		string[] Local1 = Target.gameObject.name.Split(' ');
+		string[] Tokens = Target.gameObject.name.Split(' ');
 		// -2 means no position was given; -1, 0 and 1 anchor to the left or bottom edge, the
 		// centre, or the right or top edge.
 		int MoveX = -2;
 		int MoveY = -2;
-		if (Local1.Length > 1) {
-			Local1 = Local1[1].Split(',');
+		if (Tokens.Length > 1) {
+			Tokens = Tokens[1].Split(',');
 			int Parsed;
-			for (int k = 0; k < Local1.Length; k++) {
-				if (!int.TryParse(Local1[k], out Parsed)) {
+			for (int k = 0; k < Tokens.Length; k++) {
+				if (!int.TryParse(Tokens[k], out Parsed)) {
 					for (int c = 0; c < Colors.Length; c++) {
-						if (RuntimeServices.EqualityOperator(Local1[k], Colors[c].Name)) {
+						if (RuntimeServices.EqualityOperator(Tokens[k], Colors[c].Name)) {
 							Target.material.color = Colors[c].Col;
 						}
 					}
 				}
 				else if (MoveX == -2) {
-					MoveX = int.Parse(Local1[k]);
+					MoveX = int.Parse(Tokens[k]);
 				}
 				else {
-					MoveY = int.Parse(Local1[k]);
+					MoveY = int.Parse(Tokens[k]);
 				}
 			}
 		}
 		if (MoveX == -2) {
 			int TheSize;
-			Transform Test = Target.transform;
+			Transform Ancestor = Target.transform;
 			while ( DoLoop ){
 				// Stops only at a name whose second comma token is an integer, so some ancestor
 				// must carry "x,y" or the climb runs past the root.
-				if (Local1.Length != 1 && (Local1.Length <= 1 || int.TryParse(Local1[1], out TheSize))) {
+				if (Tokens.Length != 1 && (Tokens.Length <= 1 || int.TryParse(Tokens[1], out TheSize))) {
 					DoLoop = false;
 				} else {
-					Test = Test.parent;
-					Local1 = Test.gameObject.name.Split(' ');
-					if (Local1.Length > 1) {
-						Local1 = Local1[1].Split(',');
+					Ancestor = Ancestor.parent;
+					Tokens = Ancestor.gameObject.name.Split(' ');
+					if (Tokens.Length > 1) {
+						Tokens = Tokens[1].Split(',');
 					}
 				}
 			}
-			MoveX = int.Parse(Local1[0]);
-			MoveY = int.Parse(Local1[1]);
+			MoveX = int.Parse(Tokens[0]);
+			MoveY = int.Parse(Tokens[1]);
 		}
 		// Re-splits after each replacement so every quoted key is swapped for its translation; an
 		// unpaired quote is left as it is.
 		for (string[] Quoted = Target.text.Split('"'); Quoted.Length > 2; Quoted = Target.text.Split('"')) {
 			Target.text = Target.text.Replace("\"" + Quoted[1] + "\"", Loc.L(Quoted[1]));
 			if (Quoted[1].Length > 1) {
-				char Last = Quoted[1][1];
 				// If the key's second character is already upper case (e.g. "OK"), the whole text
 				// is upper-cased after translation.
-				if (Last.ToString() == Quoted[1][1].ToString().ToUpper()) {
+				if (Quoted[1][1].ToString() == Quoted[1][1].ToString().ToUpper()) {
 					Target.text = Target.text.ToUpper();
 				}
 			}
@@ -75,12 +74,12 @@ public partial class Menus : MonoBehaviour {
 		}
 		// Font size 20 at Scale 2 stays 20; at Scale 1 it becomes 10.
 		Target.fontSize = (int)(Target.fontSize * TheScale / 2);
-		int V1 = 480;
-		int V2 = 320;
+		int RefWidth = 480;
+		int RefHeight = 320;
 		// The reference layout is 480x320, swapped in portrait.
 		if (App.IsPortrait) {
-			V1 = 320;
-			V2 = 480;
+			RefWidth = 320;
+			RefHeight = 480;
 		}
 		int Width = UnityEngine.Screen.width;
 		int Height = UnityEngine.Screen.height;
@@ -92,39 +91,33 @@ public partial class Menus : MonoBehaviour {
 		if (MoveX == -1) {
 			// Keeps the design distance from the left edge, scaled. Width 960, Scale 2, x -400:
 			// -480 - (-480 + 400) = -400.
-			float Num = -Width / 2 - (-V1 - Target.pixelOffset.x) * TheScale / 2;
 			Vector2 Offset = Target.pixelOffset;
-			Offset.x = Num;
+			Offset.x = -Width / 2 - (-RefWidth - Target.pixelOffset.x) * TheScale / 2;
 			Target.pixelOffset = Offset;
 		}
 		else if (MoveX == 0) {
-			float Num = Target.pixelOffset.x * TheScale / 2;
 			Vector2 Offset = Target.pixelOffset;
-			Offset.x = Num;
+			Offset.x = Target.pixelOffset.x * TheScale / 2;
 			Target.pixelOffset = Offset;
 		}
 		else if (MoveX == 1) {
-			float Num = Width / 2 - (V1 - Target.pixelOffset.x) * TheScale / 2;
 			Vector2 Offset = Target.pixelOffset;
-			Offset.x = Num;
+			Offset.x = Width / 2 - (RefWidth - Target.pixelOffset.x) * TheScale / 2;
 			Target.pixelOffset = Offset;
 		}
 		if (MoveY == -1) {
-			float Num = -Height / 2 - (-V2 - Target.pixelOffset.y) * TheScale / 2;
 			Vector2 Offset = Target.pixelOffset;
-			Offset.y = Num;
+			Offset.y = -Height / 2 - (-RefHeight - Target.pixelOffset.y) * TheScale / 2;
 			Target.pixelOffset = Offset;
 		}
 		else if (MoveY == 0) {
-			float Num = Target.pixelOffset.y * TheScale / 2;
 			Vector2 Offset = Target.pixelOffset;
-			Offset.y = Num;
+			Offset.y = Target.pixelOffset.y * TheScale / 2;
 			Target.pixelOffset = Offset;
 		}
 		else if (MoveY == 1) {
-			float Num = Height / 2 - (V2 - Target.pixelOffset.y) * TheScale / 2;
 			Vector2 Offset = Target.pixelOffset;
-			Offset.y = Num;
+			Offset.y = Height / 2 - (RefHeight - Target.pixelOffset.y) * TheScale / 2;
 			Target.pixelOffset = Offset;
 		}
 		GUITextsArray.Add(Target);
@@ -291,25 +284,25 @@ public partial class Menus : MonoBehaviour {
 	public virtual void VRCreateGUI ( GameObject Target, bool IsTexture, bool IsDarkOrExit ) {
 		if (!IsVR) { return; }
 		if (!FirstMenuInitialization) { return; }
-		GameObject CubeName = default(GameObject);
+		GameObject Twin3D = default(GameObject);
 		TextMesh TextMesh1 = null;
 		if (IsTexture) {
 			if (!IsDarkOrExit) {
-				CubeName = GameObject.CreatePrimitive(PrimitiveType.Quad);
+				Twin3D = GameObject.CreatePrimitive(PrimitiveType.Quad);
 			} else {
-				CubeName = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("VR/VRDarkCube", typeof(GameObject)));
+				Twin3D = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("VR/VRDarkCube", typeof(GameObject)));
 			}
-			UnityEngine.Object.Destroy(CubeName.collider);
-			string[] Local2 = Target.name.Split(' ');
-			if (Local2.Length > 1) {
-				for (int i = 1; i < Local2.Length; i++) {
+			UnityEngine.Object.Destroy(Twin3D.collider);
+			string[] Tokens = Target.name.Split(' ');
+			if (Tokens.Length > 1) {
+				for (int i = 1; i < Tokens.Length; i++) {
 					// Tokens starting with "B" give the quad a zero-thickness box collider; the
 					// kinematic, gravity-free body keeps it from being moved by physics.
-					if (Local2[i].StartsWith("B")) {
-						BoxCollider Col = (BoxCollider) CubeName.AddComponent("BoxCollider");
+					if (Tokens[i].StartsWith("B")) {
+						BoxCollider Col = (BoxCollider) Twin3D.AddComponent("BoxCollider");
 						Col.center = new Vector3(0f, 0f, 0f);
 						Col.size = new Vector3(1f, 1f, 0.000001f);
-						Rigidbody ColRig = (Rigidbody) CubeName.AddComponent("Rigidbody");
+						Rigidbody ColRig = (Rigidbody) Twin3D.AddComponent("Rigidbody");
 						ColRig.isKinematic = true;
 						ColRig.useGravity = false;
 					}
@@ -317,30 +310,30 @@ public partial class Menus : MonoBehaviour {
 			}
 		}
 		else {
-			CubeName = new GameObject();
-			CubeName.AddComponent("MeshRenderer");
-			TextMesh1 = (TextMesh) CubeName.AddComponent("TextMesh");
+			Twin3D = new GameObject();
+			Twin3D.AddComponent("MeshRenderer");
+			TextMesh1 = (TextMesh) Twin3D.AddComponent("TextMesh");
 			TextMesh1.font = Target.guiText.font;
 			TextMesh1.anchor = Target.guiText.anchor;
 		}
-		CubeName.name = Target.name;
-		CubeName.layer = 7;
-		CubeName.transform.parent = GUI3D.transform;
+		Twin3D.name = Target.name;
+		Twin3D.layer = 7;
+		Twin3D.transform.parent = GUI3D.transform;
 		if (IsTexture) {
-			CubeName.renderer.material = new Material(VRTextureShader);
+			Twin3D.renderer.material = new Material(VRTextureShader);
 		}
 		else {
-			CubeName.renderer.material = new Material(VRTextShader);
+			Twin3D.renderer.material = new Material(VRTextShader);
 		}
 		// Draw order follows GUI depth: z 5 gives queue 3015.
-		CubeName.renderer.sharedMaterial.renderQueue = (int)(3000 + Target.transform.localPosition.z + 10);
+		Twin3D.renderer.sharedMaterial.renderQueue = (int)(3000 + Target.transform.localPosition.z + 10);
 		if (IsTexture) {
-			GUITexturesArray3D.Add(CubeName);
+			GUITexturesArray3D.Add(Twin3D);
 		}
 		else {
 			// A TextMesh draws from its font's texture atlas.
-			CubeName.renderer.sharedMaterial.mainTexture = TextMesh1.font.material.mainTexture;
-			GUITextsArray3D.Add(CubeName);
+			Twin3D.renderer.sharedMaterial.mainTexture = TextMesh1.font.material.mainTexture;
+			GUITextsArray3D.Add(Twin3D);
 		}
 	}
 }

@@ -108,7 +108,7 @@ public partial class Menus : MonoBehaviour
 	private UnityScript.Lang.Array OriginalTexturePositions = new UnityScript.Lang.Array();
 	private UnityScript.Lang.Array OriginalTextPositions = new UnityScript.Lang.Array();
 	private UnityScript.Lang.Array OriginalTextSizes = new UnityScript.Lang.Array();
-	private GameObject[] ne = new GameObject[0];
+	private GameObject[] MenuObjects = new GameObject[0];
 	private string[] OriginalMenuNames = new string[0];
 	private bool[] OriginalState = new bool[0];
 	private GameObject[] Parents = new GameObject[0];
@@ -444,7 +444,7 @@ public partial class Menus : MonoBehaviour
 				if (touches[t].phase == TouchPhase.Began)
 				{
 					bool scrollClicked = false;
-					int scrollNumber = 0;
+					int hitCount = 0;
 					// Holds at most one scroll plus every hit button; more than nine overlapping
 					// buttons under one touch would overflow this array.
 					GameObject[] hitList = new GameObject[10];
@@ -453,8 +453,8 @@ public partial class Menus : MonoBehaviour
 					{
 						if (Scrolls[scrollIndex].activeInHierarchy == mouse && CheckButtonTouch(Scrolls[scrollIndex].guiTexture, scrollIndex, touches[t]))
 						{
-							hitList[scrollNumber] = Scrolls[scrollIndex];
-							scrollNumber++;
+							hitList[hitCount] = Scrolls[scrollIndex];
+							hitCount++;
 							scrollClicked = true;
 							break;
 						}
@@ -463,14 +463,14 @@ public partial class Menus : MonoBehaviour
 					{
 						if (Buttons[buttonIndex].activeInHierarchy == mouse && CheckButtonTouch(Buttons[buttonIndex].guiTexture, buttonIndex, touches[t]))
 						{
-							hitList[scrollNumber] = Buttons[buttonIndex];
-							scrollNumber++;
+							hitList[hitCount] = Buttons[buttonIndex];
+							hitCount++;
 						}
 					}
-					if (scrollNumber > 0)
+					if (hitCount > 0)
 					{
 						GameObject closestButton = null;
-						for (int hit = 0; hit < scrollNumber; hit++)
+						for (int hit = 0; hit < hitCount; hit++)
 						{
 							if (closestButton == null)
 							{
@@ -618,7 +618,7 @@ public partial class Menus : MonoBehaviour
 			}
 			if (ControllerButton(7) == 1)
 			{
-				bool flag = false;
+				bool backChosen = false;
 				for (i = 0; i < Extensions.get_length(Buttons); i++)
 				{
 					if (!Buttons[i].activeInHierarchy || !Buttons[i].guiTexture.enabled)
@@ -628,7 +628,7 @@ public partial class Menus : MonoBehaviour
 					if (Buttons[i].name == "EXIT")
 					{
 						HighlightButton(Buttons[i]);
-						flag = true;
+						backChosen = true;
 					}
 					else if (Buttons[i].guiTexture.texture.name == "Back" + Settings.Suffix)
 					{
@@ -639,7 +639,7 @@ public partial class Menus : MonoBehaviour
 						if (ControllerHighestButton() == Buttons[i])
 						{
 							HighlightButton(Buttons[i]);
-							flag = true;
+							backChosen = true;
 							break;
 						}
 						HighlightButton(tempChoice);
@@ -647,7 +647,7 @@ public partial class Menus : MonoBehaviour
 				}
 				if (ChosenButton != null)
 				{
-					if (flag)
+					if (backChosen)
 					{
 						StartCoroutine_Auto(ButtonPress(ChosenButton));
 						for (i = RecentlyHighlighted.Count - 1; i >= 0; i--)
@@ -1023,10 +1023,10 @@ public partial class Menus : MonoBehaviour
 			FirstMenuInitialization = true;
 			TraverseMenuHierarchy(GUI.transform);
 			FirstMenuInitialization = false;
-			ne = MenusArray.Cast<GameObject>().ToArray();
-			OriginalMenuNames = ne.Select(m => m.name).ToArray();
-			OriginalState = ne.Select(m => m.activeSelf).ToArray();
-			foreach (GameObject m in ne)
+			MenuObjects = MenusArray.Cast<GameObject>().ToArray();
+			OriginalMenuNames = MenuObjects.Select(m => m.name).ToArray();
+			OriginalState = MenuObjects.Select(m => m.activeSelf).ToArray();
+			foreach (GameObject m in MenuObjects)
 			{
 				m.name = m.name.Split(' ')[0];
 			}

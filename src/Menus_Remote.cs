@@ -118,8 +118,7 @@ public partial class Menus : MonoBehaviour {
 	}
 	
 	public virtual int Experience() {
-		var Experience = Saver.GetInt(kExperienceKey);
-		return Experience;
+		return Saver.GetInt(kExperienceKey);
 	}
 	public virtual int AddExperience(int amount) {
 		var PreviousLevel = Level();
@@ -473,10 +472,10 @@ public partial class Menus : MonoBehaviour {
 			var Val = (int)Code[i];
 			Sum+=Val;
 		}
-		var SomeVariable = (Settings.DeviceID.Length+2)*3+(Sum+3)*(Sum+5)+1;
+		var VerificationCode = (Settings.DeviceID.Length+2)*3+(Sum+3)*(Sum+5)+1;
 		
 		
-		StartCoroutine(CallScript(App.SystemName+"/friends.php?tag="+WWW.EscapeURL(Settings.DeviceID)+"&code="+Code+"&vcode="+SomeVariable,FriendCompleted,FriendError));
+		StartCoroutine(CallScript(App.SystemName+"/friends.php?tag="+WWW.EscapeURL(Settings.DeviceID)+"&code="+Code+"&vcode="+VerificationCode,FriendCompleted,FriendError));
 	}
 	public virtual void FriendCompleted(string[] Message) {
 		GUIText BoxBody = Get("FriendEnterBoxBody").guiText;
@@ -636,12 +635,12 @@ public partial class Menus : MonoBehaviour {
 		var Response = System.Text.RegularExpressions.Regex.Split (Message, ",,,,");
 		
 		// Set next mode as the maximum of your's and your opponents'
-		var TheirInfo = ((string)Response[0]).Split(',');
+		var TheirInfo = Response[0].Split(',');
 		var TheirMode = int.Parse (TheirInfo[0]);
 		
 		OpponentDatabaseID = int.Parse (TheirInfo[1]);
 		if (GameMode==0) {
-			OpponentName = WWW.UnEscapeURL((string)TheirInfo[2]);
+			OpponentName = WWW.UnEscapeURL(TheirInfo[2]);
 		}
 
 		var RandomSeedTheir = int.Parse(TheirInfo[3]);
@@ -651,7 +650,7 @@ public partial class Menus : MonoBehaviour {
 			IsSim=true;
 			
 			// This sims data!
-			MatchActionOpp = (string)Response[2];
+			MatchActionOpp = Response[2];
 			NextMode = TheirMode;
 			RandomSeed=RandomSeedTheir * -1;
 		} else {
@@ -675,7 +674,7 @@ public partial class Menus : MonoBehaviour {
 			StartCoroutine("RetainRandomSeed");
 		}
 		
-		var GameSettingsLocal = System.Text.RegularExpressions.Regex.Split (((string)Response[1]), ",,,");
+		var GameSettingsLocal = System.Text.RegularExpressions.Regex.Split (Response[1], ",,,");
 		
 		
 		SendMessage ("MatchPrefixOpponent",GameSettingsLocal);
@@ -733,8 +732,8 @@ public partial class Menus : MonoBehaviour {
 	}
 	
 	public virtual string MultiplayerTrimValue ( float Variable, int SpotsAfterDecimal ) {
-		var RetVariable=Mathf.Pow (10.0f,(float)SpotsAfterDecimal);
-		var DoubleVariable=Mathf.Pow (10.0f,(float)(SpotsAfterDecimal-1));
+		var RetVariable=Mathf.Pow (10.0f,SpotsAfterDecimal);
+		var DoubleVariable=Mathf.Pow (10.0f,SpotsAfterDecimal-1);
 		var TrimDown = (Mathf.Round (Variable*RetVariable)/RetVariable).ToString("F"+SpotsAfterDecimal.ToString());
 		if (SpotsAfterDecimal!=0) {
 			if ((Mathf.Round (Variable*RetVariable)/RetVariable)==(Mathf.Round (Variable*DoubleVariable)/DoubleVariable)) {
