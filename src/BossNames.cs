@@ -4,7 +4,7 @@ using UnityEngine;
 [System.Serializable]
 public class BossNames : MonoBehaviour {
 
-	[System.NonSerialized] public static string[] nd = new string[] {
+	[System.NonSerialized] public static string[] BossNamesData = new string[] {
 		"Toothtear The Rotten",
 		"Clayrok The Ugly",
 		"Stankeye The Crazed",

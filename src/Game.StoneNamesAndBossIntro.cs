@@ -436,8 +436,8 @@ public partial class Game : MonoBehaviour
                         // Level 2 maps to the first boss name. Lower levels are clamped to 0, and
                         // the modulo makes names repeat once the list runs out.
                         bossIndex = Mathf.Clamp(self.DepthLevel() - 2, 0, 999999);
-                        bossIndex %= BossNames.nd.Length;
-                        self.BossName.text = BossNames.nd[bossIndex];
+                        bossIndex %= BossNames.BossNamesData.Length;
+                        self.BossName.text = BossNames.BossNamesData[bossIndex];
                         self.TapBossName.text = self.BossName.text;
                         self.BossNameRect = (RectTransform)self.BossName.gameObject.GetComponent(typeof(RectTransform));
                         self.StartCoroutine("BossNameSequenceGrow");

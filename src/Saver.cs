@@ -22,9 +22,8 @@ public static class Saver
 
     public static int GetInt(string Key)
     {
-        string Value = Get(Key);
         int Result;
-        if (int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out Result))
+        if (int.TryParse(Get(Key), NumberStyles.Integer, CultureInfo.InvariantCulture, out Result))
         {
             return Result;
         }
@@ -44,8 +43,7 @@ public static class Saver
 
     public static bool GetBoolean(string Key)
     {
-        string Value = Get(Key);
-        if (string.Equals(Value, "True", StringComparison.OrdinalIgnoreCase))
+        if (string.Equals(Get(Key), "True", StringComparison.OrdinalIgnoreCase))
         {
             return true;
         }

@@ -13,11 +13,11 @@ public class civSize
 
 	public string id;
 
-	public civSize(int m, int o, string n, string i)
+	public civSize(int MinPop, int MaxPop, string TheName, string TheID)
 	{
-		min_pop = m;
-		max_pop = o;
-		name = n;
-		id = i;
+		min_pop = MinPop;
+		max_pop = MaxPop;
+		name = TheName;
+		id = TheID;
 	}
 }
