@@ -44,7 +44,6 @@ public class GroupedListHeroWidget
         private object entries;
         public void SetGroupName(string name) { this.name = name; }
         public void SetListEntries(object entries) { this.entries = entries; }
-        public object GetAndroidJavaObject() { return this; }
     }
 
     public class ListEntryList

@@ -82,7 +82,6 @@ namespace GameServer
                 if (!string.IsNullOrEmpty(Get(f, "CivName"))) p.CivName = Get(f, "CivName");
             }
             Clan clan = p?.Clan;
-            string S = CallScriptSeparator;
             switch (file)
             {
                 // ----- clans -----
@@ -236,9 +235,9 @@ namespace GameServer
                     if (own && (DateTime.UtcNow - p.LastRaid).TotalSeconds < RaidCooldownSeconds) return "x";
                     var pool = players.Values.Where(o => o != p && o.Name != "" && (o.Clan == null || o.Clan != p.Clan)).ToList();
                     if (pool.Count == 0) return "0";
-                    Player o2 = pool[rng.Next(pool.Count)];
+                    Player opponent = pool[rng.Next(pool.Count)];
                     if (own) p.LastRaid = DateTime.UtcNow;
-                    return string.Join("`", o2.Num, Raw(o2.Name), Raw(o2.CivName), Raw(o2.Clan?.Tag ?? ""), o2.Clan?.Icon ?? 0);
+                    return string.Join("`", opponent.Num, Raw(opponent.Name), Raw(opponent.CivName), Raw(opponent.Clan?.Tag ?? ""), opponent.Clan?.Icon ?? 0);
                 }
 
                 // ----- civ link and deliveries -----
@@ -291,7 +290,7 @@ namespace GameServer
                     return "1:" + Now();
                 case "checkUnlocks.php":
                     if (p == null) return "0";
-                    return string.Join(S, new[] { "2", p.Code, p.Secret, p.Entered.ToString() }
+                    return string.Join(CallScriptSeparator, new[] { "2", p.Code, p.Secret, p.Entered.ToString() }
                         .Concat(tunes.Select(t => t.Value.ToString(CultureInfo.InvariantCulture))));
                 case "claiming.php":
                     return p == null ? "0" : "1";
@@ -303,7 +302,7 @@ namespace GameServer
                     if (p.Friends.Contains(o)) return "3";
                     p.Friends.Add(o);
                     o.Entered++;
-                    return "1" + S + Esc(o.Name);
+                    return "1" + CallScriptSeparator + Esc(o.Name);
                 }
 
                 // ----- leaderboards -----
@@ -321,7 +320,7 @@ namespace GameServer
                     int me = p == null ? -1 : list.FindIndex(e => e[0] == p.Device);
                     int from = me >= 0 ? Math.Max(0, me - 6) : Math.Max(0, list.Count - 7);
                     Func<IEnumerable<string[]>, string> fmt = es => string.Join(",", es.Select(e => Esc(e[1]).Replace("-", "%2D") + "-" + e[2]));
-                    return fmt(list.Take(10)) + S + fmt(list.Skip(from).Take(13)) + S + from;
+                    return fmt(list.Take(10)) + CallScriptSeparator + fmt(list.Skip(from).Take(13)) + CallScriptSeparator + from;
                 }
 
                 // ----- matches (multiplayer stand-in opponents) -----

@@ -114,7 +114,7 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
             quitting = false;
             Time.Reset(); Input.Reset(); Screen.Reset(); PlayerPrefs.Reload(); Resources.Reset();
-            Application.openedURLs.Clear(); TouchScreenKeyboard.Close();
+            Application.openedURLs.Clear();
         }
 
         // ---------- registry ----------
@@ -407,7 +407,7 @@ namespace UnityEngine
             foreach (Transform t in src.transform.Descendants())
             {
                 GameObject g = t.gameObject;
-                GameObject c = new GameObject(true) { name = g.name, layer = g.layer, tag = g.tag, activeSelfF = g.activeSelfF, blank = g.blank };
+                GameObject c = new GameObject(true) { name = g.name, layer = g.layer, activeSelfF = g.activeSelfF, blank = g.blank };
                 map[g] = c;
                 clones.Add(c);
                 foreach (Component comp in g.comps.Where(x => !x.destroyed))

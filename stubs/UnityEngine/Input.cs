@@ -77,19 +77,15 @@ namespace UnityEngine
     public class TouchScreenKeyboard
     {
         public static bool hideInput { get; set; }
-        /// <summary>The keyboard last opened (host side).</summary>
-        public static TouchScreenKeyboard open { get; private set; }
 
         public string text { get; set; }
         public bool active { get; set; }
         public bool done { get; set; }
         public bool wasCanceled { get; set; }
-        public TouchScreenKeyboardType type { get; private set; }
 
-        public TouchScreenKeyboard(string text, TouchScreenKeyboardType keyboardType) { this.text = text ?? ""; type = keyboardType; active = true; }
+        public TouchScreenKeyboard(string text, TouchScreenKeyboardType keyboardType) { this.text = text ?? ""; active = true; }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
-            => open = new TouchScreenKeyboard(text, keyboardType);
-        internal static void Close() => open = null;
+            => new TouchScreenKeyboard(text, keyboardType);
     }
 }

@@ -50,7 +50,6 @@ namespace UnityEngine
         internal bool blank;        // placeholder of the blank scene: missing parts are made on demand
         internal bool deferAwake;   // scene object being built by the host: Awake waits for Engine.AddToScene
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)

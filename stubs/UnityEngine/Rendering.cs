@@ -191,10 +191,6 @@ namespace UnityEngine
     {
     }
 
-    public class Light : Behaviour
-    {
-    }
-
     public class TextMesh : Component
     {
         public string text { get; set; } = "";

@@ -4,12 +4,11 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public int buildIndex { get; internal set; }
-        public string name { get; internal set; }
     }
 
     public static class SceneManager
     {
-        private static Scene s_Active = new Scene { buildIndex = 0, name = "" };
+        private static Scene s_Active = new Scene { buildIndex = 0 };
 
         public static Scene GetActiveScene()
         {
@@ -19,7 +18,7 @@ namespace UnityEngine.SceneManagement
         // Makes the scene with this build index the active one (its objects are the host's to create).
         public static void LoadScene(int sceneBuildIndex)
         {
-            s_Active = new Scene { buildIndex = sceneBuildIndex, name = "" };
+            s_Active = new Scene { buildIndex = sceneBuildIndex };
         }
     }
 }

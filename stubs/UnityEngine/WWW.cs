@@ -24,7 +24,6 @@ namespace UnityEngine
         string err;
         byte[] body = new byte[0];
 
-        public string url { get; }
         public bool isDone => done;
         public string error => done ? err : null;
         public string text => done ? Encoding.UTF8.GetString(body).TrimStart('\uFEFF') : "";
@@ -33,7 +32,6 @@ namespace UnityEngine
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             string target = Redirect(url);
             if (target == null) { Fail("Cannot resolve destination host"); return; }
             var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target);

@@ -13,16 +13,16 @@ public class BossTests
     static void NextLevelBoss()
     {
         UnityEngine.Random.InitState(7);
-        for (int taps = 0; taps < 3000 && !F<bool>("AtBoss"); taps++)
+        for (int taps = 0; taps < 3000 && !Field<bool>("AtBoss"); taps++)
         {
             var shaft = Game.TargetDictionary.Keys.Where(k => Game.WithinRequiredArea(new Vector3(k.X, k.Y, k.Z))).ToList();
             if (shaft.Count == 0) { Engine.RunFrame(); continue; }
             VoxPos top = shaft.OrderByDescending(k => k.Y).First();
             TapBlock(top.X, top.Y, top.Z);
         }
-        Assert.True(F<bool>("AtBoss"));
-        Assert.True(Run.Until(() => F<bool>("AllowBossAttack"), 400));
-        Assert.Equal(1f, F<float>("CameraLookFactor"));       // the cave-in's shake is over: the camera turns at the fight's pace
+        Assert.True(Field<bool>("AtBoss"));
+        Assert.True(Run.Until(() => Field<bool>("AllowBossAttack"), 400));
+        Assert.Equal(1f, Field<float>("CameraLookFactor"));       // the cave-in's shake is over: the camera turns at the fight's pace
     }
 
     static void TapBoss() => TapAt(Game.TheGame.Boss.transform.position);
@@ -47,12 +47,12 @@ public class BossTests
         TapBoss();
         Assert.Contains("TapBossHP: 49 hp", Run.Screen());
         int rubies = Active("-3"), fossils = Active("-5");
-        for (int i = 0; i < 60 && F<float>("BossHealth") > 0; i++) TapBoss();
+        for (int i = 0; i < 60 && Field<float>("BossHealth") > 0; i++) TapBoss();
         Assert.Contains("TapBossHP: 0 hp", Run.Screen());
         Assert.Equal(rubies + 10, Active("-3"));
         Assert.Equal(fossils + 1, Active("-5"));
         Assert.True(Run.Until(() => !g.Boss.activeSelf && !g.TapBossMenu.activeSelf, 400));
-        Assert.False(F<bool>("AtBoss"));
+        Assert.False(Field<bool>("AtBoss"));
         Assert.False(Saver.GetBoolean("InBossFight"));
 
         NextLevelBoss();
@@ -70,11 +70,11 @@ public class BossTests
         using var run = new Run();
         Game g = run.Start();
         NextLevelBoss();
-        Assert.True(Run.Until(() => !F<bool>("AtBoss"), 1000));
+        Assert.True(Run.Until(() => !Field<bool>("AtBoss"), 1000));
         // Died: 30% of the way from the top of level 0 (y 6) to the bottom of level 1 (y -5).
         Assert.Equal(6 + (-5 - 6) * 0.3f, g.transform.position.y, 3);
-        Assert.False(F<bool>("YouDied"));
-        Assert.Equal(1, F<int>("PreviousLevel"));
+        Assert.False(Field<bool>("YouDied"));
+        Assert.Equal(1, Field<int>("PreviousLevel"));
         Assert.Equal(1, Saver.GetInt("PlaysOfLevel1"));
         Assert.False(Saver.GetBoolean("InBossFight"));
         Assert.Contains("You were defeated!", Run.Screen());
@@ -96,12 +96,12 @@ public class BossTests
         Do("send BossQuit");
         Assert.Contains("give up on this boss", Run.Screen());
         Do("frames 40", "click PopupTwo2", "frames 30");
-        Assert.True(F<bool>("AtBoss"));
-        Assert.InRange(F<float>("BossCount"), 1, 29);
+        Assert.True(Field<bool>("AtBoss"));
+        Assert.InRange(Field<float>("BossCount"), 1, 29);
 
         Do("send BossQuit", "frames 40", "click PopupTwo1");
-        Assert.True(Run.Until(() => !F<bool>("AtBoss"), 200));
-        Assert.Equal(1, F<int>("PreviousLevel"));
+        Assert.True(Run.Until(() => !Field<bool>("AtBoss"), 200));
+        Assert.Equal(1, Field<int>("PreviousLevel"));
         Assert.Empty(Engine.Exceptions);
     }
 }

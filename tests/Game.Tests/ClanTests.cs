@@ -18,12 +18,11 @@ public class ClanTests
         Menus.SetPlayerName(who);
         if (!Saver.GetBoolean("UnlockedCrew")) g.AddStone(1000);
         Do(Saver.GetBoolean("UnlockedCrew") ? "send paneSelect crew" : "send GainedCrewUpgrade");
-        bool ok = Run.Until(() => g.CrewOutMenu.activeSelf || g.CrewInMenu.activeSelf);
-        Assert.True(ok, Run.Screen() + string.Join("\n", Engine.Exceptions));
+        Assert.True(Run.Until(() => g.CrewOutMenu.activeSelf || g.CrewInMenu.activeSelf), Run.Screen() + string.Join("\n", Engine.Exceptions));
         return g;
     }
 
-    static void Create(Game g, string name, string tag, int icon = 0)
+    static void FillCreateForm(string name, string tag, int icon = 0)
     {
         Do("send ChangeNotInCrewCategory 1", "type CreateCrewName " + name, "send CrewCheckName",
            "type CreateCrewTag " + tag, "send CrewCheckTag", "send CrewChooseIconSelect " + icon, "frames 35");
@@ -49,10 +48,10 @@ public class ClanTests
     {
         using var run = new Run();
         Game g = Player(run, "Ada");
-        Create(g, "Quarry Kin", "qz");
+        FillCreateForm("Quarry Kin", "qz");
         Assert.True(g.CreateCrewTagError.gameObject.activeSelf);
         Assert.False(g.CrewCreateButton.interactable);
-        Create(g, "Quarry Kin", "qzk", 5);
+        FillCreateForm("Quarry Kin", "qzk", 5);
         Assert.True(g.CrewCreateButton.interactable);
         Do("type CreateCrewMotto Dig on", "send CrewCreateButtonEvent");
         Assert.True(Run.Until(() => Saver.GetInt("CrewID") != 0));
@@ -114,12 +113,12 @@ public class ClanTests
         using var run = new Run();
         Ask("CrewCreate.php", "DeviceID", "clan-rules-bot", "PlayerName", "Bot", "CrewName", "Taken%20Name", "CrewTag", "TKN");
         Game g = Player(run, "Cy");
-        Create(g, "Taken Name", "tkx");
+        FillCreateForm("Taken Name", "tkx");
         Do("send CrewCreateButtonEvent");
         Assert.True(Run.Until(() => Run.Screen().Contains("That clan name is taken")));
         Assert.True(g.CreateCrewNameError.gameObject.activeSelf);
         Assert.False(g.CrewLoadingWheel.activeSelf);
-        Create(g, "Untaken Name", "tkn");
+        FillCreateForm("Untaken Name", "tkn");
         Do("send CrewCreateButtonEvent");
         Assert.True(Run.Until(() => Run.Screen().Contains("That clan tag is taken")));
         Assert.Equal(750, Saver.GetInt("Stone"));
@@ -132,7 +131,7 @@ public class ClanTests
 
         // A full clan refuses the join and leaves the out-of-clan menu to choose another.
         string full = Ask("CrewCreate.php", "DeviceID", "full-bot" + Guid.NewGuid(), "PlayerName", "Bot", "CrewName", "Full%20" + Guid.NewGuid().ToString("N").Substring(0, 8), "CrewTag", "F" + Guid.NewGuid().ToString("N").Substring(0, 4));
-        for (int i = 1; i < 20; i++) Ask("CrewJoin.php", "DeviceID", "full-bot" + i + Guid.NewGuid(), "CrewID", full.Split(';')[0]);
+        for (int i = 1; i < GameServer.Store.ClanLimit; i++) Ask("CrewJoin.php", "DeviceID", "full-bot" + i + Guid.NewGuid(), "CrewID", full.Split(';')[0]);
         Find(g, full.Split(';')[5]);
         Assert.Equal("", Do("click PurchaseButtonPositive Full"));
         Assert.True(Run.Until(() => Run.Screen().Contains("This clan is full")));
@@ -147,7 +146,7 @@ public class ClanTests
         for (int i = 0; i < 8; i++)
             Ask("CrewCreate.php", "DeviceID", "row-bot" + i + Guid.NewGuid(), "PlayerName", "Bot", "CrewName", "Row%20" + Guid.NewGuid().ToString("N").Substring(0, 8), "CrewTag", "R" + Guid.NewGuid().ToString("N").Substring(0, 4));
         Game g = Player(run, "Di");
-        string sixth = F<GameObject[]>("JoinCrewRows")[5].transform.Find("PurchaseCenter/PurchaseCenterValue").GetComponent<Text>().text;
+        string sixth = Field<GameObject[]>("JoinCrewRows")[5].transform.Find("PurchaseCenter/PurchaseCenterValue").GetComponent<Text>().text;
         JoinRow(g, sixth.Split()[1]);
         Assert.Contains("MyCrewName: " + sixth, Run.Screen());
     }
@@ -157,7 +156,7 @@ public class ClanTests
     {
         using var run = new Run();
         Game g = Player(run, "Ed");
-        Create(g, "Oil Reporters", "olr");
+        FillCreateForm("Oil Reporters", "olr");
         Do("send CrewCreateButtonEvent");
         Assert.True(Run.Until(() => Saver.GetInt("CrewID") != 0));
         Saver.Set("CivID", "civ-ed");

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on: the saved state across a restart, the block map's keys and look-ups.
+// The basics: the saved state across a restart, the block map's keys and look-ups.
 public class CoreTests
 {
     [Fact]

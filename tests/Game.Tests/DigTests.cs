@@ -59,7 +59,7 @@ public class DigTests
     public void ATapOnEmptySpaceDoesNothing()
     {
         using var run = new Run();
-        Game g = run.Start();
+        run.Start();
         Engine.RunFrames(60);
         int blocks = Game.TargetDictionary.Count;
         Do("tap 1 1");             // past the edge of the dig

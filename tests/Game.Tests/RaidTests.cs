@@ -135,8 +135,7 @@ public class RaidTests
         Engine.RunFrames(45 * 30);
         Assert.True(Run.Until(() => Saver.Get("NextRaidData") != ""));
         Assert.Equal(rival, Regex.Split(Saver.Get("NextRaidData"), "`")[1]);
-        double days = (Saver.GetDate("NextRaidTime") - DateTime.Now).TotalDays;
-        Assert.InRange(days, 0.99, 3.0);
+        Assert.InRange((Saver.GetDate("NextRaidTime") - DateTime.Now).TotalDays, 0.99, 3.0);
 
         Saver.Set("Skulls", 20);
         Saver.Set("NextRaidTime", DateTime.Now.AddMinutes(-5).ToString());

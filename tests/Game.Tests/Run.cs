@@ -59,7 +59,7 @@ public sealed class Run : IDisposable
     }
 
     /// <summary>A field the game keeps to itself.</summary>
-    public static T F<T>(string name) => (T)typeof(Game).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Game.TheGame);
+    public static T Field<T>(string name) => (T)typeof(Game).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Game.TheGame);
 
     /// <summary>The server's reply to another client's request: the path and its form fields as name, value pairs.</summary>
     public static string Ask(string file, params string[] pairs)

@@ -77,7 +77,7 @@ public class StoneArtifactStatueTests
     public void AnExcavationAddsAnArtifactThatTheGalleryShowsAndTheServerHolds()
     {
         using var run = new Run();
-        Game g = run.Start();
+        run.Start();
         Saver.Set("Currency", 250);
         Engine.RunFrames(40);
         Do("send ChangeArtifactCategory 2");
